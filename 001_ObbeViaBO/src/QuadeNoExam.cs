@@ -13,6 +13,6 @@ namespace ObbeVia.BO
         public DateOnly? AufnahmeDatum { get; set; }
         public string? Mammographieeinheit { get; set; }
         public DateOnly? TeilnehmerinGeburtsdatum { get; set; }
-        public string? Gewebedichte { get; set; }
+        public string? Gewebedichte { get; set; } = string.Empty;
     }
 }

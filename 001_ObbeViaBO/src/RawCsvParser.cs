@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using ObbeVia.BO.Common;
 
 namespace ObbeVia.BO
 {

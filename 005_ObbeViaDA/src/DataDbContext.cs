@@ -2,6 +2,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ObbeVia.BO;
+using ObbeVia.BO.Common;
+using ObbeVia.BO.Healthy;
 using Microsoft.EntityFrameworkCore;
 
 namespace ObbeVia.DA;

@@ -669,4 +669,25 @@ namespace ObbeVia.BO.Common
             return sb.ToString();
         }
     }
+
+    /// <summary>
+    /// One parsed "{{WENN ...}}" token.
+    /// </summary>
+    public class ConditionalExpression
+    {
+        public ConditionalExpression(string fieldToken, ConditionalOperator op, string compareValue, string thenText, string elseText)
+        {
+            FieldToken = fieldToken;
+            Op = op;
+            CompareValue = compareValue;
+            ThenText = thenText;
+            ElseText = elseText;
+        }
+
+        public string FieldToken { get; }
+        public ConditionalOperator Op { get; }
+        public string CompareValue { get; }
+        public string ThenText { get; }
+        public string ElseText { get; }
+    }
 }

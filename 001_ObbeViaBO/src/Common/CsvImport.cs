@@ -15,7 +15,7 @@ namespace ObbeVia.BO.Common
         /// <summary>
         /// Holds a serialised CsvCorrectionInfo. It is null when no correction was made.
         /// </summary>
-        public string CorrectionInfoJson { get; set; }
+        public string? CorrectionInfoJson { get; set; }
 
         public string FileName { get; set; } = string.Empty;
 
@@ -80,7 +80,7 @@ namespace ObbeVia.BO.Common
 
         public string FileName { get; set; } = string.Empty;
 
-        public string CorrectionInfoJson { get; set; }
+        public string? CorrectionInfoJson { get; set; }
     }
 
     public class CsvImportDoctorsInfo
@@ -109,7 +109,7 @@ namespace ObbeVia.BO.Common
 
         public string FileName { get; set; } = string.Empty;
 
-        public string CorrectionInfoJson { get; set; }
+        public string? CorrectionInfoJson { get; set; }
 
         public int DoctorsCount { get; set; } = 0;
         public int DoctorsKimCount { get; set; } = 0;

@@ -161,4 +161,11 @@ public sealed class CsvRowValidationContext
 	public ICsvRow Row { get; init; }
 	public CsvFileVariant Variant { get; init; }
 	public IReadOnlyList<string> Header { get; init; } = Array.Empty<string>();
+
+	/// <summary>
+	/// Property names of the failures: the whole file, the whole row, or one cell ("cell:" + column index).
+	/// </summary>
+	public const string FileErrorKey = "file";
+	public const string RowErrorKey = "row";
+	public static string CellErrorKey(int columnIndex) => "cell:" + columnIndex;
 }

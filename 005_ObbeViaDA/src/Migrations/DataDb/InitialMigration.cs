@@ -2,6 +2,7 @@
 
 using System;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 
 #pragma warning disable CA1814 // Prefer jagged arrays over multidimensional
@@ -9,8 +10,167 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace ObbeVia.DA.Migrations.DataDb;
 
 /// <inheritdoc />
+[DbContext(typeof(HealthyDataDbContext))]
+[Migration("20260301090000_InitialMigration")]
 public partial class InitialMigration : Migration
 {
+    /// <inheritdoc />
+    protected override void Up(MigrationBuilder migrationBuilder)
+    {
+        migrationBuilder.CreateTable(
+            name: "ContactDataSet",
+            columns: table => new
+            {
+                ContactDataID = table.Column<Guid>(type: "TEXT", nullable: false),
+                CreationDateTime = table.Column<DateTime>(type: "TEXT", nullable: false),
+                Email = table.Column<string>(type: "TEXT", nullable: false),
+                MobilePhone = table.Column<string>(type: "TEXT", nullable: false),
+                Password = table.Column<string>(type: "TEXT", nullable: false),
+                ScreeningID = table.Column<string>(type: "TEXT", nullable: false)
+            },
+            constraints: table =>
+            {
+                table.PrimaryKey("PK_ContactDataSet", x => x.ContactDataID);
+            });
+
+        migrationBuilder.CreateTable(
+            name: "CsvImportSet",
+            columns: table => new
+            {
+                CsvImportID = table.Column<int>(type: "INTEGER", nullable: false)
+                    .Annotation("Sqlite:Autoincrement", true),
+                FileName = table.Column<string>(type: "TEXT", nullable: false),
+                ImportDateTime = table.Column<DateTime>(type: "TEXT", nullable: true),
+                ImportType = table.Column<int>(type: "INTEGER", nullable: false)
+            },
+            constraints: table =>
+            {
+                table.PrimaryKey("PK_CsvImportSet", x => x.CsvImportID);
+            });
+
+        migrationBuilder.CreateTable(
+            name: "ExamSet",
+            columns: table => new
+            {
+                ExamID = table.Column<int>(type: "INTEGER", nullable: false)
+                    .Annotation("Sqlite:Autoincrement", true),
+                CsvImportID = table.Column<int>(type: "INTEGER", nullable: false),
+                Email = table.Column<string>(type: "TEXT", nullable: false),
+                MobilePhone = table.Column<string>(type: "TEXT", nullable: false),
+                Password = table.Column<string>(type: "TEXT", nullable: false),
+                SendState = table.Column<int>(type: "INTEGER", nullable: false),
+                SoftwareSystem = table.Column<string>(type: "TEXT", maxLength: 13, nullable: false),
+                Abklaerungstermin = table.Column<DateOnly>(type: "TEXT", nullable: true),
+                Adresszusatz = table.Column<string>(type: "TEXT", nullable: true),
+                AnzahlVerwandteMitMammakarzinom = table.Column<string>(type: "TEXT", nullable: true),
+                AnzahlVerwandteMitOvarialkarzinom = table.Column<string>(type: "TEXT", nullable: true),
+                DruesenkoerperdichteLinks = table.Column<string>(type: "TEXT", nullable: true),
+                DruesenkoerperdichteRechts = table.Column<string>(type: "TEXT", nullable: true),
+                EmpfehlungLinks1 = table.Column<string>(type: "TEXT", nullable: true),
+                EmpfehlungLinks2 = table.Column<string>(type: "TEXT", nullable: true),
+                EmpfehlungRechts1 = table.Column<string>(type: "TEXT", nullable: true),
+                EmpfehlungRechts2 = table.Column<string>(type: "TEXT", nullable: true),
+                Erstbefund = table.Column<string>(type: "TEXT", nullable: true),
+                FAAnredeFoermlich = table.Column<string>(type: "TEXT", nullable: true),
+                FAAnredeKollegial = table.Column<string>(type: "TEXT", nullable: true),
+                FAErgebnismitteilung = table.Column<string>(type: "TEXT", nullable: true),
+                FAFax = table.Column<string>(type: "TEXT", nullable: true),
+                FAMail = table.Column<string>(type: "TEXT", nullable: true),
+                FANachname = table.Column<string>(type: "TEXT", nullable: true),
+                FANamenszusatz = table.Column<string>(type: "TEXT", nullable: true),
+                FAOrt = table.Column<string>(type: "TEXT", nullable: true),
+                FAPLZ = table.Column<string>(type: "TEXT", nullable: true),
+                FAStandortName = table.Column<string>(type: "TEXT", nullable: true),
+                FAStrasseHausnummer = table.Column<string>(type: "TEXT", nullable: true),
+                FATelefon = table.Column<string>(type: "TEXT", nullable: true),
+                FATitel = table.Column<string>(type: "TEXT", nullable: true),
+                FAVorname = table.Column<string>(type: "TEXT", nullable: true),
+                Geburtsdatum = table.Column<DateOnly>(type: "TEXT", nullable: true),
+                HAAnredeFoermlich = table.Column<string>(type: "TEXT", nullable: true),
+                HAAnredeKollegial = table.Column<string>(type: "TEXT", nullable: true),
+                HAErgebnismitteilung = table.Column<string>(type: "TEXT", nullable: true),
+                HAFax = table.Column<string>(type: "TEXT", nullable: true),
+                HAMail = table.Column<string>(type: "TEXT", nullable: true),
+                HANachname = table.Column<string>(type: "TEXT", nullable: true),
+                HANamenszusatz = table.Column<string>(type: "TEXT", nullable: true),
+                HAOrt = table.Column<string>(type: "TEXT", nullable: true),
+                HAPLZ = table.Column<string>(type: "TEXT", nullable: true),
+                HAStandortName = table.Column<string>(type: "TEXT", nullable: true),
+                HAStrasseHausnummer = table.Column<string>(type: "TEXT", nullable: true),
+                HATelefon = table.Column<string>(type: "TEXT", nullable: true),
+                HATitel = table.Column<string>(type: "TEXT", nullable: true),
+                HAVorname = table.Column<string>(type: "TEXT", nullable: true),
+                Konsensuskonferenz = table.Column<string>(type: "TEXT", nullable: true),
+                MEName = table.Column<string>(type: "TEXT", nullable: true),
+                Nachname = table.Column<string>(type: "TEXT", nullable: true),
+                Namenszusatz = table.Column<string>(type: "TEXT", nullable: true),
+                PLZ = table.Column<string>(type: "TEXT", nullable: true),
+                ScreeningID = table.Column<string>(type: "TEXT", nullable: true),
+                StrasseHausnummer = table.Column<string>(type: "TEXT", nullable: true),
+                Supervision = table.Column<string>(type: "TEXT", nullable: true),
+                Teilort = table.Column<string>(type: "TEXT", nullable: true),
+                Titel = table.Column<string>(type: "TEXT", nullable: true),
+                Untersuchungsdatum = table.Column<DateOnly>(type: "TEXT", nullable: true),
+                Vorname = table.Column<string>(type: "TEXT", nullable: true),
+                Wohnort = table.Column<string>(type: "TEXT", nullable: true),
+                Zweitbefund = table.Column<string>(type: "TEXT", nullable: true),
+                AufnahmeDatum = table.Column<DateOnly>(type: "TEXT", nullable: true),
+                Mammographieeinheit = table.Column<string>(type: "TEXT", nullable: true),
+                Screeningfallnummer = table.Column<string>(type: "TEXT", nullable: true),
+                TeilnehmerinAnschriftenzusatz = table.Column<string>(type: "TEXT", nullable: true),
+                TeilnehmerinNachname = table.Column<string>(type: "TEXT", nullable: true),
+                TeilnehmerinOrt = table.Column<string>(type: "TEXT", nullable: true),
+                TeilnehmerinPLZ = table.Column<string>(type: "TEXT", nullable: true),
+                TeilnehmerinStrasseHausnummer = table.Column<string>(type: "TEXT", nullable: true),
+                TeilnehmerinTitel = table.Column<string>(type: "TEXT", nullable: true),
+                TeilnehmerinVornamen = table.Column<string>(type: "TEXT", nullable: true)
+            },
+            constraints: table =>
+            {
+                table.PrimaryKey("PK_ExamSet", x => x.ExamID);
+                table.ForeignKey(
+                    name: "FK_ExamSet_CsvImportSet_CsvImportID",
+                    column: x => x.CsvImportID,
+                    principalTable: "CsvImportSet",
+                    principalColumn: "CsvImportID",
+                    onDelete: ReferentialAction.Cascade);
+            });
+
+        migrationBuilder.CreateTable(
+            name: "SendLogSet",
+            columns: table => new
+            {
+                SendLogID = table.Column<int>(type: "INTEGER", nullable: false)
+                    .Annotation("Sqlite:Autoincrement", true),
+                ExamID = table.Column<int>(type: "INTEGER", nullable: false),
+                FailureDate = table.Column<DateTime>(type: "TEXT", nullable: true),
+                FailureReason = table.Column<string>(type: "TEXT", nullable: false),
+                Recipient = table.Column<string>(type: "TEXT", nullable: false),
+                SendDateTime = table.Column<DateTime>(type: "TEXT", nullable: true),
+                SendState = table.Column<int>(type: "INTEGER", nullable: false)
+            },
+            constraints: table =>
+            {
+                table.PrimaryKey("PK_SendLogSet", x => x.SendLogID);
+                table.ForeignKey(
+                    name: "FK_SendLogSet_ExamSet_ExamID",
+                    column: x => x.ExamID,
+                    principalTable: "ExamSet",
+                    principalColumn: "ExamID",
+                    onDelete: ReferentialAction.Cascade);
+            });
+
+        migrationBuilder.CreateIndex(
+            name: "IX_ExamSet_CsvImportID",
+            table: "ExamSet",
+            column: "CsvImportID");
+
+        migrationBuilder.CreateIndex(
+            name: "IX_SendLogSet_ExamID",
+            table: "SendLogSet",
+            column: "ExamID");
+    }
+
     /// <inheritdoc />
     protected override void Down(MigrationBuilder migrationBuilder)
     {
