@@ -123,7 +123,7 @@ namespace ObbeVia.BL.Common
 			try
 			{
 				var response = await httpClient.PostAsJsonAsync("https://api.licensing.example/practice_email", payload);
-				_logger.Log(Interfaces.MMLogLevel.Trace, "Senden der Praxis E-Mail", new { Request = payload, Response = response });
+				_logger.Log(Interfaces.MMLogLevel.Debug, "Senden der Praxis E-Mail", new { Request = payload, Response = response });
 			}
 			catch (HttpRequestException ex)
 			{
@@ -146,10 +146,10 @@ namespace ObbeVia.BL.Common
 		/// </summary>
 		public async Task SubmitTelemetryDataAsync(Telemetry telemetry)
 		{
-			// Sending is skipped only when all three are false; any one of them enables it.
+			// Sent only when telemetry is switched on and there is a valid or demo licence.
 			if (!_appState.Settings.DatabaseSettings.SendTelemetry
-				&& !_appState.HasValidLicense("healthyNotification")
-				&& !_appState.HasDemoLicense("healthyNotification"))
+				|| (!_appState.HasValidLicense("healthyNotifications")
+				&& !_appState.HasDemoLicense("healthyNotifications")))
 			{
 				return;
 			}
@@ -217,7 +217,7 @@ namespace ObbeVia.BL.Common
 						// Only export pay-relevant counters to telemetry. Any future stat fields
 						// added to CsvImportStats must be evaluated against this allowlist projection.
 						examsStats = ci.ExamsStats,
-						doctorsStats = ci.ImportType == ProgramModule.ApiDoctorMailer ? ci.DoctorsStats : null
+						doctorsStats = ci.ImportType == ProgramModule.Doctors ? ci.DoctorsStats : null
 					}).ToArray()
 				};
 				

@@ -34,11 +34,11 @@ namespace ObbeVia.BL.Common
 
             DashboardExamCount currentCounts = new();
 
-            // E-mail counts only exams in Sending that also have an address. An exam in Sending
+            // E-mail counts only exams in Mailing that also have an address. An exam in Mailing
             // with a blank address falls into neither count, so the total can be below the number
             // of exams waiting.
-            currentCounts.EmailCount = await ctxData.ExamSet.CountAsync(x => !string.IsNullOrWhiteSpace(x.Email) && x.SendState == SendStates.Sending);
-            currentCounts.PrintCount = await ctxData.ExamSet.CountAsync(x => x.SendState == SendStates.Sent || x.SendState == SendStates.SendError || x.SendState == SendStates.SendPending);
+            currentCounts.EmailCount = await ctxData.ExamSet.CountAsync(x => !string.IsNullOrWhiteSpace(x.Email) && x.SendState == SendStates.Mailing);
+            currentCounts.PrintCount = await ctxData.ExamSet.CountAsync(x => x.SendState == SendStates.ReturnedMail || x.SendState == SendStates.FailedMail || x.SendState == SendStates.Printing);
 
             // The total is derived instead of queried, so it always equals e-mail plus print.
             currentCounts.TotalCount = currentCounts.EmailCount + currentCounts.PrintCount;
@@ -96,16 +96,16 @@ namespace ObbeVia.BL.Common
                 lastImportCounts.ExamsPrintCount = notCanonicalLastImport.Where(d => !d.HasKim).Sum(d => d.ExamsCount);
             }
 
-            // Sending counts as the secure-mail channel, and Sent, SendError and SendPending count
+            // Mailing counts as the secure-mail channel, and ReturnedMail, FailedMail and Printing count
             // as print, so each current doctor falls into exactly one of the two.
-            var currentDoctors = await physicians.Where(d => d.SendState == SendStates.Sending || d.SendState == SendStates.Sent
-                || d.SendState == SendStates.SendError || d.SendState == SendStates.SendPending).ToListAsync();
+            var currentDoctors = await physicians.Where(d => d.SendState == SendStates.Mailing || d.SendState == SendStates.ReturnedMail
+                || d.SendState == SendStates.FailedMail || d.SendState == SendStates.Printing).ToListAsync();
 
             // Import IDs are loaded once, keyed by NormalizedHash, so counting per doctor needs no
             // further database round trips. ToDictionaryAsync throws if two selected doctors share
             // a NormalizedHash.
-            var examImportIds = await physicians.Where(d => d.SendState == SendStates.Sending || d.SendState == SendStates.Sent
-                || d.SendState == SendStates.SendError || d.SendState == SendStates.SendPending).Select(d => new { d.NormalizedHash, ImportIds = d.Exams.Select(e => e.CsvImportID).ToList() })
+            var examImportIds = await physicians.Where(d => d.SendState == SendStates.Mailing || d.SendState == SendStates.ReturnedMail
+                || d.SendState == SendStates.FailedMail || d.SendState == SendStates.Printing).Select(d => new { d.NormalizedHash, ImportIds = d.Exams.Select(e => e.CsvImportID).ToList() })
                 .ToDictionaryAsync(x => x.NormalizedHash, x => x.ImportIds);
 
             // An exam counts as sent only when its import ID is in the doctor's SendCsvImportIds.
@@ -116,11 +116,11 @@ namespace ObbeVia.BL.Common
             DoctorsDashboardExamCount currentCounts = new()
             {
                 DoctorsCount = currentDoctors.Count,
-                KimCount = currentDoctors.Count(c => c.SendState == SendStates.Sending),
-                PrintCount = currentDoctors.Count(c => c.SendState == SendStates.Sent || c.SendState == SendStates.SendError || c.SendState == SendStates.SendPending),
+                KimCount = currentDoctors.Count(c => c.SendState == SendStates.Mailing),
+                PrintCount = currentDoctors.Count(c => c.SendState == SendStates.ReturnedMail || c.SendState == SendStates.FailedMail || c.SendState == SendStates.Printing),
                 ExamsCount = currentDoctors.Sum(CountSentExams),
-                ExamsKimCount = currentDoctors.Where(c => c.SendState == SendStates.Sending).Sum(CountSentExams),
-                ExamsPrintCount = currentDoctors.Where(c => c.SendState == SendStates.Sent || c.SendState == SendStates.SendError || c.SendState == SendStates.SendPending).Sum(CountSentExams),
+                ExamsKimCount = currentDoctors.Where(c => c.SendState == SendStates.Mailing).Sum(CountSentExams),
+                ExamsPrintCount = currentDoctors.Where(c => c.SendState == SendStates.ReturnedMail || c.SendState == SendStates.FailedMail || c.SendState == SendStates.Printing).Sum(CountSentExams),
             };
 
             // Doctors excluded from sending are reported on their own and are not part of any of

@@ -37,16 +37,16 @@ public class EPostDocumentManager
                                     string screeningSystem) => field switch
     {
         // Unsichtbarer Marker (weiss auf weiss), dient nur der Erkennung.
-        EPostFieldType.SeparatorMarker => new FieldSpec(10, 10, 10, 5,
+        EPostFieldType.Seitentrenner => new FieldSpec(10, 10, 10, 5,
             EPostSeparator.Marker, Color.White,
             "Arial", 4f, 0.25f, 0.13f),
 
         // Absender: Platzhaltertext, den der Anwender in der Vorlage ersetzt.
-        EPostFieldType.Sender => new FieldSpec(23, 45, 85, 5.5f,
+        EPostFieldType.Absender => new FieldSpec(23, 45, 85, 5.5f,
             "Hier kommt Ihre Absenderadresse rein", Color.Black, "Arial", 8f, 2.5f, 1.3f),
 
         // Empfaenger: Anschrift als Merge-Felder, abhaengig von Modul und Screening-System.
-        EPostFieldType.Recipient => new FieldSpec(23, 69, 85, 21,
+        EPostFieldType.Empfaenger => new FieldSpec(23, 69, 85, 21,
             string.Empty, Color.Black,
             "Arial", 9f, 2.5f, 1.3f,
             MergeFieldLines: EPostDocumentManager.GetEmpfaengerMergeFieldLines(module, screeningSystem)),
@@ -66,7 +66,7 @@ public class EPostDocumentManager
 
         // Doctor letters use the doctor's address fields; every other module addresses the
         // participant.
-        if (module == ProgramModule.AerztlicheStelle)
+        if (module == ProgramModule.Doctors)
         {
             if (!isQuadeNo)
             {

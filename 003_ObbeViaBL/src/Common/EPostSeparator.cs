@@ -126,6 +126,49 @@ public static partial class EPostSeparator
         }
     }
 
+    /// <summary>
+    /// Stellt fest, ob ein Abschnitt des Dokuments ein Separator-Textfeld enthaelt.
+    /// </summary>
+    public static bool HasMarker(DocIODLS.WordDocument doc)
+    {
+        return doc.Sections.Cast<DocIODLS.WSection>().Any(section => Find(section.Body).Count > 0);
+    }
+
+    /// <summary>
+    /// Fasst die Briefe je Arzt zu einer Sendung zusammen: in allen Briefen eines Arztes ausser dem
+    /// ersten werden die Separator-Textfelder entfernt. <paramref name="lettersPerDoctor"/> gibt die
+    /// Briefanzahl je Arzt in Dokumentreihenfolge an, jeder Brief belegt
+    /// <paramref name="sectionsPerLetter"/> Abschnitte. Passt die Aufteilung nicht zum Dokument,
+    /// bleibt es unveraendert.
+    /// </summary>
+    public static void RemoveRepeatedSeparators(DocIODLS.WordDocument doc, IReadOnlyList<int>? lettersPerDoctor, int sectionsPerLetter, ILogService? logger)
+    {
+        if (lettersPerDoctor == null || lettersPerDoctor.Count == 0)
+        {
+            return;
+        }
+
+        int expectedSections = lettersPerDoctor.Sum() * sectionsPerLetter;
+        if (sectionsPerLetter <= 0 || expectedSections != doc.Sections.Count)
+        {
+            Warn(logger, $"Das Dokument hat {doc.Sections.Count} Abschnitte, erwartet wurden {expectedSections}.");
+            return;
+        }
+
+        int letter = 0;
+        foreach (int letters in lettersPerDoctor)
+        {
+            for (int i = 1; i < letters; i++)
+            {
+                for (int s = 0; s < sectionsPerLetter; s++)
+                {
+                    Remove(Find(doc.Sections[(letter + i) * sectionsPerLetter + s].Body));
+                }
+            }
+            letter += letters;
+        }
+    }
+
     private static void Warn(ILogService? logger, string reason)
     {
         if (logger != null)

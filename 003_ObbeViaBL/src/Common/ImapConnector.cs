@@ -80,8 +80,8 @@ namespace ObbeVia.BL.Common
         /// </summary>
         private static async Task LoginAsync(Rebex.Net.Imap imap, ImapSettings imapSettings, ILogService? logger)
         {
-            // Every mode other than OAuth2 signs in with the plain username and password.
-            if (imapSettings.AuthMode != MailAuthMode.OAuth2)
+            // Every mode other than OAuth2Microsoft signs in with the plain username and password.
+            if (imapSettings.AuthMode != MailAuthMode.OAuth2Microsoft)
             {
                 await imap.LoginAsync(imapSettings.Username, imapSettings.Password, null);
                 return;
@@ -155,19 +155,19 @@ namespace ObbeVia.BL.Common
         }
 
         /// <summary>
-        /// Any mode other than Explicit or Implicit, including unknown values, connects without
+        /// Any mode other than StartTls or Implicit, including unknown values, connects without
         /// encryption.
         /// </summary>
         private static Rebex.Net.SslMode ToSslMode(MailTlsMode mode) => mode switch
         {
-            MailTlsMode.Explicit => Rebex.Net.SslMode.Explicit,
+            MailTlsMode.StartTls => Rebex.Net.SslMode.Explicit,
             MailTlsMode.Implicit => Rebex.Net.SslMode.Implicit,
             _ => Rebex.Net.SslMode.None
         };
 
         private static string Endpoint(ImapSettings imapSettings) =>
             $"{imapSettings.Host}:{imapSettings.Port} (Verschlüsselung={TlsText(imapSettings.TlsMode)}, " +
-            $"Benutzer {imapSettings.EffectiveLoginName()}, Anmeldung {(imapSettings.AuthMode == MailAuthMode.OAuth2 ? "OAuth2" : "Passwort")})";
+            $"Benutzer {imapSettings.EffectiveLoginName()}, Anmeldung {(imapSettings.AuthMode == MailAuthMode.OAuth2Microsoft ? "OAuth2" : "Passwort")})";
 
         /// <summary>
         /// Falls back to "aus" in the same cases where ToSslMode picks SslMode.None, so the log
@@ -176,7 +176,7 @@ namespace ObbeVia.BL.Common
         private static string TlsText(MailTlsMode mode) => mode switch
         {
             MailTlsMode.Implicit => "implizit (SSL/TLS)",
-            MailTlsMode.Explicit => "STARTTLS",
+            MailTlsMode.StartTls => "STARTTLS",
             _ => "aus"
         };
     }

@@ -239,7 +239,8 @@ namespace ObbeVia.BL.Common
                         csvMap = ExamCsvMaps.CsvMaps["MammaSoftExam"];
                         break;
                     case "QuadeNo":
-                        csvMap = ExamCsvMaps.CsvMaps["QuadeNoExam" + importType.ToString()];
+                        // Healthy and abnormal QuadeNo files share one header set.
+                        csvMap = ExamCsvMaps.CsvMaps["QuadeNoExamHealthy"];
                         break;
                 }
 
@@ -308,7 +309,7 @@ namespace ObbeVia.BL.Common
                 var invalidCharErrors = new List<string>();
                 var expectedColumns = header?.Length ?? 0;
 
-                var validationVariant = CsvRowValidatorFactory.ResolveVariant(_appState.Settings.DatabaseSettings.ScreeningSystem, importType, isQuadeNoDoctorsGrouped: false);
+                var validationVariant = CsvRowValidatorFactory.ResolveVariant(_appState.Settings.DatabaseSettings.ScreeningSystem, importType, groupedQuadeNoDoctors: false);
                 var rowValidator = CsvRowValidatorFactory.Create(validationVariant);
                 var validationErrors = new List<string>();
 
@@ -342,7 +343,7 @@ namespace ObbeVia.BL.Common
 
                         entry.CsvImport = csvImport;
                         entry.SendLogs = sendLogs;
-                        entry.SendState = SendStates.LetterToBeSent;
+                        entry.SendState = SendStates.Printing;
                         // The screening ID property differs per exam type, so it is read by name;
                         // the name must match the property set in sidField above.
                         var sid = entry.GetType().GetProperty(sidField).GetValue(entry).ToString();
@@ -353,17 +354,17 @@ namespace ObbeVia.BL.Common
 
                         // Rows start as letters and are switched to mail only when a recent
                         // contact entry supplied an address.
-                        if (entry.Email != string.Empty)
+                        if (!string.IsNullOrEmpty(entry.Email))
                         {
-                            entry.SendState = SendStates.MailToBeSent;
+                            entry.SendState = SendStates.Mailing;
                             mailing++;
                         }
 
                         if (entry is MammaSoftExam msExam) { 
                             if (importType == ProgramModule.Doctors)
                             {
-                                RegisterDoctorFromMammaSoftRecord(msExam, DoctorType.Healthy, doctorsByHash, entry);
-                                RegisterDoctorFromMammaSoftRecord(msExam, DoctorType.Abnormal, doctorsByHash, entry);
+                                RegisterDoctorFromMammaSoftRecord(msExam, DoctorType.Hausarzt, doctorsByHash, entry);
+                                RegisterDoctorFromMammaSoftRecord(msExam, DoctorType.Facharzt, doctorsByHash, entry);
                             }
                         }
                         records.Add(entry);
@@ -535,9 +536,9 @@ namespace ObbeVia.BL.Common
                     .Where(e => e.CsvImportID == lastImport.CsvImportID)
                     .ToListAsync();
                 importInfo.ExamsStats.imported = examsOfImport.Count;
-                // MailSending and MailFailed count neither as mailed nor as printed.
-                importInfo.ExamsStats.mailed = examsOfImport.Count(e => e.SendState == SendStates.MailToBeSent || e.SendState == SendStates.MailSent);
-                importInfo.ExamsStats.printed = examsOfImport.Count(e => e.SendState == SendStates.LetterToBeSent || e.SendState == SendStates.LetterSent);
+                // FailedMail counts neither as mailed nor as printed.
+                importInfo.ExamsStats.mailed = examsOfImport.Count(e => e.SendState == SendStates.Mailing || e.SendState == SendStates.Mailed);
+                importInfo.ExamsStats.printed = examsOfImport.Count(e => e.SendState == SendStates.Printing || e.SendState == SendStates.Printed);
 
                 if (importType == ProgramModule.Doctors)
                 {
@@ -648,7 +649,7 @@ namespace ObbeVia.BL.Common
         public async Task<int> ResendImportAsync(int importId, ProgramModule importType, SendStates? channel = null)
         {
             // Ohne echten Kanal (z.B. fehlender Pfad/Parameter) weiterhin "alle manuell zustellbaren + offenen" vormerken.
-            if (channel is not (SendStates.MailToBeSent or SendStates.LetterToBeSent))
+            if (channel is not (SendStates.Mailing or SendStates.Printing))
                 channel = null;
 
             try
@@ -672,7 +673,7 @@ namespace ObbeVia.BL.Common
         }
 
         /// <summary>Ist der Versand für diesen Send-Zustand noch offen bzw. in Bearbeitung?</summary>
-        private static bool IsPendingSend(SendStates state) => state is SendStates.MailSending or SendStates.MailFailed or SendStates.MailToBeSent or SendStates.LetterToBeSent;
+        private static bool IsPendingSend(SendStates state) => state is SendStates.Mailing or SendStates.FailedMail or SendStates.Printing;
 
         /// <summary>
         /// Ordnet den letzten Send-Zustand dem Kanal (E-Mail/Brief) zu, über den erneut versendet wird.
@@ -680,8 +681,8 @@ namespace ObbeVia.BL.Common
         /// </summary>
         private static SendStates MapLastSendToPendingChannel(SendStates lastSendState) => lastSendState switch
         {
-            SendStates.MailSending or SendStates.MailFailed or SendStates.MailSent => SendStates.MailToBeSent,
-            SendStates.LetterPrinted or SendStates.LetterSent => SendStates.LetterToBeSent,
+            SendStates.Mailing or SendStates.FailedMail or SendStates.Mailed => SendStates.Mailing,
+            SendStates.Printed => SendStates.Printing,
             _ => lastSendState
         };
 
@@ -705,14 +706,14 @@ namespace ObbeVia.BL.Common
                 {
                     if (lastSendLog == null || MapLastSendToPendingChannel(lastSendLog.SendState) != ch) continue;
                     if (IsPendingSend(exam.SendState)) continue;
-                    if (ch == SendStates.MailToBeSent && string.IsNullOrWhiteSpace(exam.Email)) continue;
+                    if (ch == SendStates.Mailing && string.IsNullOrWhiteSpace(exam.Email)) continue;
                 }
 
                 // Exams that were never sent go to mail when an address exists and to letter
                 // otherwise.
                 exam.SendState = lastSendLog != null
                     ? MapLastSendToPendingChannel(lastSendLog.SendState)
-                    : string.IsNullOrWhiteSpace(exam.Email) ? SendStates.LetterToBeSent : SendStates.MailToBeSent;
+                    : string.IsNullOrWhiteSpace(exam.Email) ? SendStates.Printing : SendStates.Mailing;
                 count++;
             }
 
@@ -746,8 +747,8 @@ namespace ObbeVia.BL.Common
             // requested; any other value or null skips the doctor.
             var hasError = doctorType switch
             {
-                DoctorType.Healthy => string.Equals(exam.HAErgebnismitteilung?.Trim(), "1", StringComparison.Ordinal),
-                DoctorType.Abnormal => string.Equals(exam.FAErgebnismitteilung?.Trim(), "1", StringComparison.Ordinal),
+                DoctorType.Hausarzt => string.Equals(exam.HAErgebnismitteilung?.Trim(), "1", StringComparison.Ordinal),
+                DoctorType.Facharzt => string.Equals(exam.FAErgebnismitteilung?.Trim(), "1", StringComparison.Ordinal),
                 _ => false
             };
 
@@ -804,7 +805,7 @@ namespace ObbeVia.BL.Common
         /// </summary>
         private static DoctorAddress BuildDoctorAddress(MammaSoftExam exam, DoctorType doctorType)
         {
-            if (doctorType == DoctorType.Healthy)
+            if (doctorType == DoctorType.Hausarzt)
             {
                 return new DoctorAddress
                 {
@@ -1431,7 +1432,7 @@ namespace ObbeVia.BL.Common
                 doc = new Doctor
                 {
                     NormalizedHash = hash,
-                    Type = DoctorType.Healthy,
+                    Type = DoctorType.Hausarzt,
                     Address = address,
                     AddressNormalized = normalized,
                     AliasAddresses = [],

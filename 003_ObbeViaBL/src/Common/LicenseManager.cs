@@ -116,11 +116,11 @@ namespace ObbeVia.BL.Common
 
                 if (forceRefresh || (needRefresh && !retryPending))
                 {
-                    _logger?.Log(MMLogLevel.Logdebug, "Lizenz-Refresh erforderlich - lade vom Server.");
+                    _logger?.Log(MMLogLevel.Debug, "Lizenz-Refresh erforderlich - lade vom Server.");
 
                     if (_logger is null || _appState is null)
                     {
-                        _logger?.Log(MMLogLevel.Logerror, "LicenseManager.Initialize wurde nicht aufgerufen – kein Abruf via ApiManager möglich.");
+                        _logger?.Log(MMLogLevel.Error, "LicenseManager.Initialize wurde nicht aufgerufen – kein Abruf via ApiManager möglich.");
                         License[] fallback = AppendBuiltInBetaLicenses([]);
                         if (_appState is not null)
                         {
@@ -154,7 +154,7 @@ namespace ObbeVia.BL.Common
                             }
                             catch (Exception hashEx)
                             {
-                                _logger?.Log(MMLogLevel.Logwarning, $"Hash-Prüfung fehlgeschlagen (OnlineLicenseId={l.OnlineLicenseId}): {hashEx.Message}");
+                                _logger?.Log(MMLogLevel.Warning, $"Hash-Prüfung fehlgeschlagen (OnlineLicenseId={l.OnlineLicenseId}): {hashEx.Message}");
                             }
                             return ok;
                         })
@@ -167,7 +167,7 @@ namespace ObbeVia.BL.Common
                     _lastFailedFetchUtc = null;
                     if (firstFailedUtc is not null)
                     {
-                        _logger.Log(MMLogLevel.Logwarning, "Lizenzabruf wieder erfolgreich, die Karenzzeit ist beendet.");
+                        _logger.Log(MMLogLevel.Warning, "Lizenzabruf wieder erfolgreich, die Karenzzeit ist beendet.");
                     }
 
                     License[] resultAll = AppendBuiltInBetaLicenses(toStore);
@@ -187,7 +187,7 @@ namespace ObbeVia.BL.Common
             }
             catch (Exception ex)
             {
-                _logger?.Log(MMLogLevel.Logerror, "Fehler in GetLicensesAsync: " + ex.Message, ex);
+                _logger?.Log(MMLogLevel.Error, "Fehler in GetLicensesAsync: " + ex.Message, ex);
                 License[] thrownLogError = AppendBuiltInBetaLicenses([]);
                 if (_appState is not null)
                 {
@@ -219,7 +219,7 @@ namespace ObbeVia.BL.Common
                     }
                     catch (Exception hashEx)
                     {
-                        _logger?.Log(MMLogLevel.Logwarning, $"Hash-Prüfung fehlgeschlagen (LicenseId={l.LicenseId}): {hashEx.Message}");
+                        _logger?.Log(MMLogLevel.Warning, $"Hash-Prüfung fehlgeschlagen (LicenseId={l.LicenseId}): {hashEx.Message}");
                     }
                     return ok;
                 })
@@ -243,11 +243,11 @@ namespace ObbeVia.BL.Common
             if (usable.Length > 0)
             {
                 DateTime graceEndLocal = graceStartUtc.Add(GracePeriod).ToLocalTime();
-                _logger?.Log(MMLogLevel.Logwarning, $"Lizenzabruf fehlgeschlagen: {usable.Length} zwischengespeicherte Lizenz(en) bleiben bis {graceEndLocal:dd.MM.yyyy HH:mm} gültig.");
+                _logger?.Log(MMLogLevel.Warning, $"Lizenzabruf fehlgeschlagen: {usable.Length} zwischengespeicherte Lizenz(en) bleiben bis {graceEndLocal:dd.MM.yyyy HH:mm} gültig.");
             }
             else if (cachedCount > 0)
             {
-                _logger?.Log(MMLogLevel.Logerror, $"Lizenzabruf fehlgeschlagen: Es steht keine zwischengespeicherte Lizenz mehr zur Verfügung (erster Fehlschlag am {graceStartUtc.ToLocalTime():dd.MM.yyyy HH:mm}).");
+                _logger?.Log(MMLogLevel.Error, $"Lizenzabruf fehlgeschlagen: Es steht keine zwischengespeicherte Lizenz mehr zur Verfügung (erster Fehlschlag am {graceStartUtc.ToLocalTime():dd.MM.yyyy HH:mm}).");
             }
 
             License[] result = AppendBuiltInBetaLicenses(usable);
@@ -301,7 +301,7 @@ namespace ObbeVia.BL.Common
             {
                 if (_logger is null || _appState is null)
                 {
-                    _logger?.Log(MMLogLevel.Logerror, "LicenseManager.Initialize wurde nicht aufgerufen – kein Abruf via ApiManager möglich.");
+                    _logger?.Log(MMLogLevel.Error, "LicenseManager.Initialize wurde nicht aufgerufen – kein Abruf via ApiManager möglich.");
                     return apiResult;
                 }
 
@@ -309,7 +309,7 @@ namespace ObbeVia.BL.Common
                 apiResult = await api.CreateDemoLicenseAsync(email, module);
                 if (apiResult.Success)
                 {
-                    _logger.Log(MMLogLevel.Logdebug, "Demolizenz erstellt, lade Lizenzen neu...");
+                    _logger.Log(MMLogLevel.Debug, "Demolizenz erstellt, lade Lizenzen neu...");
                     await GetLicensesAsync(email, forceRefresh: true);
                 }
                 return apiResult;
@@ -317,7 +317,7 @@ namespace ObbeVia.BL.Common
             catch (Exception ex)
             {
                 apiResult.Message = "Fehler: " + ex.Message;
-                _logger?.Log(MMLogLevel.Logerror, "Fehler in CreateDemoLicenseAsync: " + ex.Message, ex);
+                _logger?.Log(MMLogLevel.Error, "Fehler in CreateDemoLicenseAsync: " + ex.Message, ex);
                 return apiResult;
             }
         }

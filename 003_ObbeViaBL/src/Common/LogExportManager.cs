@@ -443,7 +443,7 @@ public class LogExportManager
         sb.AppendLine();
 
         // Modul-Einstellungen. Für jedes Modul wird die aktuelle Konfiguration ausgegeben; die Zuordnung erfolgt über SettingsType.
-        foreach (var module in new[] { ProgramModule.Laboratory, ProgramModule.Doctor })
+        foreach (var module in new[] { ProgramModule.Healthy, ProgramModule.Doctors })
         {
             var imap = settings.ImapSettingsList?.FirstOrDefault(s => s.SettingsType == module);
             var smtp = settings.SmtpSettingsList?.FirstOrDefault(s => s.SettingsType == module);

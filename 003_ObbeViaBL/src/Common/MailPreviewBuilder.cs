@@ -43,8 +43,8 @@ public static class MailPreviewBuilder {
 			throw new InvalidOperationException(
 				"Der Nachrichtentext ist leer - es lässt sich keine Vorschau erzeugen.");
 
-		// Only KIM goes to KimMailManager; every other module falls through to MailManager.
-		if (request.Module == ProgramModule.KIM) {
+		// Only Doctors goes to KimMailManager; every other module falls through to MailManager.
+		if (request.Module == ProgramModule.Doctors) {
 			var manager = new KimMailManager(logger, appState);
 			return await manager.CreatePreviewEmlAsync(request);
 		}

@@ -116,7 +116,7 @@ public static class OAuthTokenManager
         if (account is null)
         {
             logger?.Log(MMLogLevel.Warning, "Für das Mailkonto ist keine gespeicherte Microsoft-Anmeldung mehr vorhanden. Der Anwender muss sich in den Einstellungen neu anmelden.");
-            throw new MailOAuthReauthRequiredException(MailOAuthReauthReason.AccountNotFound, homeAccountId);
+            throw new MailOAuthReauthRequiredException(MailOAuthReauthReason.NoAccount, homeAccountId);
         }
         try
         {
@@ -139,7 +139,7 @@ public static class OAuthTokenManager
                                             "Der Anwender muss sich in den Einstellungen neu anmelden.");
             // MsalUiRequiredException means the refresh token can no longer be used silently. The
             // inner exception is kept for diagnosis.
-            throw new MailOAuthReauthRequiredException(MailOAuthReauthReason.TokenRejected, homeAccountId, ex);
+            throw new MailOAuthReauthRequiredException(MailOAuthReauthReason.TokenExpired, homeAccountId, ex);
         }
     }
 
@@ -169,7 +169,7 @@ public static class OAuthTokenManager
                 {
                     IsConfigured = true,
                     IsValid = false,
-                    Reason = MailOAuthReauthReason.AccountNotFound,
+                    Reason = MailOAuthReauthReason.NoAccount,
                     Message = "Die gespeicherte Anmeldung wurde nicht gefunden. Bitte melden Sie sich erneut an."
                 };
             }
@@ -189,7 +189,7 @@ public static class OAuthTokenManager
             {
                 IsConfigured = true,
                 IsValid = false,
-                Reason = MailOAuthReauthReason.TokenRejected,
+                Reason = MailOAuthReauthReason.TokenExpired,
                 Message = "Die Anmeldung am Microsoft-Konto ist abgelaufen."
             };
         }
@@ -201,13 +201,13 @@ public static class OAuthTokenManager
         }
         catch (Exception ex)
         {
-            // Any other failure, such as a cache that cannot be read, maps to CacheError.
+            // Any other failure, such as a cache that cannot be read, maps to CacheUnavailable.
             logger?.Log(MMLogLevel.Warning, "Der OAuth-Token-Cache konnte nicht gelesen werden: " + ex.Message);
             return new MailOAuthAccountStatus
             {
                 IsConfigured = true,
                 IsValid = false,
-                Reason = MailOAuthReauthReason.CacheError,
+                Reason = MailOAuthReauthReason.CacheUnavailable,
                 Message = "Die gespeicherte Anmeldung konnte nicht gelesen werden. Bitte melden Sie sich erneut an."
             };
         }
@@ -258,21 +258,21 @@ public static class OAuthTokenManager
 
                 session.HomeAccountId = result.Account?.HomeAccountId?.Identifier ?? "";
                 session.AccountName = result.Account?.Username ?? "";
-                session.State = OAuthDeviceCodeState.Done;
+                session.State = OAuthDeviceCodeState.Succeeded;
                 logger?.Log(MMLogLevel.Warning, "OAuth-Anmeldung für das Mailkonto " + session.AccountName + " erfolgreich abgeschlossen.");
             }
             catch (OperationCanceledException)
             {
-                // Cancelled survives only if CancelDeviceCode set it first. A cancellation from
+                // Canceled survives only if CancelDeviceCode set it first. A cancellation from
                 // expiry or purge becomes Expired.
-                session.State = session.State == OAuthDeviceCodeState.Cancelled
-                                    ? OAuthDeviceCodeState.Cancelled
+                session.State = session.State == OAuthDeviceCodeState.Canceled
+                                    ? OAuthDeviceCodeState.Canceled
                                     : OAuthDeviceCodeState.Expired;
                 logger?.Log(MMLogLevel.Debug, "Die OAuth-Anmeldung wurde abgebrochen oder ist abgelaufen.");
             }
             catch (Exception ex)
             {
-                session.State = OAuthDeviceCodeState.Error;
+                session.State = OAuthDeviceCodeState.Failed;
                 session.ErrorMessage = DescribeStartError(ex);
                 logger?.Log(MMLogLevel.Error, "Die OAuth-Anmeldung ist fehlgeschlagen: " + ex.Message, ex);
             }
@@ -287,7 +287,7 @@ public static class OAuthTokenManager
 
         await codeReady.Task;
         // An empty UserCode covers any flow that ended before a code was issued.
-        if (session.State == OAuthDeviceCodeState.Error || string.IsNullOrEmpty(session.UserCode))
+        if (session.State == OAuthDeviceCodeState.Failed || string.IsNullOrEmpty(session.UserCode))
         {
             return new OAuthDeviceCodeStart
             {
@@ -316,7 +316,7 @@ public static class OAuthTokenManager
         {
             return new OAuthDeviceCodeStatus
             {
-                State = OAuthDeviceCodeState.Error,
+                State = OAuthDeviceCodeState.Failed,
                 ErrorMessage = "Die Anmeldesitzung ist nicht mehr vorhanden. Bitte starten Sie die Anmeldung erneut."
             };
         }
@@ -337,10 +337,10 @@ public static class OAuthTokenManager
         {
             return;
         }
-        // Done, Error and Expired are never overwritten with Cancelled.
+        // Succeeded, Failed and Expired are never overwritten with Canceled.
         if (session.State == OAuthDeviceCodeState.Pending)
         {
-            session.State = OAuthDeviceCodeState.Cancelled;
+            session.State = OAuthDeviceCodeState.Canceled;
         }
         try
         {
@@ -401,7 +401,7 @@ public static class OAuthTokenManager
                                            "und sich anschließend in den Einstellungen neu anmelden.");
         }
         // This throws even when no logger is given.
-        throw new MailOAuthReauthRequiredException(MailOAuthReauthReason.ScopeMissing, homeAccountId, null,
+        throw new MailOAuthReauthRequiredException(MailOAuthReauthReason.MissingScope, homeAccountId, null,
             $"Die Anmeldung am Microsoft-Konto umfasst die Berechtigung \"{wanted}\" nicht. " +
             "Bitte melden Sie sich in den ObbeVia-Einstellungen unter \"Mailserver\" erneut an. " +
             "Bleibt die Meldung bestehen, fehlt die Berechtigung in der Entra-App-Registrierung.");

@@ -349,7 +349,7 @@ public class ObbeViaNoProxy : IObbeViaProxy
                 // If the run fails, the error is recorded and IsRunning is cleared here. Without
                 // this, the mailing state would stay "running" and every later SendMails call
                 // would return early without doing anything.
-                _logger.Log(MMLogLevel.Fatal, "Error in background sendMails task", ex);
+                _logger.Log(MMLogLevel.Critical, "Error in background sendMails task", ex);
                 _appState.BackgroundStates.Mailing.AddError(ex.Message);
                 _appState.BackgroundStates.Mailing.IsRunning = false;
             }
@@ -409,7 +409,7 @@ public class ObbeViaNoProxy : IObbeViaProxy
             }
             catch (Exception ex)
             {
-                _logger.Log(MMLogLevel.Fatal, "Error in background checkReturnedMails task", ex);
+                _logger.Log(MMLogLevel.Critical, "Error in background checkReturnedMails task", ex);
                 // The Imap state is reset on failure so that the UI does not show a check that is
                 // stuck running.
                 _appState.BackgroundStates.Imap.AddError(ex.Message);

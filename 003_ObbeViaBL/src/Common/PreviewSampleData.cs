@@ -35,7 +35,7 @@ namespace ObbeVia.BL.Common
             {
                 NormalizedHash = "preview-doctor-a",
                 KimAddress = DrA_KimAddress,
-                Type = DoctorType.ZweitbefundendeStelle,
+                Type = DoctorType.Facharzt,
                 Address = new DoctorAddress
                 {
                     Titel = DrA_Titel,
@@ -64,7 +64,7 @@ namespace ObbeVia.BL.Common
             {
                 NormalizedHash = "preview-doctor-b",
                 KimAddress = DrB_KimAddress,
-                Type = DoctorType.AnfordernderArztPraxis,
+                Type = DoctorType.Hausarzt,
                 Address = new DoctorAddress
                 {
                     Titel = DrB_Titel,
@@ -115,7 +115,7 @@ namespace ObbeVia.BL.Common
             {
                 NormalizedHash = "preview-doctor-c",
                 KimAddress = DrC_KimAddress,
-                Type = DoctorType.ZweitbefundendeStelle,
+                Type = DoctorType.Facharzt,
                 Address = new DoctorAddress
                 {
                     Titel = DrC_Titel,
@@ -184,7 +184,7 @@ namespace ObbeVia.BL.Common
                     AufnahmeDatum = untersuchungsdatum,
                     Mammographieeinheit = ort,
                     Gewebedichte = $"Stufe {(zeroBased % 4) + 1}",
-                    SendState = SendStates.DataChecked
+                    SendState = SendStates.Printing
                 };
             }
 
@@ -203,7 +203,7 @@ namespace ObbeVia.BL.Common
                 MEName = ort,
                 DruesenkoerperdichteRechts = ((char)('a' + zeroBased % 4)).ToString(),
                 DruesenkoerperdichteLinks = ((char)('a' + zeroBased % 4)).ToString(),
-                SendState = SendStates.DataChecked
+                SendState = SendStates.Printing
             };
         }
 
@@ -232,7 +232,7 @@ namespace ObbeVia.BL.Common
                     Mammographieeinheit = idA ? P1_Mammographieeinheit : P2_Mammographieeinheit,
                     Gewebedichte = idA ? "Stufe 2" : "Stufe 3",
                     Email = idA ? P1_Mail : P2_Mail,
-                    SendState = SendStates.DataChecked
+                    SendState = SendStates.Mailing
                 };
             }
 
@@ -252,7 +252,7 @@ namespace ObbeVia.BL.Common
                 DruesenkoerperdichteRechts = "b",
                 DruesenkoerperdichteLinks = "b",
                 Email = idA ? P1_Mail : P2_Mail,
-                SendState = SendStates.DataChecked
+                SendState = SendStates.Mailing
             };
         }
 

@@ -24,7 +24,7 @@ namespace ObbeVia.BL.Common
             {
                 // Sort by postcode first, then surname, then first name, so letters group by
                 // delivery area.
-                case DocumentSorting.ByZipaTnName:
+                case DocumentSorting.PlzNachnameVorname:
                     return AppendTieBreaker(
                                 source.OrderBy(plz, StringComparer.CurrentCulture)
                                       .ThenBy(nachname, StringComparer.CurrentCulture)
@@ -32,7 +32,7 @@ namespace ObbeVia.BL.Common
                                 tieBreaker)
                             .ToList();
 
-                case DocumentSorting.ByTnName:
+                case DocumentSorting.NachnameVorname:
                     return AppendTieBreaker(
                                 source.OrderBy(nachname, StringComparer.CurrentCulture)
                                       .ThenBy(vorname,  StringComparer.CurrentCulture),

@@ -1,3 +1,4 @@
+using ObbeVia.BO;
 using ObbeVia.BO.Common;
 using ObbeVia.DA;
 using Microsoft.EntityFrameworkCore;

@@ -169,7 +169,7 @@ public partial class SettingsManager
             return;
 
         result.OAuthRequired = true;
-        result.OAuthSuggestedMode = MailAuthMode.OAuth2;
+        result.OAuthSuggestedMode = MailAuthMode.OAuth2Microsoft;
         result.OAuthHint = OAuthHintBasicAuthGone;
     }
 
@@ -181,8 +181,8 @@ public partial class SettingsManager
         {
             Success = false,
             OAuthReauthRequired = true,
-            OAuthSuggestedMode = MailAuthMode.OAuth2,
-            OAuthHint = ex.Reason == MailOAuthReauthReason.GrantRevoked ? ex.Message : OAuthHintReauth,
+            OAuthSuggestedMode = MailAuthMode.OAuth2Microsoft,
+            OAuthHint = ex.Reason == MailOAuthReauthReason.MissingScope ? ex.Message : OAuthHintReauth,
             ErrorMessage = ex.Message
         };
 
@@ -203,7 +203,7 @@ public partial class SettingsManager
         {
             Success = false,
             OAuthRequired = true,
-            OAuthSuggestedMode = MailAuthMode.OAuth2,
+            OAuthSuggestedMode = MailAuthMode.OAuth2Microsoft,
             OAuthHint = OAuthHintBasicAuthGone
         };
     }
@@ -354,7 +354,7 @@ public partial class SettingsManager
             {
                 Success = false,
                 OAuthRequired = true,
-                OAuthSuggestedMode = MailAuthMode.OAuth2,
+                OAuthSuggestedMode = MailAuthMode.OAuth2Microsoft,
                 OAuthHint = OAuthHintBasicAuthGone
             };
         }
@@ -536,19 +536,19 @@ public partial class SettingsManager
     }
 
     /// <summary>
-    /// Hebt den Druckmodus der Arzt-Benachrichtigungen von Document an: Enthält die Vorlage
-    /// Mailmerge-Gruppen, wird MergeWithList gesetzt und die Vorlage bei Bedarf als "listpdf"
-    /// übernommen, sonst ListPdf.
+    /// Hebt den Druckmodus der Arzt-Benachrichtigungen von NeverList an: Enthält die Vorlage
+    /// Mailmerge-Gruppen, wird ListExams gesetzt und die Vorlage bei Bedarf als "listpdf"
+    /// übernommen, sonst SingleExams.
     /// </summary>
     private async Task UpgradeDoctorsOutputMode(ConfigDbContext ctxCfg)
     {
-        // Only acts while the doctors document is still in Document mode, so running it again does
+        // Only acts while the doctors document is still in NeverList mode, so running it again does
         // not change anything.
         var settings = await ctxCfg.SettingsSet
             .Include(s => s.DocumentSettingsList)
             .FirstOrDefaultAsync();
         var doctorsDocument = settings?.DocumentSettingsList?.FirstOrDefault(d => d.SettingsType == ProgramModule.Doctors);
-        if (doctorsDocument == null || doctorsDocument.OutputMode != DocumentOutputMode.Document)
+        if (doctorsDocument == null || doctorsDocument.OutputMode != DocumentOutputMode.NeverList)
             return;
 
         var template = ctxCfg.DocumentTemplateSet
@@ -561,12 +561,12 @@ public partial class SettingsManager
         using (var doc = new WordDocument(stream, FormatType.Docx))
         {
             // Any merge group in the default template selects list merging; a template with none
-            // becomes ListPdf.
+            // becomes SingleExams.
             mergeWithList = doc.MailMerge.GetMergeGroupNames().Length > 0;
         }
         if (mergeWithList)
         {
-            doctorsDocument.OutputMode = DocumentOutputMode.MergeWithList;
+            doctorsDocument.OutputMode = DocumentOutputMode.ListExams;
             // An existing "listpdf" template is kept; the default template is only copied into it
             // when that template is missing.
             if (ctxCfg.DocumentTemplateSet.FirstOrDefault(t => t.DocumentType == ProgramModule.Doctors && t.DocumentName == "listpdf") == null)
@@ -581,7 +581,7 @@ public partial class SettingsManager
         }
         else
         {
-            doctorsDocument.OutputMode = DocumentOutputMode.ListPdf;
+            doctorsDocument.OutputMode = DocumentOutputMode.SingleExams;
         }
         await ctxCfg.SaveChangesAsync();
         _logger.Log(MMLogLevel.Warning, $"Druckmodus (OutputMode) für Arzt-Benachrichtigungen nach ListPdfUpgradeMigration auf {doctorsDocument.OutputMode} gesetzt");
@@ -625,11 +625,11 @@ public partial class SettingsManager
                         {
                             // A failed mail counts both as mailed and as returned; only the first
                             // log feeds these three counters.
-                            if (firstLog.SendState is SendStates.MailFailed or SendStates.Mailed)
+                            if (firstLog.SendState is SendStates.ReturnedMail or SendStates.Mailed)
                                 csvImport.ExamsStats.mailed++;
-                            if (firstLog.SendState is SendStates.Printed or SendStates.MailBounceInfoPrinted)
+                            if (firstLog.SendState is SendStates.Printed)
                                 csvImport.ExamsStats.printed++;
-                            if (firstLog.SendState == SendStates.MailFailed)
+                            if (firstLog.SendState == SendStates.ReturnedMail)
                                 csvImport.ExamsStats.returned++;
                         }
                         // Later logs feed only the "later" counters; returned counts only the
@@ -637,8 +637,8 @@ public partial class SettingsManager
                         if (orderedLogs.Count > 1)
                         {
                             var otherLogs = orderedLogs.Skip(1);
-                            csvImport.ExamsStats.mailedLater += otherLogs.Count(l => l.SendState is SendStates.MailFailed or SendStates.Mailed);
-                            csvImport.ExamsStats.printedLater += otherLogs.Count(l => l.SendState is SendStates.Printed or SendStates.MailBounceInfoPrinted);
+                            csvImport.ExamsStats.mailedLater += otherLogs.Count(l => l.SendState is SendStates.ReturnedMail or SendStates.Mailed);
+                            csvImport.ExamsStats.printedLater += otherLogs.Count(l => l.SendState is SendStates.Printed);
                         }
                     }
                 }
@@ -671,37 +671,37 @@ public partial class SettingsManager
 
     /// <summary>
     /// Korrektur nach BounceOnPrintLogFixMigration: Jedes Versandprotokoll mit Status
-    /// MailFailed und Empfänger ohne @ wird auf MailBounceInfoPrinted gesetzt. Ist ein solches
+    /// ReturnedMail und Empfänger ohne @ wird auf Printed gesetzt. Ist ein solches
     /// Protokoll das jüngste einer Benachrichtigung, erhält auch diese den Status
-    /// MailBounceInfoPrinted.
+    /// Printed.
     /// </summary>
     internal static async Task<(int LogCount, int ExamCount)> FixBouncesOnPrintLogsAsync(HealthyDataDbContext ctxData)
     {
-        // A recipient without "@" (or none at all) is taken as a postal address, so MailFailed
+        // A recipient without "@" (or none at all) is taken as a postal address, so ReturnedMail
         // there is read as a printed bounce info.
         var wrongLogs = await ctxData.SendLogSet
-            .Where(l => l.SendState == SendStates.MailFailed && (l.Recipient == null || !l.Recipient.Contains("@")))
+            .Where(l => l.SendState == SendStates.ReturnedMail && (l.Recipient == null || !l.Recipient.Contains("@")))
             .ToListAsync();
         if (wrongLogs.Count == 0)
             return (0, 0);
 
         foreach (var log in wrongLogs)
-            log.SendState = SendStates.MailBounceInfoPrinted;
+            log.SendState = SendStates.Printed;
         var correctedIds = wrongLogs.Select(l => l.SendLogID).ToHashSet();
         // Logs without an exam still get their state corrected, but affect no exam.
         var examIds = wrongLogs.Where(l => l.ExamID != null).Select(l => l.ExamID!.Value).Distinct().ToList();
         var exams = await ctxData.ExamSet.Include(e => e.SendLogs)
-            .Where(e => examIds.Contains(e.ExamID) && e.SendState == SendStates.MailFailed)
+            .Where(e => examIds.Contains(e.ExamID) && e.SendState == SendStates.ReturnedMail)
             .ToListAsync();
         int examCount = 0;
         foreach (var exam in exams)
         {
             // The exam changes only if its newest log was corrected; an exam whose last entry is a
-            // later real mail failure keeps MailFailed.
+            // later real mail failure keeps ReturnedMail.
             var latestLog = exam.SendLogs.OrderByDescending(l => l.SendDateTime ?? DateTime.MinValue).ThenByDescending(l => l.SendLogID).FirstOrDefault();
             if (latestLog != null && correctedIds.Contains(latestLog.SendLogID))
             {
-                exam.SendState = SendStates.MailBounceInfoPrinted;
+                exam.SendState = SendStates.Printed;
                 examCount++;
             }
         }
@@ -724,6 +724,30 @@ public partial class SettingsManager
         {
             _logger.Log(MMLogLevel.Error, "Fehler beim Zusammenfassen der Versandprotokolle nach AddSendLogCounts", ex);
         }
+    }
+
+    /// <summary>
+    /// Fasst die Versandprotokolle jedes Arztes zu Versanddurchgängen zusammen (je Import, Empfänger,
+    /// Alias und Kanal); die redundanten Einträge werden entfernt, der verbleibende erhält die
+    /// Mail- und Exam-Zählungen.
+    /// </summary>
+    private static async Task<(int Groups, int Removed)> ConsolidateSendLogsAsync(DoctorsDataDbContext ctxData)
+    {
+        var doctors = await ctxData.DoctorSet.Include(d => d.SendLogs).Include(d => d.Exams).ToListAsync();
+        int groups = 0, removed = 0;
+        foreach (var doctor in doctors)
+        {
+            foreach (var cluster in Doctors.SendLogConsolidator.BuildClusters(doctor.SendLogs))
+            {
+                groups++;
+                Doctors.SendLogConsolidator.ApplyMerge(cluster);
+                Doctors.SendLogConsolidator.ApplyExamCounts(cluster.Survivor, doctor.Exams.Count(e => e.CsvImportID == cluster.Survivor.CsvImportID));
+                ctxData.SendLogSet.RemoveRange(cluster.Obsolete);
+                removed += cluster.Obsolete.Count;
+            }
+        }
+        await ctxData.SaveChangesAsync();
+        return (groups, removed);
     }
 
     public async Task<IEnumerable<string>> CheckMigration(DbContext ctx)
@@ -816,6 +840,8 @@ public partial class SettingsManager
             appState.DatabaseFolder = settings.DatabaseSettings.DatabaseFolder;
             ConfigDbContext.DatabasePath = Path.Combine(settings.DatabaseSettings.DatabaseFolder, "ObbeVia.config.db");
             HealthyDataDbContext.DatabasePath = Path.Combine(settings.DatabaseSettings.DatabaseFolder, "ObbeVia.healthy.db");
+            DoctorsDataDbContext.DatabasePath = Path.Combine(settings.DatabaseSettings.DatabaseFolder, "ObbeVia.doctors.db");
+            AbnormalDataDbContext.DatabasePath = Path.Combine(settings.DatabaseSettings.DatabaseFolder, "ObbeVia.abnormal.db");
         }
         await _saveLock.WaitAsync();
         try

@@ -57,7 +57,7 @@ namespace ObbeVia.BL.Common
         /// <summary>Meldet an, Passwort oder XOAUTH2-Token nach den OAuth-Einstellungen.</summary>
         private static async Task LoginAsync(Rebex.Net.Smtp smtp, SmtpSettings smtpSettings, ILogService? logger)
         {
-            if (smtpSettings.AuthMode != MailAuthMode.OAuth2)
+            if (smtpSettings.AuthMode != MailAuthMode.OAuth2Microsoft)
             {
                 await smtp.LoginAsync(smtpSettings.Username, smtpSettings.Password);
                 return;
@@ -131,7 +131,7 @@ namespace ObbeVia.BL.Common
         /// <summary>Host:Port samt Sicherheit und Anmeldungsart für die Protokollzeile.</summary>
         private static string Endpoint(SmtpSettings smtpSettings)
             => $"{smtpSettings.Host}:{smtpSettings.Port} (Verschlüsselung={TlsText(smtpSettings.TlsMode)}, "
-                + $"Benutzer {smtpSettings.EffectiveLoginName()}, Anmeldung {(smtpSettings.AuthMode == MailAuthMode.OAuth2 ? "OAuth2" : "Passwort")})";
+                + $"Benutzer {smtpSettings.EffectiveLoginName()}, Anmeldung {(smtpSettings.AuthMode == MailAuthMode.OAuth2Microsoft ? "OAuth2" : "Passwort")})";
 
         /// <summary>Klartext des Sicherheitsverfahrens für das Protokoll.</summary>
         private static string TlsText(MailTlsMode mode) => mode switch

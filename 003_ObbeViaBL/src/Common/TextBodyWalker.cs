@@ -19,6 +19,15 @@ namespace ObbeVia.BL.Common
             return found;
         }
 
+        /// <summary>Alle Textabsätze aller Abschnitte des Dokuments als flache Liste.</summary>
+        public static List<WParagraph> CollectParagraphs(WordDocument doc)
+        {
+            var found = new List<WParagraph>();
+            foreach (WSection section in doc.Sections)
+                CollectParagraphs(section.Body, found);
+            return found;
+        }
+
         private static void CollectParagraphs(WTextBody? body, List<WParagraph> found)
         {
             if (body == null)

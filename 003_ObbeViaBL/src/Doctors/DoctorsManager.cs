@@ -127,8 +127,8 @@ public class DoctorsManager
                 .ToList();
 
             // These count logs still in the mail or print queue, not distinct exams.
-            int examsMailCount = rows.Count(r => r.SendState == SendStates.PendingMail || r.SendState == SendStates.Sending);
-            int examsPrintCount = rows.Count(r => r.SendState == SendStates.PendingPrint || r.SendState == SendStates.Printing);
+            int examsMailCount = rows.Count(r => r.SendState == SendStates.Mailing);
+            int examsPrintCount = rows.Count(r => r.SendState == SendStates.Printing);
 
             result.Add(new CsvImportDoctorsInfo
             {
@@ -185,7 +185,7 @@ public class DoctorsManager
         if (existing == null)
             throw new InvalidOperationException("Arztdatensatz konnte nicht gefunden werden.");
 
-        if (!preserveExplicitSendState && doctor.SendState is SendStates.PendingMail or SendStates.PendingPrint)
+        if (!preserveExplicitSendState && doctor.SendState is SendStates.Mailing or SendStates.Printing)
             doctor.SendState = doctor.PendingSendState;
 
         ctxData.Entry(existing).CurrentValues.SetValues(doctor);
@@ -294,7 +294,7 @@ public class DoctorsManager
                     if (Find(block[i].Index) == Find(block[j].Index))
                         continue;
 
-                    int nameScore = Raffinert.FuzzySharp.Fuzz.PartialRatio(block[i].FullName, block[j].FullName);
+                    int nameScore = FuzzySharp.Fuzz.PartialRatio(block[i].FullName, block[j].FullName);
                     if (nameScore >= nameThreshold)
                         Union(block[i].Index, block[j].Index);
                 }
@@ -331,8 +331,8 @@ public class DoctorsManager
                 if (ignoredPairKeys.Contains(matchPairKey))
                     continue;
 
-                int nameScore = Raffinert.FuzzySharp.Fuzz.PartialRatio(primaryEntry.FullName, candidateEntry.FullName);
-                int addressScore = Raffinert.FuzzySharp.Fuzz.PartialRatio(primaryEntry.FullAddress, candidateEntry.FullAddress);
+                int nameScore = FuzzySharp.Fuzz.PartialRatio(primaryEntry.FullName, candidateEntry.FullName);
+                int addressScore = FuzzySharp.Fuzz.PartialRatio(primaryEntry.FullAddress, candidateEntry.FullAddress);
 
                 similarDoctors.Add(new SimilarDoctorMatch
                 {
@@ -533,7 +533,7 @@ public class DoctorsManager
         if (aliasDoctor.SendCsvImportIds.Length > 0)
             primaryDoctor.SendCsvImportIds = primaryDoctor.SendCsvImportIds.Union(aliasDoctor.SendCsvImportIds).ToArray();
 
-        aliasDoctor.SendState = SendStates.Initial;
+        aliasDoctor.SendState = SendStates.NotSending;
         aliasDoctor.SendCsvImportIds = Array.Empty<int>();
 
         // The primary's exam set has changed, so it is queued for sending again.
@@ -565,7 +565,7 @@ public class DoctorsManager
             .Distinct()
             .ToList();
 
-        // An import is queued unless its latest log shows Pending, Sending or Printing. Imports
+        // An import is queued unless its latest log shows Mailing or Printing. Imports
         // that have no log are queued.
         HashSet<int> queued = eligibleImportIds
             .Where(id => !IsSendInProgress(latestLogs.TryGetValue(id, out SendStates state) ? state : null))
@@ -580,10 +580,10 @@ public class DoctorsManager
 
         List<int> allImportIds = eligibleImportIds.Union(latestLogs.Keys).ToList();
 
-        // When there are no exams and no logs, the doctor goes back to Initial.
+        // When there are no exams and no logs, the doctor goes back to NotSending.
         if (allImportIds.Count == 0)
         {
-            doctor.SendState = SendStates.Initial;
+            doctor.SendState = SendStates.NotSending;
             return;
         }
 
@@ -596,9 +596,9 @@ public class DoctorsManager
 
         SendStates? anchorState = latestLogs.TryGetValue(anchorImportId, out SendStates latestState) ? latestState : null;
 
-        // Sent or Printed on the anchor import always stands. In every other case a missing log or
+        // Mailed or Printed on the anchor import always stands. In every other case a missing log or
         // a queued anchor means PendingSendState; otherwise the logged state is kept.
-        doctor.SendState = anchorState is SendStates.Sent or SendStates.Printed
+        doctor.SendState = anchorState is SendStates.Mailed or SendStates.Printed
             ? anchorState.Value
             : (anchorState is null || queued.Contains(anchorImportId) ? doctor.PendingSendState : anchorState.Value);
     }
@@ -781,7 +781,7 @@ public class DoctorsManager
         {
             // A primary that has not been sent only drops queued imports it no longer has exams
             // for. Any other state is recomputed, and the remaining queued imports are kept.
-            if (primaryDoctor.SendState is SendStates.Initial or SendStates.Pending)
+            if (primaryDoctor.SendState is SendStates.NotSending or SendStates.Mailing or SendStates.Printing)
             {
                 await EnsureExamsLoadedAsync(ctxData, primaryDoctor);
                 HashSet<int> primaryImportIds = primaryDoctor.Exams.Select(e => e.CsvImportID).ToHashSet();
@@ -925,7 +925,7 @@ public class DoctorsManager
     }
 
     /// <summary>
-    /// Treats queued and active sends alike; Initial, Sent and Printed do not count as in progress.
+    /// Treats queued and active sends alike; NotSending, Mailed and Printed do not count as in progress.
     /// </summary>
-    internal static bool IsSendInProgress(SendStates? state) => state is SendStates.Pending or SendStates.Sending or SendStates.Printing;
+    internal static bool IsSendInProgress(SendStates? state) => state is SendStates.Mailing or SendStates.Printing;
 }

@@ -58,10 +58,10 @@ namespace ObbeVia.BL.Doctors
                 _printRunFileStem = null;
 
                 await using var _dataContext = new DoctorsDataDbContext();
-                List<Doctor> doctors = await _dataContext.DoctorSet.Include(d => d.Exams).ThenInclude(e => e.CsvImport).Include(d => d.SendLogs).Where(d => d.CanonicalDoctorNormalizedHash == null && (d.SendState == SendStates.ReadyToProcess || d.SendState == SendStates.ScheduledForDelayedProcessing || d.SendState == SendStates.FollowUpDelayProcessing)).ToListAsync();
+                List<Doctor> doctors = await _dataContext.DoctorSet.Include(d => d.Exams).ThenInclude(e => e.CsvImport).Include(d => d.SendLogs).Where(d => d.CanonicalDoctorNormalizedHash == null && (d.SendState == SendStates.Printing || d.SendState == SendStates.FailedMail || d.SendState == SendStates.ReturnedMail)).ToListAsync();
                 // The database filter can't evaluate ExamsToSend, so it runs in memory. Doctors
                 // whose pending import IDs match none of their loaded exams are dropped here and
-                // are never marked Success.
+                // are never marked Printed.
                 doctors = doctors.Where(d => ExamsToSend(d).Count > 0).ToList();
                 var documentSettings = _appState.Settings?.DocumentSettingsList.FirstOrDefault(d => d.SettingsType == ProgramModule.Doctors);
                 DocumentSorting sortMode = documentSettings?.Sorting ?? DocumentSorting.None;
@@ -73,15 +73,15 @@ namespace ObbeVia.BL.Doctors
                     d => d.Address.Vorname,
                     d => d.NormalizedHash);
 
-                // Only pure PDF output removes the doctors whose mode resolves to None. In
-                // CsvPdfCombined mode they stay in the run, get their CSV rows, and CreatePDF
+                // Only pure PDF output removes the doctors whose mode resolves to NeverList. In
+                // Both mode they stay in the run, get their CSV rows, and CreatePDF
                 // skips them.
-                if (documentSettings?.OutputType == DocumentOutputType.Pdf)
+                if (documentSettings?.OutputType == DocumentOutputType.PDF)
                 {
                     // Pro Arzt entscheidet Doctor.OutputMode; das Dokumenten-OutputMode dient
                     // als Fallback. Würde der gefilterte Drucklauf dadurch komplett
                     // leer, wird keine PDF-Datei (keine leere Datei mit 0 Seiten) erzeugt.
-                    var abgewiesen = doctors.Where(d => GetEffectiveOutputMode(d, documentSettings) == DocumentOutputMode.None).ToList();
+                    var abgewiesen = doctors.Where(d => GetEffectiveOutputMode(d, documentSettings) == DocumentOutputMode.NeverList).ToList();
                     if (abgewiesen.Count > 0)
                     {
                         _logger.Log(MMLogLevel.Info, $"{abgewiesen.Count} Arzt/Ärzte mit deaktiviertem Listendruck werden im PDF-Drucklauf übersprungen");
@@ -102,10 +102,10 @@ namespace ObbeVia.BL.Doctors
 
                 bool result1 = true, result2 = true;
                 // A null documentSettings matches no output type, so no file is written. The
-                // doctors are still marked Success below.
-                if (documentSettings?.OutputType == DocumentOutputType.Csv1 || documentSettings?.OutputType == DocumentOutputType.CsvPdfCombined)
+                // doctors are still marked Printed below.
+                if (documentSettings?.OutputType == DocumentOutputType.CSV || documentSettings?.OutputType == DocumentOutputType.Both)
                     result1 = await CreateCSV(doctors);
-                if (documentSettings?.OutputType == DocumentOutputType.Pdf || documentSettings?.OutputType == DocumentOutputType.CsvPdfCombined)
+                if (documentSettings?.OutputType == DocumentOutputType.PDF || documentSettings?.OutputType == DocumentOutputType.Both)
                     result2 = await CreatePDF(doctors);
 
                 foreach (var doctor in doctors)
@@ -133,14 +133,14 @@ namespace ObbeVia.BL.Doctors
                         }
                     }
 
-                    // Doctors are marked Success even when CSV or PDF creation returned false. The
+                    // Doctors are marked Printed even when CSV or PDF creation returned false. The
                     // return value only reaches the caller through result1 && result2.
-                    doctor.SendState = SendStates.Success;
+                    doctor.SendState = SendStates.Printed;
                     foreach (var id in sentIds)
                     {
                         doctor.SendLogs.Add(new SendLog
                         {
-                            SendState = SendStates.Success,
+                            SendState = SendStates.Printed,
                             Recipient = GetDoctorRecipient(doctor),
                             SendDateTime = DateTime.Now,
                             CsvImportID = id,
@@ -165,16 +165,16 @@ namespace ObbeVia.BL.Doctors
                 bool debugging = File.Exists(Path.Combine(AppContext.BaseDirectory, "debugMailsToFolder.txt"));
 
                 MailingSettings? mailingSettings = _appState.Settings?.MailingSettingsList.FirstOrDefault(m => m.SettingsType == ProgramModule.Doctors);
-                // Szenario I: csv, dann Outputtype 0 (csvOnly) oder 2 (csvPdfCombined)
-                // Szenario II: pdf, dann Outputtype 1 (pdfOnly) oder 2 (csvPdfCombined)
+                // Szenario I: csv, dann Outputtype 0 (CSV) oder 2 (Both)
+                // Szenario II: pdf, dann Outputtype 1 (PDF) oder 2 (Both)
                 var telemetry = new Telemetry
                 {
                     UserId = debugging ? "debugging" : _appState.Settings?.DatabaseSettings.UserId,
                     System = _appState.Settings?.DatabaseSettings.ScreeningSystem,
                     Data = JsonSerializer.Serialize(new
                     {
-                        Szenario_I = documentSettings?.OutputType is DocumentOutputType.Csv1 or DocumentOutputType.CsvPdfCombined ? true : false,
-                        szenario_II = documentSettings?.OutputType is DocumentOutputType.Pdf or DocumentOutputType.CsvPdfCombined ? true : false,
+                        Szenario_I = documentSettings?.OutputType is DocumentOutputType.CSV or DocumentOutputType.Both ? true : false,
+                        szenario_II = documentSettings?.OutputType is DocumentOutputType.PDF or DocumentOutputType.Both ? true : false,
                         mail_nach_Szenario_II = false,
                         mailSendingMode = mailingSettings?.MailSendingMode?.ToString(),
                         OutputMode = documentSettings?.OutputMode.ToString(),
@@ -186,7 +186,7 @@ namespace ObbeVia.BL.Doctors
                 };
 
                 await new ApiManager(_logger, _appState).SubmitTelemetryDataAsync(telemetry);
-                _logger.Log(MMLogLevel.Performance, "KimDocumentManager.CreatePrintDocuments", new { result1, result2, doctorsCount = doctors.Count, durations = _durations });
+                _logger.Log(MMLogLevel.Debug, "KimDocumentManager.CreatePrintDocuments", new { result1, result2, doctorsCount = doctors.Count, durations = _durations });
                 return result1 && result2;
             }
             finally
@@ -198,16 +198,16 @@ namespace ObbeVia.BL.Doctors
         }
 
         /// <summary>
-        /// Precedence is the doctor's own mode, then the document-level mode, then None. A doctor
+        /// Precedence is the doctor's own mode, then the document-level mode, then NeverList. A doctor
         /// with no mode under null settings therefore gets no PDF.
         /// </summary>
         private static DocumentOutputMode GetEffectiveOutputMode(Doctor doctor, DocumentSettings? documentSettings)
         {
-            return doctor.OutputMode ?? documentSettings?.OutputMode ?? DocumentOutputMode.None;
+            return doctor.OutputMode ?? documentSettings?.OutputMode ?? DocumentOutputMode.NeverList;
         }
 
         /// <summary>
-        /// Letters are built for doctors in Pdf mode and participant lists for Pdf2. Both parts are
+        /// Letters are built for doctors in SingleExams mode and participant lists for ListExams. Both parts are
         /// rendered separately and combined into one file. When only one part exists, it is copied
         /// unchanged.
         /// </summary>
@@ -216,8 +216,8 @@ namespace ObbeVia.BL.Doctors
             var startTime = DateTime.Now;
             var documentSettings = _appState.Settings?.DocumentSettingsList.FirstOrDefault(d => d.SettingsType == ProgramModule.Doctors);
 
-            List<Doctor> letterDoctors = doctors.Where(d => GetEffectiveOutputMode(d, documentSettings) == DocumentOutputMode.Pdf).ToList();
-            List<Doctor> listDoctors = doctors.Where(d => GetEffectiveOutputMode(d, documentSettings) == DocumentOutputMode.Pdf2).ToList();
+            List<Doctor> letterDoctors = doctors.Where(d => GetEffectiveOutputMode(d, documentSettings) == DocumentOutputMode.SingleExams).ToList();
+            List<Doctor> listDoctors = doctors.Where(d => GetEffectiveOutputMode(d, documentSettings) == DocumentOutputMode.ListExams).ToList();
 
             if (letterDoctors.Count == 0 && listDoctors.Count == 0)
             {
@@ -397,7 +397,7 @@ namespace ObbeVia.BL.Doctors
 
             // Print previews remove the print-only bookmark and mail previews remove the mail-only
             // one. This is the reverse of the print run, which always removes "NurFuerMail".
-            string bookmarkToRemove = outputMode == PreviewOutputMode.Print
+            string bookmarkToRemove = outputMode == PreviewOutputMode.Postdruck
                 ? "NurFuerDruck"
                 : "NurFuerMail";
 
@@ -472,9 +472,9 @@ namespace ObbeVia.BL.Doctors
                 Dictionary<int, (bool HA, bool FA)> examFlags = [];
                 Dictionary<int, MammaSoftExam> exams = [];
                 List<int> orderedExamIds = [];
-                // Only doctors still in ReadyToProcess contribute rows. Doctors in delayed or
+                // Only doctors still in Printing contribute rows. Doctors in delayed or
                 // follow-up states are printed and logged, but they never appear in the CSV.
-                foreach (var doctor in doctors.Where(d => d.SendState == SendStates.ReadyToProcess))
+                foreach (var doctor in doctors.Where(d => d.SendState == SendStates.Printing))
                 {
                     foreach (var exam in ExamsToSend(doctor).OfType<MammaSoftExam>())
                     {
@@ -484,8 +484,8 @@ namespace ObbeVia.BL.Doctors
                         if (!exams.ContainsKey(exam.ExamID)) orderedExamIds.Add(exam.ExamID);
                         exams[exam.ExamID] = exam;
                         examFlags.TryGetValue(exam.ExamID, out var flags);
-                        if (doctor.Type == DoctorType.FederalMA) flags.HA = true;
-                        else if (doctor.Type == DoctorType.ViewingExperienced) flags.FA = true;
+                        if (doctor.Type == DoctorType.Hausarzt) flags.HA = true;
+                        else if (doctor.Type == DoctorType.Facharzt) flags.FA = true;
                         examFlags[exam.ExamID] = flags;
                     }
                 }
@@ -533,7 +533,7 @@ namespace ObbeVia.BL.Doctors
         {
             var startTime = DateTime.Now;
 
-            var exportDoctors = doctors.Where(d => d.SendState == SendStates.ReadyToProcess).ToList();
+            var exportDoctors = doctors.Where(d => d.SendState == SendStates.Printing).ToList();
             var quadeNoExams = exportDoctors
                 .SelectMany(d => ExamsToSend(d).OfType<QuadeNoExam>())
                 .ToList();
@@ -570,7 +570,7 @@ namespace ObbeVia.BL.Doctors
                 await WriteQuadeNoGroupedAsync(writer, exportDoctors);
             else
                 await WriteQuadeNoSimpleAsync(writer, exportDoctors, includeGewebedichte);
-            _logger.Log(MMLogLevel.Performance, "KimDocumentManager.CreateQuadeNoCSV", new { groupedOutputFlag, doctorsCount = exportDoctors.Count, examsCount = quadeNoExams.Count });
+            _logger.Log(MMLogLevel.Debug, "KimDocumentManager.CreateQuadeNoCSV", new { groupedOutputFlag, doctorsCount = exportDoctors.Count, examsCount = quadeNoExams.Count });
 
             return true;
         }

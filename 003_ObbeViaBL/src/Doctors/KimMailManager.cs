@@ -121,7 +121,7 @@ namespace ObbeVia.BL.Doctors
             .Include(d => d.Exams)
             .ThenInclude(e => e.CsvImport)
             .Include(d => d.SendLogs)
-            .Where(d => d.SendState == SendStates.MailIsReady && d.CanonicalDoctorNormalizedHash == null)
+            .Where(d => d.SendState == SendStates.Mailing && d.CanonicalDoctorNormalizedHash == null)
             .ToListAsync();
 
         // Im Testmodus nur die ersten 5 Ärzte verwenden und an die Testadresse schicken.
@@ -172,7 +172,7 @@ namespace ObbeVia.BL.Doctors
                 // Anbindung an globales Mail-Stop-System
                 if (ct.IsCancellationRequested)
                 {
-                    _logger.Log(MMLogLevel.Information, "KIM-Mailversand wurde vom Benutzer abgebrochen.");
+                    _logger.Log(MMLogLevel.Info, "KIM-Mailversand wurde vom Benutzer abgebrochen.");
                     break;
                 }
 
@@ -189,7 +189,7 @@ namespace ObbeVia.BL.Doctors
 
                 // Welche Importe wurden in diesem Lauf vollständig versendet?
                 var completedImportIds = runResult.PerImport
-                    .Where(kv => kv.Value.ResultState == SendStates.Sent)
+                    .Where(kv => kv.Value.ResultState == SendStates.Mailed)
                     .Select(kv => kv.Key)
                     .ToHashSet();
 
@@ -346,7 +346,7 @@ namespace ObbeVia.BL.Doctors
             byte[] templateBytes = documentTemplate;
             // The list template is optional when loading and only required here. Missing it ends
             // this doctor's run through the catch below, which marks all queued imports as failed.
-            if (sendingMode == MailSendingMode.ListPdf)
+            if (sendingMode == MailSendingMode.SingleMailListPdf)
                 templateBytes = listTemplate ?? throw new InvalidOperationException(
                     "Der Versand als Listen-PDF ist eingestellt, aber es ist keine Listen-PDF-Vorlage vorhanden. Bitte legen Sie diese im Schritt DOKUMENTE an.");
             
@@ -358,7 +358,7 @@ namespace ObbeVia.BL.Doctors
                 .GroupBy(e => e.CsvImportID)
                 .ToDictionary(g => g.Key, g => g.Count());
 
-            if (sendingMode == MailSendingMode.SeparatePdfPerParticipant)
+            if (sendingMode == MailSendingMode.MultipleMails)
             {
                 // Jede Teilnehmerin bekommt eine eigene E-Mail mit eigener PDF.
                 foreach (var examToMail in valueExams)
@@ -366,7 +366,7 @@ namespace ObbeVia.BL.Doctors
                         ? new Dictionary<int, int> { [examToMail.CsvImportID] = 1 }
                         : wholePlanCounts));
             }
-            else if (sendingMode == MailSendingMode.OnePdfPerMail)
+            else if (sendingMode == MailSendingMode.SingleMailMultiplePdfs)
             {
                 // Sammelversand: höchstens MaxAttachmentsPerMail Teilnehmerinnen je E-Mail.
                 for (int i = 0; i < valueExams.Count; i += MaxAttachmentsPerMail)
@@ -399,7 +399,7 @@ namespace ObbeVia.BL.Doctors
                 if (cancelMailing) break;
 
                 // Bei Einzelversand beziehen sich Betreff und Text auf die Teilnehmerin dieser E-Mail.
-                BaseExam? contextExam = sendingMode == MailSendingMode.SeparatePdfPerParticipant && mailExams.Count == 1
+                BaseExam? contextExam = sendingMode == MailSendingMode.MultipleMails && mailExams.Count == 1
                     ? mailExams[0] : null;
 
                 string mailSubject;
@@ -497,7 +497,7 @@ namespace ObbeVia.BL.Doctors
                         cancelMailing = true;
                     }
 
-                    if (!cancelMailing && ct.IsCancellationRequested) { _logger.Log(MMLogLevel.Information, "KIM-Mailversand wurde während einer Pause vom Benutzer abgebrochen."); cancelMailing = true; }
+                    if (!cancelMailing && ct.IsCancellationRequested) { _logger.Log(MMLogLevel.Info, "KIM-Mailversand wurde während einer Pause vom Benutzer abgebrochen."); cancelMailing = true; }
                     else if (!cancelMailing)
                     {
                         int retry = 0;     // 0 = kein weiterer Versuch, 1 = neu verbinden und erneut senden
@@ -514,7 +514,7 @@ namespace ObbeVia.BL.Doctors
                                 if (debugSaveToFolder)
                                 {
                                     string nameFileName = doctor.Address.Nachname + "_" + doctor.Address.Vorname;
-                                    if (sendingMode == MailSendingMode.SeparatePdfPerParticipant && !string.IsNullOrWhiteSpace(mailParticipantName))
+                                    if (sendingMode == MailSendingMode.MultipleMails && !string.IsNullOrWhiteSpace(mailParticipantName))
                                         nameFileName += "_" + mailParticipantName;
                                     // Characters that are not allowed in Windows file names are
                                     // replaced with underscores.
@@ -542,7 +542,7 @@ namespace ObbeVia.BL.Doctors
                                 // This per-mail state is provisional. After the run, the outcome
                                 // from the send logs overwrites it whenever at least one import
                                 // has a result.
-                                doctor.SendState = SendStates.Sent;
+                                doctor.SendState = SendStates.Mailed;
                                 mailSent = true;
                                 retry = 0;
                             }
@@ -631,9 +631,9 @@ namespace ObbeVia.BL.Doctors
                         } while (retry == 1);
                         // If cancelled while this mail is still unsent, nothing is counted for it.
                         // Its imports then have fewer tries than Planned, and BuildRunSendLogs
-                        // cannot report them as Sent. A state of Sent left over from an earlier
+                        // cannot report them as Mailed. A state of Mailed left over from an earlier
                         // mail of this doctor lets the counting go ahead.
-                        if (ct.IsCancellationRequested && doctor.SendState != SendStates.Sent)
+                        if (ct.IsCancellationRequested && doctor.SendState != SendStates.Mailed)
                             cancelMailing = true;
                         else
                         {
@@ -673,7 +673,7 @@ namespace ObbeVia.BL.Doctors
             _appState.BackgroundStates.Mailing.AddError("Fehler beim Erstellen/Versenden der Mail für Arzt " + doctor.Address.Nachname + ": " + ex.Message);
             // A build or send error marks the doctor as failed. The result logic below can still
             // override this when every import with a result was sent.
-            doctor.SendState = SendStates.Failed;
+            doctor.SendState = SendStates.FailedMail;
             
             // Jeder Import in der Sendequeue ohne bisherigen Versuch wird als fehlgeschlagen gezählt.
             var examCountsToMail = ExamsToSend(doctor).GroupBy(e => e.CsvImportID).ToDictionary(g => g.Key, g => g.Count());
@@ -693,11 +693,11 @@ namespace ObbeVia.BL.Doctors
         foreach (var log in KimMailManager.BuildRunSendLogs(recipient, sendingMode, stats))
             doctor.SendLogs.Add(log);
         // Imports without any attempt have a null ResultState and do not count here. Example: two
-        // results, Sent and Failed, set the doctor to Failed. With no result at all the state set
+        // results, Mailed and FailedMail, set the doctor to FailedMail. With no result at all the state set
         // during sending stays.
         var outcomes = stats.Values.Where(s => s.ResultState != null).ToList();
         if (outcomes.Count > 0)
-            doctor.SendState = outcomes.All(s => s.ResultState == SendStates.Sent) ? SendStates.Sent : SendStates.Failed;
+            doctor.SendState = outcomes.All(s => s.ResultState == SendStates.Mailed) ? SendStates.Mailed : SendStates.FailedMail;
 
         // SendState und SendLogs speichern
         await ctxData.SaveChangesAsync();
@@ -725,18 +725,18 @@ namespace ObbeVia.BL.Doctors
                 // No attempt, for example because of a cancel before the first mail of this
                 // import, gives no log line and leaves the import unresolved.
                 if (s.Sent + s.Failed == 0) { s.ResultState = null; continue; }
-                // Example: Planned 3, Sent 2, Failed 0 after a cancel gives Failed, because not
-                // every planned mail was tried. Planned 3, Sent 3, Failed 0 gives Sent.
+                // Example: Planned 3, Sent 2, Failed 0 after a cancel gives FailedMail, because not
+                // every planned mail was tried. Planned 3, Sent 3, Failed 0 gives Mailed.
                 bool everyMailTried = s.Sent + s.Failed >= s.Planned;
-                var resultState = s.Sent > 0 && s.Failed == 0 && everyMailTried ? SendStates.Sent : SendStates.Failed;
+                var resultState = s.Sent > 0 && s.Failed == 0 && everyMailTried ? SendStates.Mailed : SendStates.FailedMail;
                 s.ResultState = resultState;
                 result.Add(new SendLog
                 {
                     Recipient = recipient,
                     SendDateTime = s.FirstAttemptAt ?? DateTime.Now,
                     SendState = resultState,
-                    FailureReason = resultState == SendStates.Sent ? string.Empty : s.FirstFailureReason ?? string.Empty,
-                    FailureDate = resultState == SendStates.Sent ? null : DateTime.Now,
+                    FailureReason = resultState == SendStates.Mailed ? string.Empty : s.FirstFailureReason ?? string.Empty,
+                    FailureDate = resultState == SendStates.Mailed ? null : DateTime.Now,
                     CsvImportID = importId,
                     MailSendingMode = sendingMode,
                     SentMailCount = s.Sent,
@@ -1212,9 +1212,9 @@ private sealed class ArztMailMergeGroupData
         /// </summary>
         internal static string BuildAttachmentFileName(MailSendingMode sendingMode, int attachmentIndex) => sendingMode switch
         {
-            MailSendingMode.ListPdf => "Mammographie-Screening-Ergebnisse oB.pdf",
-            MailSendingMode.SeparatePdfPerParticipant => "Mammographie-Screening-Ergebnis oB.pdf",
-            MailSendingMode.OnePdfPerMail => $"Mammographie-Screening-Ergebnis oB {attachmentIndex:00}.pdf",
+            MailSendingMode.SingleMailListPdf => "Mammographie-Screening-Ergebnisse oB.pdf",
+            MailSendingMode.MultipleMails => "Mammographie-Screening-Ergebnis oB.pdf",
+            MailSendingMode.SingleMailMultiplePdfs => $"Mammographie-Screening-Ergebnis oB {attachmentIndex:00}.pdf",
             _ => "Mammographie-Screening-Ergebnisse oB.pdf"
         };
 
@@ -1262,7 +1262,7 @@ private sealed class ArztMailMergeGroupData
                     {
                         KimAddress = kimAddress,
                         Reason = reason,
-                        SoftBounceCount = reason == KimInvalidReason.BouncedSoft ? 1 : 0,
+                        SoftBounceCount = reason == KimInvalidReason.SoftBounce ? 1 : 0,
                         Note = note,
                         CreatedAtUtc = DateTime.UtcNow,
                         LastUpdatedAtUtc = DateTime.UtcNow
@@ -1276,22 +1276,22 @@ private sealed class ArztMailMergeGroupData
                     entry.Reason = reason;
                     entry.Note = note;
                     entry.LastUpdatedAtUtc = DateTime.UtcNow;
-                    if (reason == KimInvalidReason.BouncedSoft)
+                    if (reason == KimInvalidReason.SoftBounce)
                         entry.SoftBounceCount++;
                 }
 
-                // A hard bounce or a plain bounce is permanent at once. A soft bounce only becomes
+                // A hard bounce or a manual invalidation is permanent at once. A soft bounce only becomes
                 // permanent from the third one on the same address: counts 1 and 2 keep the
                 // address, count 3 clears it.
-                isPermanentlyInvalid = reason == KimInvalidReason.BouncedHard
-                    || reason == KimInvalidReason.Bounced
-                    || (reason == KimInvalidReason.BouncedSoft && entry.SoftBounceCount >= 3);
+                isPermanentlyInvalid = reason == KimInvalidReason.HardBounce
+                    || reason == KimInvalidReason.ManuallyInvalidated
+                    || (reason == KimInvalidReason.SoftBounce && entry.SoftBounceCount >= 3);
                 // Dauerhaft ungültige Adresse leeren, wenn sie noch die aktuelle KIM-Adresse ist.
                 if (isPermanentlyInvalid && dbDoctor.KimAddress == kimAddress)
                     dbDoctor.KimAddress = string.Empty;
 
                 // Arzt vom KIM-Versand ausschließen.
-                if (reason == KimInvalidReason.Bounced)
+                if (reason == KimInvalidReason.ManuallyInvalidated)
                     dbDoctor.ExcludeFromKim = true;
             }
 
@@ -1307,14 +1307,14 @@ private sealed class ArztMailMergeGroupData
                     .OrderByDescending(l => l.SendDateTime ?? DateTime.MinValue)
                     .FirstOrDefault();
                 if (log == null) continue;                                 // kein SendLog für diesen Import
-                // Logs in the Unknown state or already marked stay unchanged, so a repeated report
+                // Logs in the NotSending state or already marked stay unchanged, so a repeated report
                 // does not mark them twice.
-                if (log.SendState != SendStates.Unknown && log.SendState != SendStates.MarkedAsUndelivered && log.SendState != SendStates.MarkedAsInvalid)   // bereits markierte Logs bleiben unverändert
+                if (log.SendState != SendStates.NotSending && log.SendState != SendStates.ReturnedMail)   // bereits markierte Logs bleiben unverändert
                 {
-                    // A log that bounced becomes MarkedAsInvalid, while any other state such as
-                    // Sent or Failed becomes MarkedAsUndelivered.
-                    log.SendState = log.SendState == SendStates.Bounced
-                        ? SendStates.MarkedAsInvalid : SendStates.MarkedAsUndelivered;
+                    // A log that bounced becomes ReturnedMail, while any other state such as
+                    // Mailed or FailedMail becomes ReturnedMail.
+                    log.SendState = log.SendState == SendStates.ReturnedMail
+                        ? SendStates.ReturnedMail : SendStates.ReturnedMail;
                     log.FailureDate = DateTime.Now;
                     log.FailureReason = string.IsNullOrWhiteSpace(note) ? "Aussendung als unzustellbar zurückgekommen" : note;
                     actionPerImport[importId] = log.SendState;
@@ -1323,18 +1323,18 @@ private sealed class ArztMailMergeGroupData
             }
 
             // ------------------------------------------------------- SendCsvImportIds + SendState
-            foreach (var importId in actionPerImport.Where(kv => kv.Value == SendStates.MarkedAsUndelivered).Select(kv => kv.Key))
+            foreach (var importId in actionPerImport.Where(kv => kv.Value == SendStates.ReturnedMail).Select(kv => kv.Key))
                 if (!dbDoctor.SendCsvImportIds.Contains(importId))
                     dbDoctor.SendCsvImportIds = dbDoctor.SendCsvImportIds.Append(importId).ToArray();
 
-            bool anyMarkedAsUndelivered = actionPerImport.Values.Any(s => s == SendStates.MarkedAsUndelivered);
+            bool anyMarkedAsUndelivered = actionPerImport.Values.Any(s => s == SendStates.ReturnedMail);
             // The newest import is taken as the highest import id among the doctor's exams.
             var latestImportId = dbDoctor.Exams.Count > 0 ? dbDoctor.Exams.Max(e => e.CsvImportID) : (int?)null;
-            bool latestMarkedAsInvalid = latestImportId is int lid && actionPerImport.TryGetValue(lid, out var latestAction) && latestAction == SendStates.MarkedAsInvalid;
-            // MarkedAsUndelivered on any import wins over MarkedAsInvalid. If neither applies, the
+            bool latestMarkedAsInvalid = latestImportId is int lid && actionPerImport.TryGetValue(lid, out var latestAction) && latestAction == SendStates.ReturnedMail;
+            // ReturnedMail on any import wins over ReturnedMail on the latest import. If neither applies, the
             // doctor's SendState stays unchanged.
-            if (anyMarkedAsUndelivered) dbDoctor.SendState = SendStates.MarkedAsUndelivered;
-            else if (latestMarkedAsInvalid) dbDoctor.SendState = SendStates.MarkedAsInvalid;
+            if (anyMarkedAsUndelivered) dbDoctor.SendState = SendStates.ReturnedMail;
+            else if (latestMarkedAsInvalid) dbDoctor.SendState = SendStates.ReturnedMail;
 
             await ctxData.SaveChangesAsync();
 
@@ -1348,7 +1348,7 @@ private sealed class ArztMailMergeGroupData
             if (isPermanentlyInvalid && doctor.KimAddress == kimAddress)
                 doctor.KimAddress = string.Empty;
 
-            _logger.Log(MMLogLevel.Information,
+            _logger.Log(MMLogLevel.Info,
                 $"Aussendung für Arzt {doctor.Address.Nachname} als unzustellbar markiert " +
                 $"({markedImports} Import(e))." +
                 (!string.IsNullOrWhiteSpace(kimAddress)
@@ -1390,8 +1390,8 @@ private sealed class ArztMailMergeGroupData
             if (exams.Count == 0) throw new InvalidOperationException("Die Musterdaten enthalten keine Teilnehmerin für die Vorschau.");
             // The request flag forces single-mail mode, so the preview shows the
             // participant-specific subject and body.
-            var sendingMode = request.MultipleMailsBody ? MailSendingMode.SeparatePdfPerParticipant : settings.MailSendingMode ?? default(MailSendingMode);
-            var context = sendingMode == MailSendingMode.SeparatePdfPerParticipant ? exams[0] : null;
+            var sendingMode = request.MultipleMailsBody ? MailSendingMode.MultipleMails : settings.MailSendingMode ?? default(MailSendingMode);
+            var context = sendingMode == MailSendingMode.MultipleMails ? exams[0] : null;
             var htmlSource = request.BodyHtml;
             var subjectSource = !request.MultipleMailsBody ? settings.Subject ?? ""
                 : string.IsNullOrWhiteSpace(settings.MultipleMailsSubject) ? settings.Subject ?? ""
@@ -1433,8 +1433,8 @@ private sealed class ArztMailMergeGroupData
         internal static List<BaseExam> BuildPreviewAttachmentPlan(
             MailSendingMode sendingMode, IReadOnlyList<BaseExam> exams) => sendingMode switch
             {
-                MailSendingMode.OnePdfPerMail => exams.Take(MaxAttachmentsPerMail).Select(e => e).ToList(),
-                MailSendingMode.SeparatePdfPerParticipant => new List<BaseExam> { exams[0] },
+                MailSendingMode.SingleMailMultiplePdfs => exams.Take(MaxAttachmentsPerMail).Select(e => e).ToList(),
+                MailSendingMode.MultipleMails => new List<BaseExam> { exams[0] },
                 // Listen-PDF: ein gemeinsamer Anhang für alle Teilnehmerinnen.
                 _ => new List<BaseExam?> { null }.Cast<BaseExam>().ToList()
             };
@@ -1442,7 +1442,7 @@ private sealed class ArztMailMergeGroupData
         private byte[] LoadPreviewTemplate(MailPreviewRequest request, MailSendingMode sendingMode)
         {
             var settingsManager = new SettingsManager(_logger, _appState);
-            if (sendingMode == MailSendingMode.ListPdf)
+            if (sendingMode == MailSendingMode.SingleMailListPdf)
                 return request.ListTemplate ?? settingsManager.GetDocumentTemplate(ProgramModule.Doctors, "listpdf")
                     ?? throw new InvalidOperationException("Der Versand als Listen-PDF ist eingestellt, aber es ist keine Listen-PDF-Vorlage vorhanden. Bitte legen Sie diese im Schritt DOKUMENTE an.");
             return request.DocumentTemplate ?? settingsManager.GetDocumentTemplate(ProgramModule.Doctors, "default")
@@ -1455,9 +1455,9 @@ private sealed class ArztMailMergeGroupData
         private static string SetMailRejected(Exception failure, Doctor doctor)
         {
             string details = SmtpRateLimiter.GetSmtpRejectionDetails(failure);
-            // Every recorded failure also sets the doctor to Failed. The result from the send logs
+            // Every recorded failure also sets the doctor to FailedMail. The result from the send logs
             // can still change this at the end of the run.
-            doctor.SendState = SendStates.Failed;
+            doctor.SendState = SendStates.FailedMail;
             return failure.Message + (string.IsNullOrEmpty(details) ? "" : " – " + details);
         }
     }

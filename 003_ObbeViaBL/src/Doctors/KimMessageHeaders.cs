@@ -216,13 +216,13 @@ namespace ObbeVia.BL.Doctors
 		{
 			if (string.IsNullOrWhiteSpace(subject))
 			{
-				logger?.Log(MMLogLevel.Warn, $"KIM-Versand: Es ist kein Betreff hinterlegt. Es wird der vorgeschriebene Ersatzbetreff \"{FallbackSubject}\" verwendet.");
+				logger?.Log(MMLogLevel.Warning, $"KIM-Versand: Es ist kein Betreff hinterlegt. Es wird der vorgeschriebene Ersatzbetreff \"{FallbackSubject}\" verwendet.");
 				return FallbackSubject;
 			}
 
 			if (subject.Length > MaxSubjectLength)
 			{
-				logger?.Log(MMLogLevel.Warn, $"KIM-Versand: Der Betreff ist mit {subject.Length} Zeichen zu lang und wurde auf {MaxSubjectLength} Zeichen gekürzt.");
+				logger?.Log(MMLogLevel.Warning, $"KIM-Versand: Der Betreff ist mit {subject.Length} Zeichen zu lang und wurde auf {MaxSubjectLength} Zeichen gekürzt.");
 				// The cut counts UTF-16 chars, so a surrogate pair at the boundary can be split.
 				return subject[..MaxSubjectLength];
 			}

@@ -51,12 +51,12 @@ public static class SendLogConsolidator
     all = all.OrderBy(l => l.SendDateTime ?? DateTime.MinValue).ThenBy(l => l.SendLogID).ToList();
 
     bool print = IsPrintChannel(survivor);
-    SendLog? failedTemplate = all.FirstOrDefault(l => l.SendState == SendStates.Failed_Send_To_Email
-      || l.SendState == SendStates.Failed_Send_To_Printer_Spooler);
+    SendLog? failedTemplate = all.FirstOrDefault(l => l.SendState == SendStates.FailedMail
+      || l.SendState == SendStates.ReturnedPrint);
     // Any failure outranks success; with neither, the earliest log's state is kept.
     SendStates mergedState = failedTemplate?.SendState
-      ?? (all.Any(l => l.SendState is SendStates.Successful_Send or SendStates.Successful_Print)
-        ? (print ? SendStates.Successful_Print : SendStates.Successful_Send)
+      ?? (all.Any(l => l.SendState is SendStates.Mailed or SendStates.Printed)
+        ? (print ? SendStates.Printed : SendStates.Mailed)
         : all[0].SendState);
 
     string failureReason = failedTemplate is not null
@@ -66,7 +66,7 @@ public static class SendLogConsolidator
 
     DateTime? failureDate = failedTemplate is not null
       ? failedTemplate.FailureDate
-      : (mergedState is SendStates.Successful_Send or SendStates.Successful_Print
+      : (mergedState is SendStates.Mailed or SendStates.Printed
         ? null
         : all.Where(l => l.FailureDate.HasValue).Min(l => l.FailureDate));
 
@@ -134,8 +134,8 @@ public static class SendLogConsolidator
       return (stamped.Sent, stamped.Failed);
     return log.SendState switch
     {
-      SendStates.Failed_Send_To_Email or SendStates.Failed_Send_To_Printer_Spooler => (0, 1),
-      SendStates.Successful_Send or SendStates.Successful_Print => (1, 0),
+      SendStates.FailedMail or SendStates.ReturnedPrint => (0, 1),
+      SendStates.Mailed or SendStates.Printed => (1, 0),
       _ => (0, 0)
     };
   }
@@ -164,11 +164,11 @@ public static class SendLogConsolidator
   }
 
   /// <summary>
-  /// Pending_Print counts as print, so pending print logs group with printed ones.
+  /// Printing counts as print, so pending print logs group with printed ones.
   /// </summary>
   private static bool IsPrintChannel(SendLog log) => log.SendState switch
   {
-    SendStates.Successful_Print or SendStates.Failed_Send_To_Printer_Spooler or SendStates.Pending_Print => true,
+    SendStates.Printed or SendStates.ReturnedPrint or SendStates.Printing => true,
     _ => false
   };
 

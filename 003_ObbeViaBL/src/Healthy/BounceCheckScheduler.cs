@@ -67,7 +67,7 @@ namespace ObbeVia.BL.Healthy
 
             // The message reads Delays[0] and Delays[1] directly, so Delays must keep at least two
             // entries.
-            logger.Log(MMLogLevel.Log,
+            logger.Log(MMLogLevel.Info,
                 $"{sentCount} Mail(s) verschickt - Rückläufer-Prüfung wird {Describe(Delays[0])} " +
                 $"und {Describe(Delays[1])} nach dem Versand wiederholt.");
 
@@ -122,7 +122,7 @@ namespace ObbeVia.BL.Healthy
                 // Die Einstellung kann sich bis zum Ablauf der Wartezeit geändert haben.
                 if (!IsAutoCheckEnabled(appState))
                 {
-                    logger.Log(MMLogLevel.Log,
+                    logger.Log(MMLogLevel.Info,
                         $"Rückläufer-Prüfung {Describe(delay)} nach dem Versand entfällt, " +
                         "die automatische Prüfung wurde abgeschaltet.");
                     return;
@@ -140,13 +140,13 @@ namespace ObbeVia.BL.Healthy
                 // still busy.
                 if (appState.BackgroundStates.Imap.IsRunning)
                 {
-                    logger.Log(MMLogLevel.Log,
+                    logger.Log(MMLogLevel.Info,
                         $"Rückläufer-Prüfung {Describe(delay)} nach dem Versand übersprungen, " +
                         "es läuft bereits eine Prüfung.");
                     return;
                 }
 
-                logger.Log(MMLogLevel.Log,
+                logger.Log(MMLogLevel.Info,
                     $"Automatische Rückläufer-Prüfung {Describe(delay)} nach dem Versand wird gestartet.");
 
                 ImapManager imap = new ImapManager(logger, appState);

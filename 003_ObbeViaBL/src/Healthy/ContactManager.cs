@@ -133,7 +133,7 @@ namespace ObbeVia.BL.Healthy
                 // The contact removal is saved before the exam sync, so it persists even if the
                 // sync throws.
                 await ctxData.SaveChangesAsync();
-                _logger.Log(MMLogLevel.Information, "Kontakt wurde gelöscht", new { screeningId });
+                _logger.Log(MMLogLevel.Info, "Kontakt wurde gelöscht", new { screeningId });
             }
 
             // An empty address tells SyncExamsAsync to clear the mail of recent exams and turn
@@ -160,7 +160,7 @@ namespace ObbeVia.BL.Healthy
                 // Prüfe auf ungültige E-Mail-Domain
                 if (MatchesInvalidEmailPattern(contact.Email, out string matchedPattern))
                 {
-                    _logger.Log(MMLogLevel.Log, "Ungültige E-Mail-Domain erkannt", new { contact.ScreeningID, Email = contact.Email, Pattern = matchedPattern });
+                    _logger.Log(MMLogLevel.Info, "Ungültige E-Mail-Domain erkannt", new { contact.ScreeningID, Email = contact.Email, Pattern = matchedPattern });
                     return new ContactSaveResult
                     {
                         Success = false,
@@ -173,7 +173,7 @@ namespace ObbeVia.BL.Healthy
                 // Prüfe auf häufige Tippfehler und schlage Korrektur vor
                 if (TryGetCorrectedEmail(contact.Email, out string? correctedEmail))
                 {
-                    _logger.Log(MMLogLevel.Information, "Möglicher Tippfehler in E-Mail erkannt",
+                    _logger.Log(MMLogLevel.Info, "Möglicher Tippfehler in E-Mail erkannt",
                         new { contact.ScreeningID, Original = contact.Email, Korrigiert = correctedEmail });
                     return new ContactSaveResult
                     {
@@ -195,7 +195,7 @@ namespace ObbeVia.BL.Healthy
                     ctxData.ContactDataSet.Add(contact);
                     await ctxData.SaveChangesAsync();
 
-                    _logger.Log(MMLogLevel.Information, "Neuer Kontakt wurde angelegt",
+                    _logger.Log(MMLogLevel.Info, "Neuer Kontakt wurde angelegt",
                         new { contact.ScreeningID, contact.Email });
 
                     // Ohne Kontakt gibt es keine Benachrichtigungswege - vorhandene Exams
@@ -210,7 +210,7 @@ namespace ObbeVia.BL.Healthy
                 }
                 else if (existingContact.Email.Equals(contact.Email, StringComparison.OrdinalIgnoreCase))
                 {
-                    _logger.Log(MMLogLevel.Information, "Kontakt existiert bereits mit gleicher E-Mail",
+                    _logger.Log(MMLogLevel.Info, "Kontakt existiert bereits mit gleicher E-Mail",
                         new { contact.ScreeningID, contact.Email });
 
                     // Exams nachsynchronisieren: existiert der Kontakt leicht kaputt
@@ -236,7 +236,7 @@ namespace ObbeVia.BL.Healthy
                     ctxData.ContactDataSet.Update(existingContact);
                     await ctxData.SaveChangesAsync();
 
-                    _logger.Log(MMLogLevel.Information, "Kontakt wurde aktualisiert",
+                    _logger.Log(MMLogLevel.Info, "Kontakt wurde aktualisiert",
                         new { contact.ScreeningID, contact.Email, PreviousEmail = previousEmail });
 
                     // Authoritative: die neue Kontakt-E-Mail gilt sofort für die aktuellen
@@ -252,7 +252,7 @@ namespace ObbeVia.BL.Healthy
                 else
                 {
                     // ScreeningID existiert, aber mit anderer E-Mail
-                    _logger.Log(MMLogLevel.Log, "Konflikt: Kontakt existiert bereits mit anderer E-Mail",
+                    _logger.Log(MMLogLevel.Info, "Konflikt: Kontakt existiert bereits mit anderer E-Mail",
                         new { contact.ScreeningID, ExistingEmail = existingContact.Email, NewEmail = contact.Email });
 
                     return new ContactSaveResult
@@ -329,14 +329,14 @@ namespace ObbeVia.BL.Healthy
                 // The address is set on every recent exam, whatever its SendState.
                 exam.Email = newEmail;
 
-                // Exams in state None keep None; only their address changes.
-                if (exam.SendState != SendStates.None)
+                // Exams in state NotSending keep NotSending; only their address changes.
+                if (exam.SendState != SendStates.NotSending)
                 {
                     if (emailRemoved)
                     {
                         // Ohne E-Mail entfällt der Entwurf
-                        if (exam.SendState == SendStates.EmailDraft)
-                            exam.SendState = SendStates.NoEmail;
+                        if (exam.SendState == SendStates.Mailing)
+                            exam.SendState = SendStates.Printing;
                     }
                     else
                     {
@@ -348,12 +348,12 @@ namespace ObbeVia.BL.Healthy
                             .FirstOrDefault();
                         // With no logs, the exam's own state decides.
                         SendStates sendLogState = nextSendLog?.SendState ?? exam.SendState;
-                        bool isEmailMail = sendLogState == SendStates.Email
-                                               || sendLogState == SendStates.EmailForbidden;
-                        // Any state outside Email and EmailForbidden becomes EmailDraft, so the
+                        bool isEmailMail = sendLogState == SendStates.Mailed
+                                               || sendLogState == SendStates.Mailing;
+                        // Any state outside Mailed and Mailing becomes Mailing, so the
                         // exam is sent again to the new address.
                         if (!isEmailMail)
-                            exam.SendState = SendStates.EmailDraft;
+                            exam.SendState = SendStates.Mailing;
                     }
                 }
 
@@ -371,7 +371,7 @@ namespace ObbeVia.BL.Healthy
 
             await ctxData.SaveChangesAsync();
 
-            _logger.Log(MMLogLevel.Information,
+            _logger.Log(MMLogLevel.Info,
                 emailRemoved ? "E-Mail-Adresse aus aktuellen Benachrichtigungen entfernt" : "E-Mail-Adresse in aktuelle Benachrichtigungen übernommen",
                 new
                 {

@@ -61,8 +61,8 @@ public class DocumentManager
             List<BaseExam> exams = [.. ctx.ExamSet
                 .Include(e => e.CsvImport)
                 .Include(e => e.SendLogs)
-                .Where(x => x.SendState == SendStates.Pending || x.SendState == SendStates.PrintOnly
-                    || x.SendState == SendStates.PrintOnlyOrCancel)];
+                .Where(x => x.SendState == SendStates.FailedMail || x.SendState == SendStates.Printing
+                    || x.SendState == SendStates.ReturnedMail)];
 
             // An empty run is reported as an exception, so callers cannot tell it from success by
             // the return value alone.
@@ -89,8 +89,8 @@ public class DocumentManager
 
             var documentSettingsList = _appState.Settings.DocumentSettingsList;
             var SettingsDoc = documentSettingsList.FirstOrDefault(d => d.SettingsType == ProgramModule.Healthy);
-            var sorting = SettingsDoc?.Sorting ?? DocumentSorting.NoSorting;
-            if (sorting != DocumentSorting.NoSorting && exams.Count > 0)
+            var sorting = SettingsDoc?.Sorting ?? DocumentSorting.None;
+            if (sorting != DocumentSorting.None && exams.Count > 0)
             {
                 // The type of the first exam picks the key selectors for the whole list, so the
                 // list is assumed to hold one exam type only.
@@ -116,13 +116,13 @@ public class DocumentManager
                 }
             }
 
-            if (SettingsDoc?.OutputType == DocumentOutputType.CsvOnly || SettingsDoc?.OutputType == DocumentOutputType.BothCsvAndPdf)
+            if (SettingsDoc?.OutputType == DocumentOutputType.CSV || SettingsDoc?.OutputType == DocumentOutputType.Both)
             {
                 CsvSuccess = await CreateCSV(exams);
             }
 
             // 2. PDF-Druck
-            if (SettingsDoc?.OutputType == DocumentOutputType.PdfOnly || SettingsDoc?.OutputType == DocumentOutputType.BothCsvAndPdf)
+            if (SettingsDoc?.OutputType == DocumentOutputType.PDF || SettingsDoc?.OutputType == DocumentOutputType.Both)
             {                
                 PdfSuccess = await CreatePDF(exams);
             }
@@ -195,10 +195,10 @@ public class DocumentManager
                 UserId = debugging ? "debugging" : _appState.Settings.DatabaseSettings.UserId,
                 System = _appState.Settings.DatabaseSettings.ScreeningSystem
             };
-            bool CsvOutput = SettingsDoc?.OutputType == DocumentOutputType.CsvOnly ||
-                     SettingsDoc?.OutputType == DocumentOutputType.BothCsvAndPdf;
-            bool PdfOutput = SettingsDoc?.OutputType == DocumentOutputType.PdfOnly ||
-                 SettingsDoc?.OutputType == DocumentOutputType.BothCsvAndPdf;
+            bool CsvOutput = SettingsDoc?.OutputType == DocumentOutputType.CSV ||
+                     SettingsDoc?.OutputType == DocumentOutputType.Both;
+            bool PdfOutput = SettingsDoc?.OutputType == DocumentOutputType.PDF ||
+                 SettingsDoc?.OutputType == DocumentOutputType.Both;
             logData.Data = JsonSerializer.Serialize(new
             {
                 Csv = CsvOutput,
@@ -220,9 +220,8 @@ public class DocumentManager
                 Examcount = exams.Count,
                 _durations,
             });
-            // Returns true only when both outputs succeeded, so a CsvOnly or PdfOnly run returns
-            // false even though its file was written.
-            return CsvSuccess && PdfSuccess;
+            // Every requested output must have succeeded; one that was not requested does not count.
+            return (!CsvOutput || CsvSuccess) && (!PdfOutput || PdfSuccess);
         }
         finally
         {
@@ -248,12 +247,12 @@ public class DocumentManager
         }
 
         var isQuadeNo = string.Equals(_appState.Settings?.DatabaseSettings?.ScreeningSystem ?? string.Empty, "QuadeNo", StringComparison.OrdinalIgnoreCase);
-        // The preview removes the block of the other output mode, so MailingOnly drops the
+        // The preview removes the block of the other output mode, so Mailversand drops the
         // print-only bookmark and vice versa.
-        var bookmarkToRemove = outputMode == PreviewOutputMode.MailingOnly ? "NurFuerDruck" : "NurFuerMail";
+        var bookmarkToRemove = outputMode == PreviewOutputMode.Mailversand ? "NurFuerDruck" : "NurFuerMail";
         // Selects the sample diagnosis type that matches the chosen output mode.
-        var diagnoseTyp = outputMode == PreviewOutputMode.MailingOnly ? 1 : 2;
-        var exams = PreviewSampleData.GetSampleParticipants(isQuadeNo, diagnoseTyp);
+        var diagnoseTyp = outputMode == PreviewOutputMode.Mailversand ? 1 : 2;
+        var exams = PreviewSampleData.GetSampleParticipants(isQuadeNo).Where(e => e.ExamID == diagnoseTyp).ToList();
 
         using var doc = LoadPrintTemplate(templateBytes, bookmarkToRemove);
         // The section count of the unmerged template is the number of sections per letter; it must

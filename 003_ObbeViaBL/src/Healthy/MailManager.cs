@@ -115,7 +115,7 @@ namespace ObbeVia.BL.Healthy
                     .Include(e => e.SendLogs)
                     .Where(x =>
                         !string.IsNullOrWhiteSpace(x.Email) &&
-                        x.SendState == SendStates.MammaPrepared
+                        x.SendState == SendStates.Mailing
                     )
                     .ToListAsync();
             }
@@ -270,15 +270,15 @@ namespace ObbeVia.BL.Healthy
                 {
                     Recipient = recipient,
                     SendDateTime = DateTime.Now,
-                    SendState = SendStates.MammaSent
+                    SendState = SendStates.Mailed
                 };
 
                 // Untersuchung und Versandprotokoll als fehlgeschlagen markieren.
                 void markFailed(Exception failure)
                 {
                     string details = SmtpRateLimiter.GetSmtpRejectionDetails(failure);
-                    exam.SendState = SendStates.MammaFailed;
-                    sendLog.SendState = SendStates.MammaFailed;
+                    exam.SendState = SendStates.FailedMail;
+                    sendLog.SendState = SendStates.FailedMail;
                     sendLog.FailureReason = failure.Message + (string.IsNullOrEmpty(details) ? "" : $" – {details}");
                     sendLog.FailureDate = DateTime.Now;
                 }
@@ -330,14 +330,14 @@ namespace ObbeVia.BL.Healthy
 
                             mail.Save(filePath); // .eml: inkl. Anhänge und inline eingebundener Bilder
                             _logger.Log(MMLogLevel.Debug, "DEBUG: Mail gespeichert unter " + filePath);
-                            exam.SendState = SendStates.MammaSent;
+                            exam.SendState = SendStates.Mailed;
                             sentOk++;
                             sendRetries = 0;
                         }
                         else
                         {
                             await smtp.SendAsync(mail);
-                            exam.SendState = SendStates.MammaSent;
+                            exam.SendState = SendStates.Mailed;
                             sentSinceConnect++;
                             sentOk++;
                             sendRetries = 0;
@@ -455,11 +455,11 @@ namespace ObbeVia.BL.Healthy
 
                 // An unsent mail interrupted by cancellation is left unsaved, so its exam keeps
                 // its prepared state and is picked up by a later run.
-                if (ct.IsCancellationRequested && exam.SendState != SendStates.MammaSent)
+                if (ct.IsCancellationRequested && exam.SendState != SendStates.Mailed)
                 {
                     break;
                 }
-                if (!debugMailsToFolder && exam.SendState == SendStates.MammaSent && moveSentMails)
+                if (!debugMailsToFolder && exam.SendState == SendStates.Mailed && moveSentMails)
                 {
                     int imapAppendRetries = 0;
                     while (true)
@@ -501,7 +501,7 @@ namespace ObbeVia.BL.Healthy
                 {
                     exam.CsvImport.ExamsStats.mailedLater += 1;
                 }
-                else if (!testMode && exam.SendState == SendStates.MammaSent)
+                else if (!testMode && exam.SendState == SendStates.Mailed)
                 {
                     exam.CsvImport.ExamsStats.mailed += 1;
                 }

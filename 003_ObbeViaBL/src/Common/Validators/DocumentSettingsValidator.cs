@@ -57,19 +57,19 @@ namespace ObbeVia.BL.Common.Validators
 
             RuleFor(ds => ds.Template)
                 .Must(template => template != null && template.Length > 0)
-                .When(ds => ds.OutputType == DocumentOutputType.Both || ds.OutputType == DocumentOutputType.Mail || (settings?.MailingSettingsList?.FirstOrDefault(m => m.SettingsType == ProgramModule.TeilnehmerInformieren)?.AttachPDF ?? false), ApplyConditionTo.AllValidators)
+                .When(ds => ds.OutputType == DocumentOutputType.Both || ds.OutputType == DocumentOutputType.PDF || (settings?.MailingSettingsList?.FirstOrDefault(m => m.SettingsType == ProgramModule.Healthy)?.AttachPDF ?? false), ApplyConditionTo.AllValidators)
                 .WithMessage("Bitte legen Sie zunächst den Dokumententext für die PDF-Dateien an.");
 
             RuleFor(ds => ds.ListTemplate)
                 .NotNull()
-                .When(ds => ds.SettingsType == ProgramModule.TeilnehmerAnzeigen && (ds.OutputMode == DocumentOutputMode.List || settings?.MailingSettingsList?.FirstOrDefault(m => m.SettingsType == ProgramModule.TeilnehmerAnzeigen)?.MailSendingMode == MailSendingMode.OverallList), ApplyConditionTo.AllValidators)
+                .When(ds => ds.SettingsType == ProgramModule.Doctors && (ds.OutputMode == DocumentOutputMode.ListExams || settings?.MailingSettingsList?.FirstOrDefault(m => m.SettingsType == ProgramModule.Doctors)?.MailSendingMode == MailSendingMode.SingleMailListPdf), ApplyConditionTo.AllValidators)
                 .WithMessage("Bitte legen Sie zunächst den Dokumententext für die Listen-PDF an.");
 
             // PDF-Passwort der E-Mail-Einstellungen validieren
             RuleFor(ds => ds)
                 .Custom((ds, context) =>
                 {
-                    var mailingSettings = settings?.MailingSettingsList?.FirstOrDefault(m => m.SettingsType == ProgramModule.TeilnehmerInformieren);
+                    var mailingSettings = settings?.MailingSettingsList?.FirstOrDefault(m => m.SettingsType == ProgramModule.Healthy);
                     // Password placeholders are checked only when PDFs are both attached and
                     // protected. Otherwise any password text is accepted here.
                     if (mailingSettings == null || !mailingSettings.AttachPDF || !mailingSettings.ProtectPDF) return;

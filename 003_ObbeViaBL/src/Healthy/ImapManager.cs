@@ -4,11 +4,13 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Rebex.Net;
+using ObbeVia.BL.Common;
 using ObbeVia.BO;
+using ObbeVia.BO.Healthy;
 using ObbeVia.DA;
 using ObbeVia.Interfaces;
 
-namespace ObbeVia.BL;
+namespace ObbeVia.BL.Healthy;
 public class ImapManager
 {
     private readonly ILogService _logger;
@@ -87,36 +89,17 @@ public class ImapManager
 
         try
         {
-            var imapSettings = _appState.Settings.ImapSettings
-                ?? throw new InvalidOperationException("IMAP-Einstellungen sind nicht konfiguriert.");
+            var imapSettings = GetImapSettings();
 
             // Only empty strings are rejected here. A null Host, Username or Password fails at
             // connect or login and is reported as a connection error.
-            if (imapSettings.Host == "" ||
-                imapSettings.Username == "" ||
-                imapSettings.Password == "")
+            if (imapSettings.IsLoginIncomplete())
             {
                 throw new InvalidOperationException("IMAP-Einstellungen sind unvollständig. Bitte konfigurieren Sie Host, Benutzername und Passwort.");
             }
 
-            using (Imap imap = new Imap())
+            using (Imap imap = await ConnectAsync(imapSettings))
             {
-                try
-                {
-                    // UseSsl picks implicit TLS. Without it the connection is plain, with no
-                    // STARTTLS.
-                    await imap.ConnectAsync(imapSettings.Host, imapSettings.Port, imapSettings.UseSsl ? SslMode.Implicit : SslMode.None);
-                    await imap.LoginAsync(imapSettings.Username, imapSettings.Password);
-                }
-                catch (Exception connectEx)
-                {
-                    _logger.Log(MMLogLevel.Error, $"IMAP-Verbindung fehlgeschlagen: {connectEx.Message}");
-                    throw new InvalidOperationException(
-                        "IMAP-Verbindung fehlgeschlagen. Bitte überprüfen Sie die IMAP-Einstellungen " +
-                        "(Host, Port, SSL, Benutzername, Passwort).",
-                        connectEx);
-                }
-
                 await imap.SelectFolderAsync("INBOX");
 
                 // PEEK-Modus: GetMessage markiert Nachrichten nicht automatisch als gelesen
@@ -133,6 +116,7 @@ public class ImapManager
                     ImapMail mail = new ImapMail
                     {
                         UniqueId = msg.UniqueId.ToString(),
+                        MessageId = msg.MessageId ?? "",
                         Date = msg.Date.LocalTime,
                         From = msg.From?[0].Address ?? "",
                         FromDisplayName = msg.From?[0].DisplayName ?? "",
@@ -150,8 +134,24 @@ public class ImapManager
                     result.Add(mail);
                 }
 
-                await Task.Run(() => imap.Disconnect());
+                await ImapConnector.DisconnectAsync(imap, imapSettings, _logger);
                 _logger.Log(MMLogLevel.Info, $"{result.Count} ungelesene E-Mails abgerufen");
+            }
+
+            // Weitergeleitete Mails: letzte erfolgreiche Weiterleitung aus dem Protokoll.
+            using (HealthyDataDbContext ctxData = new HealthyDataDbContext())
+            {
+                var uniqueIds = result.Select(m => m.UniqueId).ToList();
+                var forwards = await ctxData.MailForwardLogSet
+                    .Where(l => l.Success && uniqueIds.Contains(l.ImapUniqueId))
+                    .ToListAsync();
+                foreach (ImapMail mail in result)
+                {
+                    MailForwardLog? last = forwards.Where(l => l.ImapUniqueId == mail.UniqueId).OrderByDescending(l => l.ForwardedAt).FirstOrDefault();
+                    mail.IsForwarded = last != null;
+                    mail.ForwardedAt = last?.ForwardedAt;
+                    mail.ForwardedTo = last?.ForwardedTo;
+                }
             }
         }
         catch (InvalidOperationException)
@@ -202,32 +202,15 @@ public class ImapManager
                     $"Ungültiges IMAP-Flag '{flag}'. Bitte genau ein einzelnes Flag übergeben.");
             }
 
-            var imapSettings = _appState.Settings.ImapSettings
-                ?? throw new InvalidOperationException("IMAP-Einstellungen sind nicht konfiguriert.");
+            var imapSettings = GetImapSettings();
 
-            if (imapSettings.Host == "" ||
-                imapSettings.Username == "" ||
-                imapSettings.Password == "")
+            if (imapSettings.IsLoginIncomplete())
             {
                 throw new InvalidOperationException("IMAP-Einstellungen sind unvollständig. Bitte konfigurieren Sie Host, Benutzername und Passwort.");
             }
 
-            using (Imap imap = new Imap())
+            using (Imap imap = await ConnectAsync(imapSettings))
             {
-                try
-                {
-                    await imap.ConnectAsync(imapSettings.Host, imapSettings.Port, imapSettings.UseSsl ? SslMode.Implicit : SslMode.None);
-                    await imap.LoginAsync(imapSettings.Username, imapSettings.Password);
-                }
-                catch (Exception connectEx)
-                {
-                    _logger.Log(MMLogLevel.Error, $"IMAP-Verbindung fehlgeschlagen: {connectEx.Message}");
-                    throw new InvalidOperationException(
-                        "IMAP-Verbindung fehlgeschlagen. Bitte überprüfen Sie die IMAP-Einstellungen " +
-                        "(Host, Port, SSL, Benutzername, Passwort).",
-                        connectEx);
-                }
-
                 await imap.SelectFolderAsync("INBOX");
 
                 // Alle Nachrichten abrufen, UniqueIds zunächst alle holen
@@ -265,7 +248,7 @@ public class ImapManager
                         {
                             await imap.SetMessageFlagsAsync(msgInfo.UniqueId, flagAction, imapFlag);
                             markedCount++;
-                            _logger.Log(MMLogLevel.Verbose, $"E-Mail {uniqueIdStr}: Flag '{flagText}' {stateText}");
+                            _logger.Log(MMLogLevel.Debug, $"E-Mail {uniqueIdStr}: Flag '{flagText}' {stateText}");
                         }
                         else
                         {
@@ -278,7 +261,7 @@ public class ImapManager
                     }
                 }
 
-                await Task.Run(() => imap.Disconnect());
+                await ImapConnector.DisconnectAsync(imap, imapSettings, _logger);
                 _logger.Log(MMLogLevel.Info, $"{markedCount} von {uniqueIds.Length} E-Mails: Flag '{flagText}' {stateText}");
             }
         }
@@ -308,37 +291,19 @@ public class ImapManager
         {
             // The archive folder is compared to the setting's placeholder text. Any other value,
             // including an empty one, counts as a folder to move to.
-            var moveToArchiveFolder = _appState?.Settings?.ImapSettings.ArchiveFolder != "-- nicht verschieben --";
+            var imapSettings = GetImapSettings();
+            var moveToArchiveFolder = imapSettings.ArchiveFolder != "-- nicht verschieben --";
             ImapMessageSet deleteMessageSet = new ImapMessageSet();
             int deleteMessageCount = 0;
 
-            var imapSettings = _appState.Settings.ImapSettings
-                ?? throw new InvalidOperationException("IMAP-Einstellungen sind nicht konfiguriert.");
-
-            if (imapSettings.Host == "" ||
-                imapSettings.Username == "" ||
-                imapSettings.Password == "")
+            if (imapSettings.IsLoginIncomplete())
             {
                 throw new InvalidOperationException("IMAP-Einstellungen sind unvollständig. Bitte konfigurieren Sie Host, Benutzername und Passwort.");
             }
 
-            using (Imap imap = new Imap())
-            using (DataDbContext ctxData = new DataDbContext())
+            using (Imap imap = await ConnectAsync(imapSettings))
+            using (HealthyDataDbContext ctxData = new HealthyDataDbContext())
             {
-                try
-                {
-                    await imap.ConnectAsync(imapSettings.Host, imapSettings.Port, imapSettings.UseSsl ? SslMode.Implicit : SslMode.None);
-                    await imap.LoginAsync(imapSettings.Username, imapSettings.Password);
-                }
-                catch (Exception connectEx)
-                {
-                    _logger.Log(MMLogLevel.Error, $"IMAP-Verbindung fehlgeschlagen: {connectEx.Message}");
-                    throw new InvalidOperationException(
-                        "IMAP-Verbindung fehlgeschlagen. Bitte überprüfen Sie die IMAP-Einstellungen " +
-                        "(Host, Port, SSL, Benutzername, Passwort).",
-                        connectEx);
-                }
-
                 await imap.SelectFolderAsync("INBOX");
 
                 imap.Settings.UsePeekForGetMessage = true;
@@ -347,6 +312,7 @@ public class ImapManager
                 ImapMessageCollection unreadMessages = await imap.SearchAsync(
                     ImapListFields.MessageStructure,
                     ImapSearchParameter.Unread);
+                bool testMode = _appState.Settings.MailingSettingsList.FirstOrDefault(m => m.SettingsType == ProgramModule.Healthy)?.TestMode == true;
 
                 // Progress is counted per unread message, not per bounce. ProgressValue ends equal
                 // to TotalCount whether or not a message was a bounce.
@@ -365,7 +331,7 @@ public class ImapManager
                         {
                             foreach (string failedAddress in failedAddresses)
                             {
-                                _logger.Log(MMLogLevel.Verbose, $"failedAddress: {failedAddress}");
+                                _logger.Log(MMLogLevel.Debug, $"failedAddress: {failedAddress}");
 
                                 // Find matching exam in our database
                                 BaseExam? exam = ctxData.ExamSet
@@ -379,7 +345,7 @@ public class ImapManager
                                     // Since the query matched on a send log, SendLogs is normally
                                     // not empty here. TestMode also lets an exam through when its
                                     // loaded logs are empty.
-                                    if (exam.SendLogs.Count != 0 || _appState.Settings.MailingHealthySettings.TestMode)
+                                    if (exam.SendLogs.Count != 0 || testMode)
                                     {
                                         if (exam.SendLogs.Count == 1)
                                         {
@@ -387,7 +353,7 @@ public class ImapManager
                                             // the exam has exactly one send log. Bounces for
                                             // resends therefore do not increase the import's
                                             // returned total.
-                                            exam.CsvImport.returned++; // nur bei erstem Versand inkrementiert
+                                            exam.CsvImport.ExamsStats.returned++; // nur bei erstem Versand inkrementiert
                                         }
 
                                         // Mark the most recent send log with failure info
@@ -398,10 +364,10 @@ public class ImapManager
                                         // Set even when no open send log is left. A later resend
                                         // may have reached the recipient, but this bounce still
                                         // sets the exam back to Returned.
-                                        exam.SendState = SendStates.Returned; // falls nach Unzustellbarkeitsnachricht erneut gesendet wurde, kann Mail in zwischen an Empfänger gegangen sein, aber Nachricht überschreibt Rücklaufstatus
+                                        exam.SendState = SendStates.ReturnedMail; // falls nach Unzustellbarkeitsnachricht erneut gesendet wurde, kann Mail in zwischen an Empfänger gegangen sein, aber Nachricht überschreibt Rücklaufstatus
                                         if (sendLog != null)
                                         {
-                                            sendLog.SendState = SendStates.Returned;
+                                            sendLog.SendState = SendStates.ReturnedMail;
                                             sendLog.FailureDate = message.Date.LocalTime;
                                             sendLog.FailureReason = $"Unzustellbarkeitsnachricht erhalten: {message.Subject}";
                                         }
@@ -420,7 +386,7 @@ public class ImapManager
 
                                         if (moveToArchiveFolder)
                                         {
-                                            await imap.CopyMessageAsync(message.UniqueId, _appState.Settings.ImapSettings.ArchiveFolder);
+                                            await imap.CopyMessageAsync(message.UniqueId, imapSettings.ArchiveFolder);
                                             // Removing the original after copying it to the
                                             // archive completes the move. The UID is also
                                             // recorded, so the single purge after the loop clears
@@ -447,6 +413,10 @@ public class ImapManager
                     await imap.PurgeAsync(deleteMessageSet);
                 }
 
+                DateTime completedUtc = DateTime.UtcNow;
+                _appState.BackgroundStates.Imap.LastCheckCompletedUtc = completedUtc;
+                await ProgramStateStore.SetLastBounceCheckUtcAsync(completedUtc);
+
                 Telemetry oRemote = new Telemetry
                 {
                     UserId = _appState.Settings.DatabaseSettings.UserId,
@@ -456,7 +426,7 @@ public class ImapManager
 
                 // Telemetry is sent after every pass, even when no bounce was found. Data is only
                 // filled in when TestMode is on.
-                if (_appState.Settings.MailingHealthySettings.TestMode)
+                if (testMode)
                 {
                     oRemote.Data = @"{""testMode"":true}";
                 }
@@ -477,6 +447,91 @@ public class ImapManager
         finally
         {
             _appState.BackgroundStates.Imap.IsRunning = false;
+        }
+    }
+
+    /// <summary>
+    /// Leitet die Mails (per UniqueId neu aufgelöst) unverändert an die Antwortadresse der Praxis
+    /// (Mailversand an Teilnehmerinnen) weiter und protokolliert jeden Versuch in MailForwardLog.
+    /// </summary>
+    public async Task<ForwardMailsResult> ForwardMailsToPracticeAsync(string[] uniqueIds)
+    {
+        ForwardMailsResult result = new ForwardMailsResult();
+        if (uniqueIds == null || uniqueIds.Length == 0)
+        {
+            return result;
+        }
+
+        var imapSettings = GetImapSettings();
+        var smtpSettings = _appState.Settings.SmtpSettingsList.FirstOrDefault(s => s.SettingsType == ProgramModule.Healthy)
+            ?? throw new InvalidOperationException("SMTP-Einstellungen sind nicht konfiguriert.");
+        string practiceAddress = _appState.Settings.MailingSettingsList.FirstOrDefault(m => m.SettingsType == ProgramModule.Healthy)?.ReplyToAddress ?? "";
+        if (string.IsNullOrWhiteSpace(practiceAddress))
+        {
+            throw new InvalidOperationException("Es ist keine Antwortadresse der Praxis (Mailversand an Teilnehmerinnen) hinterlegt.");
+        }
+
+        using Imap imap = await ConnectAsync(imapSettings);
+        using Smtp smtp = await SmtpConnector.ConnectAndLoginAsync(smtpSettings, null, _logger);
+        using HealthyDataDbContext ctxData = new HealthyDataDbContext();
+
+        await imap.SelectFolderAsync("INBOX");
+        imap.Settings.UsePeekForGetMessage = true;
+        ImapMessageCollection allMessages = await imap.SearchAsync(ImapListFields.Envelope, ImapSearchParameter.All);
+
+        foreach (string uniqueIdStr in uniqueIds)
+        {
+            ForwardMailResultItem item = new ForwardMailResultItem { UniqueId = uniqueIdStr };
+            MailForwardLog log = new MailForwardLog { ImapUniqueId = uniqueIdStr, ForwardedTo = practiceAddress, ForwardedAt = DateTime.Now };
+            try
+            {
+                ImapMessageInfo msgInfo = allMessages.FirstOrDefault(m => m.UniqueId.ToString() == uniqueIdStr)
+                    ?? throw new InvalidOperationException($"E-Mail mit UniqueId {uniqueIdStr} nicht gefunden");
+                log.MessageId = msgInfo.MessageId ?? "";
+                byte[] rawMessage = await imap.GetMessageAsync(msgInfo.UniqueId);
+                // Unverändert senden: nur der Umschlag (Absender/Empfänger) ist neu.
+                await smtp.SendAsync(rawMessage, smtpSettings.FromAddress, practiceAddress);
+                item.Success = log.Success = true;
+                item.ForwardedAt = log.ForwardedAt;
+                item.ForwardedTo = practiceAddress;
+                result.ForwardedCount++;
+                _logger.Log(MMLogLevel.Info, $"E-Mail {uniqueIdStr} an die Praxis ({practiceAddress}) weitergeleitet");
+            }
+            catch (Exception ex)
+            {
+                item.FailureReason = log.FailureReason = ex.Message;
+                result.FailedCount++;
+                _logger.Log(MMLogLevel.Error, $"Fehler beim Weiterleiten der E-Mail {uniqueIdStr}: {ex.Message}");
+            }
+            ctxData.MailForwardLogSet.Add(log);
+            result.Items.Add(item);
+        }
+
+        await ctxData.SaveChangesAsync();
+        await ImapConnector.DisconnectAsync(imap, imapSettings, _logger);
+        await SmtpConnector.DisconnectAsync(smtp, smtpSettings, _logger);
+        return result;
+    }
+
+    private ImapSettings GetImapSettings()
+    {
+        return _appState.Settings?.ImapSettingsList.FirstOrDefault(s => s.SettingsType == ProgramModule.Healthy)
+            ?? throw new InvalidOperationException("IMAP-Einstellungen sind nicht konfiguriert.");
+    }
+
+    private async Task<Imap> ConnectAsync(ImapSettings imapSettings)
+    {
+        try
+        {
+            return await ImapConnector.ConnectAndLoginAsync(imapSettings, null, _logger);
+        }
+        catch (Exception connectEx)
+        {
+            _logger.Log(MMLogLevel.Error, $"IMAP-Verbindung fehlgeschlagen: {connectEx.Message}");
+            throw new InvalidOperationException(
+                "IMAP-Verbindung fehlgeschlagen. Bitte überprüfen Sie die IMAP-Einstellungen " +
+                "(Host, Port, SSL, Benutzername, Passwort).",
+                connectEx);
         }
     }
 
