@@ -271,6 +271,7 @@ namespace ObbeVia.Anmeldung
             chkAutorun.Checked = AppConfig.Autorun;
             chkClipboard.Checked = AppConfig.ClipboardMonitoring;
             chkCopyEmail.Checked = AppConfig.CopyEmailToClipboard;
+            chkOcr.Checked = AppConfig.Ocr;
             chkEmailRecognition.Checked = AppConfig.EmailRecognition;
             // An empty host is prefilled with the required scheme that ValidateForm checks for.
             if (string.IsNullOrEmpty(txtHost.Text))

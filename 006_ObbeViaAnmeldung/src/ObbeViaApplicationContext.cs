@@ -382,7 +382,7 @@ public class ObbeViaApplicationContext : ApplicationContext
         // only the active window for an e-mail.
         if (AppConfig.ScreeningSystem == "QuadeNo" && AppConfig.Ocr)
         {
-            QuadeNo.ScreenRecognitionOutcome outcome = await QuadeNo.ScreenRecognitionManager.ProcessScreenRecognition();
+            QuadeNo.Recognition.ScreenRecognitionOutcome outcome = await QuadeNo.ScreenRecognitionManager.ProcessScreenRecognition();
             string screeningId = outcome.Id;
             // In debug mode a failed recognition opens no new form. An open form gets its ID
             // cleared, the new e-mail and cross-check state NotRun, so no earlier result remains.
@@ -547,8 +547,7 @@ public class ObbeViaApplicationContext : ApplicationContext
         // An installation under Program Files needs elevation to edit settings, unless already
         // elevated or a debugger is attached. In that case an elevated copy with /config is
         // started instead.
-        if ((Application.ExecutablePath.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), StringComparison.OrdinalIgnoreCase) ||
-            Application.ExecutablePath.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), StringComparison.OrdinalIgnoreCase) ) &&
+        if (AppConfig.RunningInProgramFiles() &&
             !isProcessElevated && !System.Diagnostics.Debugger.IsAttached)
         {
             if (TryRestartAsAdmin(configMode: true))

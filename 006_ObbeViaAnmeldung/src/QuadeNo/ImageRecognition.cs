@@ -79,7 +79,7 @@ namespace ObbeVia.Anmeldung.QuadeNo
                 using var tpl = new OpenCvSharp.Mat(4, 4, OpenCvSharp.MatType.CV_8UC1);
                 using var result = new OpenCvSharp.Mat();
                 OpenCvSharp.Cv2.MatchTemplate(src, tpl, result, OpenCvSharp.TemplateMatchModes.CCoeffNormed);
-                OpenCvSharp.Cv2.MinMaxLoc(result, out _, out _);
+                OpenCvSharp.Cv2.MinMaxLoc(result, out double _, out double _);
 
                 var rm = GetResourceManager();
                 rm.GetObject("SFBeginn_100_grau");

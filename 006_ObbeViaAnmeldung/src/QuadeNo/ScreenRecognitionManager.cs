@@ -1,4 +1,5 @@
 using ObbeVia.Anmeldung.Forms;
+using ObbeVia.Anmeldung.QuadeNo.Recognition;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -430,7 +431,7 @@ public class ScreenRecognitionManager
         {
             if (form.InvokeRequired)
             {
-                var tcs = new TaskCompletionSource();
+                var tcs = new TaskCompletionSource<bool>();
 
                 // Invoke blocks until the UI thread has run the delegate. An exception is stored
                 // in the task instead of being thrown out of Invoke, so the caller sees it only by
@@ -440,7 +441,7 @@ public class ScreenRecognitionManager
                     try
                     {
                         form.UpdateScreeningId(recognizedId);
-                        tcs.SetResult();
+                        tcs.SetResult(true);
                     }
                     catch (Exception ex)
                     {

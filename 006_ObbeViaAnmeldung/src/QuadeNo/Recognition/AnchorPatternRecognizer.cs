@@ -18,14 +18,14 @@ public sealed class AnchorPatternRecognizer : IFallnummerRecognizer
     private readonly IOcrTextProvider? _verify;
     private readonly bool _requireRowAnchor;
 
-    public AnchorPatternRecognizer(IOcrTextProvider ocr, bool requireRowAnchor,
-        IOcrTextProvider? locateProvider = null, IOcrTextProvider? verifyProvider = null)
+    public AnchorPatternRecognizer(IOcrTextProvider ocr, bool useAnchor,
+        IOcrTextProvider? locateReader = null, IOcrTextProvider? verifyProvider = null)
     {
         _ocr = ocr ?? throw new ArgumentNullException(nameof(ocr));
-        _requireRowAnchor = requireRowAnchor;
+        _requireRowAnchor = useAnchor;
         // Without a separate locate provider, the read engine also locates; step 3 then compares
         // by reference and is skipped.
-        _locate = locateProvider ?? ocr;
+        _locate = locateReader ?? ocr;
         _verify = verifyProvider;
     }
 

@@ -184,7 +184,7 @@ public static class EmailRecognizer
         var letters = LettersOnlyUpper(text);
         // Any text containing KIM is rejected first, so a combined label like "E-Mail/KIM" is
         // never taken as the address label.
-        if (letters.Length < 4 || letters.Contains("KIM", StringComparison.Ordinal))
+        if (letters.Length < 4 || letters.IndexOf("KIM", StringComparison.Ordinal) >= 0)
             return false;
         // Matches "E-Mail", "Email" and a bare "Mail" once hyphen and colon are stripped.
         return letters.StartsWith("EMAI", StringComparison.Ordinal) ||
