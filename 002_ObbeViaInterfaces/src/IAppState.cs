@@ -99,6 +99,10 @@ public class BackgroundStates
         ApplyServerState(Mailing, states.Mailing);
         ApplyServerState(Printing, states.Printing);
         ApplyServerState(Kim, states.Kim);
+
+        ServerTime = states.ServerTime;
+        SettingsRevision = states.SettingsRevision;
+        SettingsLastModifiedBy = states.SettingsLastModifiedBy;
     }
 
     /// <summary>

@@ -28,6 +28,11 @@ namespace ObbeVia.BL.Common
 		private static readonly byte[] IV = Encoding.UTF8.GetBytes("REPLACE_16CHARIV");
 		private static readonly TimeSpan LicenseFetchTimeout = TimeSpan.FromSeconds(10);
 
+		/// <summary>
+		/// Base address of the vendor API; the server sets it from its config file.
+		/// </summary>
+		public static string ApiBaseUrl { get; set; } = "https://api.licensing.example/";
+
 		public ApiManager(Interfaces.ILogService logger, Interfaces.IAppState appState)
 		{
 			_logger = logger;
@@ -47,7 +52,7 @@ namespace ObbeVia.BL.Common
 			try
 			{
 				// The email is inserted into the path exactly as given.
-				License[]? licenses = await httpClient.GetFromJsonAsync<License[]>($"https://api.licensing.example/licenses/{email}");
+				License[]? licenses = await httpClient.GetFromJsonAsync<License[]>($"{ApiBaseUrl}licenses/{email}");
 				if (licenses != null)
 				{
 					foreach (License license in licenses)
@@ -87,7 +92,7 @@ namespace ObbeVia.BL.Common
 			var apiResult = new ApiResult(false, "", 0);
 			try
 			{
-				var response = await httpClient.PostAsync("https://api.licensing.example/licenses/" + email + "/" + module, null);
+				var response = await httpClient.PostAsync(ApiBaseUrl + "licenses/" + email + "/" + module, null);
 				apiResult.StatusCode = (int)response.StatusCode;
 				apiResult.Success = response.IsSuccessStatusCode;
 				if (response.IsSuccessStatusCode)
@@ -122,7 +127,7 @@ namespace ObbeVia.BL.Common
 			var payload = new { email, system };
 			try
 			{
-				var response = await httpClient.PostAsJsonAsync("https://api.licensing.example/practice_email", payload);
+				var response = await httpClient.PostAsJsonAsync(ApiBaseUrl + "practice_email", payload);
 				_logger.Log(Interfaces.MMLogLevel.Debug, "Senden der Praxis E-Mail", new { Request = payload, Response = response });
 			}
 			catch (HttpRequestException ex)
@@ -222,7 +227,7 @@ namespace ObbeVia.BL.Common
 				};
 				
 				// FileName is not part of this payload, even in its blanked form.
-				var response = await httpClient.PostAsJsonAsync("https://api.licensing.example/telemetry", payload);
+				var response = await httpClient.PostAsJsonAsync(ApiBaseUrl + "telemetry", payload);
 				// set CSV imports from both databases to updated = false if successfully sent
 				if (response.IsSuccessStatusCode)
 				{
@@ -271,7 +276,7 @@ namespace ObbeVia.BL.Common
 			httpClient.DefaultRequestHeaders.Add("Token", CreateEncryptedToken());
 			try
 			{
-				UpdateData? updateData = await httpClient.GetFromJsonAsync<UpdateData>($"https://api.licensing.example/update");
+				UpdateData? updateData = await httpClient.GetFromJsonAsync<UpdateData>(ApiBaseUrl + "update");
 				if (updateData is not null)
 				{
 					// init empty version dictionary

@@ -1015,6 +1015,9 @@ namespace ObbeVia.BL.Common
                 else
                 {
                     doctor.LastUpdateDateTime = DateTime.Now;
+                    // A new doctor starts on its pending channel (print until the KIM search finds
+                    // an address); MarkPendingForSend below leaves NotSending, the manual exclusion, alone.
+                    doctor.SendState = doctor.PendingSendState;
                     addedDoctors.Add(doctor);
                     doctorsToMarkForSending.Add(doctor);
                 }

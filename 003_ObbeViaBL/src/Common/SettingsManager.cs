@@ -408,7 +408,7 @@ public partial class SettingsManager
     }
 
     /// <summary>
-    /// Migrates all three databases and applies their one-off corrections before reading the
+    /// Migrates all four databases and applies their one-off corrections before reading the
     /// settings; a failed migration throws out of CheckMigration and stops the load.
     /// </summary>
     public async Task<Settings?> LoadSettings()
@@ -427,6 +427,10 @@ public partial class SettingsManager
             {
                 var dataMigrations = await CheckMigration(ctxData);
                 await UpdateDoctorsDataDb(ctxData, dataMigrations);
+            }
+            using (var ctxData = new AbnormalDataDbContext())
+            {
+                await CheckMigration(ctxData);
             }
             // Loads only the first settings row; SaveSettings keeps exactly one by removing
             // earlier rows.
@@ -947,9 +951,16 @@ public partial class SettingsManager
                 _logger.Log(MMLogLevel.Error, $"Fehler beim Speichern der Einstellungen: {ex.Message}", ex);
                 throw new Exception("Fehler beim Speichern der Einstellungen", ex);
             }
-            // Runs only after a successful save, still holding the lock; a failure here propagates
-            // even though the settings are already stored.
-            await new ApiManager(_logger, appState).SubmitTelemetryMailAsync(settings.DatabaseSettings.PracticeMailAddress, settings.DatabaseSettings.ScreeningSystem);
+            // Runs only after a successful save, still holding the lock. The settings are stored, so
+            // an unreachable vendor API is only logged (ApiManager keeps the address for later).
+            try
+            {
+                await new ApiManager(_logger, appState).SubmitTelemetryMailAsync(settings.DatabaseSettings.PracticeMailAddress, settings.DatabaseSettings.ScreeningSystem);
+            }
+            catch (HttpRequestException ex)
+            {
+                _logger.Log(MMLogLevel.Warning, "Praxis-E-Mail konnte nicht übermittelt werden: " + ex.Message);
+            }
             return SettingsSaveResult.Ok(settings);
         }
         finally

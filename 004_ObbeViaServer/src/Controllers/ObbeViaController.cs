@@ -831,7 +831,7 @@ public class ObbeViaController : ControllerBase
 		try
 		{
 			var manager = new DoctorsManager(_appState);
-			var groups = await manager.GetSimilarDoctorsAsync(similarityThreshold: 90);
+			var groups = await manager.GetSimilarDoctorsAsync(nameThreshold: 90);
 			return Ok(groups);
 		}
 		catch (Exception ex)
@@ -1021,8 +1021,8 @@ public class ObbeViaController : ControllerBase
 			}
 
 			// This is fire-and-forget: the response returns right away and progress is read
-			// through backgroundStates. The catch here only logs. State cleanup is left to the
-			// mail manager.
+			// through backgroundStates. As with sendMails, a failure is recorded and IsRunning is
+			// cleared.
 			_ = Task.Run(async () =>
 			{
 				try
@@ -1033,6 +1033,8 @@ public class ObbeViaController : ControllerBase
 				catch (Exception ex)
 				{
 					_logger.Log(MMLogLevel.Error, "Error in background sendKimMails task", ex);
+					_appState.BackgroundStates.Mailing.AddError(ex.Message);
+					_appState.BackgroundStates.Mailing.IsRunning = false;
 				}
 			});
 			return Ok(new { found = true, started = true });

@@ -75,3 +75,14 @@ public class CreatePreviewRequest
 
     public byte[] Document { get; set; } = [];
 }
+
+public class MarkKimInvalidRequest
+{
+    public string KimAddress { get; set; } = string.Empty;
+
+    public ObbeVia.BO.Doctors.KimInvalidReason Reason { get; set; }
+
+    public int[] CsvImportIds { get; set; } = [];
+
+    public string? Note { get; set; }
+}
