@@ -50,5 +50,3 @@ app.MapGet("/", () => Results.Redirect("/ServerStatus"));
 app.MapControllers();
 app.MapRazorPages();
 app.Run();
-
-public partial class Program;

@@ -134,15 +134,22 @@ namespace ObbeVia.BL.Common
 			{
 				_logger.Log(Interfaces.MMLogLevel.Error, "Fehler beim Senden der Praxis E-Mail: " + ex.Message, ex);
 				// store on customer database in case of sending error
-				await using var ctxCfg = new DA.ConfigDbContext();
 				// The Telemetry entity is reused to keep unsent mail data, with email and system
 				// packed into UserId behind an "Error:" prefix.
-				ctxCfg.TelemetrySet.Add(new Telemetry() { UserId = $"Error:{email}|{system}", LogDateTime = DateTime.Now });
-				await ctxCfg.SaveChangesAsync();
+				await StoreTelemetryAsync(new Telemetry() { UserId = $"Error:{email}|{system}", LogDateTime = DateTime.Now });
 				// Rethrown after storing, so the caller still sees the failure. Only
 				// HttpRequestException is stored; other exceptions propagate without a local row.
 				throw;
 			}
+		}
+
+		/// <summary>
+		/// Telemetry is keyless, so EF cannot add it; the row is written with SQL instead.
+		/// </summary>
+		private static async Task StoreTelemetryAsync(Telemetry t)
+		{
+			await using var ctxCfg = new DA.ConfigDbContext();
+			await ctxCfg.Database.ExecuteSqlInterpolatedAsync($"INSERT INTO TelemetrySet (System, ServerVersion, Data, LogDateTime, UserId) VALUES ({t.System ?? ""}, {t.ServerVersion ?? ""}, {t.Data ?? ""}, {t.LogDateTime}, {t.UserId ?? ""})");
 		}
 
 		/// <summary>
@@ -250,12 +257,9 @@ namespace ObbeVia.BL.Common
 			catch (HttpRequestException ex)
 			{
 				_logger.Log(Interfaces.MMLogLevel.Error, "Fehler beim Senden der Telemetriedaten: " + ex.Message);
-				// store on customer database in case of sending error
-				await using var ctxCfg = new ObbeVia.DA.ConfigDbContext();
-				// The whole telemetry is stored, including the anonymised CsvImports copies
-				// attached above.
-				ctxCfg.TelemetrySet.Add(telemetry);
-				await ctxCfg.SaveChangesAsync();
+				// store on customer database in case of sending error; the CsvImports copies attached
+				// above have no column and are not kept.
+				await StoreTelemetryAsync(telemetry);
 			}
 			finally
 			{

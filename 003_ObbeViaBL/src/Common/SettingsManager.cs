@@ -923,6 +923,12 @@ public partial class SettingsManager
             var oldSettings = ctx.SettingsSet.ToList();
             if (oldSettings.Count > 0)
             {
+                // The module lists hang on the settings row with Restrict, so they are deleted first.
+                await ctx.Set<ServerCertificateException>().ExecuteDeleteAsync();
+                await ctx.Set<ImapSettings>().ExecuteDeleteAsync();
+                await ctx.Set<SmtpSettings>().ExecuteDeleteAsync();
+                await ctx.Set<MailingSettings>().ExecuteDeleteAsync();
+                await ctx.Set<DocumentSettings>().ExecuteDeleteAsync();
                 // Saved on its own before the new row is added, so the database never holds two
                 // settings rows.
                 ctx.SettingsSet.RemoveRange(oldSettings);
@@ -952,12 +958,12 @@ public partial class SettingsManager
                 throw new Exception("Fehler beim Speichern der Einstellungen", ex);
             }
             // Runs only after a successful save, still holding the lock. The settings are stored, so
-            // an unreachable vendor API is only logged (ApiManager keeps the address for later).
+            // an unreachable vendor API is only logged.
             try
             {
                 await new ApiManager(_logger, appState).SubmitTelemetryMailAsync(settings.DatabaseSettings.PracticeMailAddress, settings.DatabaseSettings.ScreeningSystem);
             }
-            catch (HttpRequestException ex)
+            catch (Exception ex)
             {
                 _logger.Log(MMLogLevel.Warning, "Praxis-E-Mail konnte nicht übermittelt werden: " + ex.Message);
             }
