@@ -64,6 +64,8 @@ public sealed class LoopbackImap : IDisposable
 	public LoopbackImap()
 	{
 		Directory.CreateDirectory(Path.Combine(Inbox, "new"));
+		Run("chmod", $"755 {_dir}");
+		Run("chown", $"-R mail:mail {_dir}/mail");
 		Run("openssl", $"req -x509 -newkey rsa:2048 -nodes -subj /CN=localhost -days 2 -keyout {_dir}/key.pem -out {_dir}/cert.pem");
 		File.WriteAllText(Path.Combine(_dir, "users"), "test:{PLAIN}secret\n");
 		File.WriteAllText(Path.Combine(_dir, "dovecot.conf"), $$"""
@@ -71,6 +73,8 @@ public sealed class LoopbackImap : IDisposable
 			state_dir = {{_dir}}/state
 			log_path = {{_dir}}/dovecot.log
 			protocols = imap
+			first_valid_uid = 1
+			auth_failure_delay = 0
 			listen = 127.0.0.1
 			ssl = yes
 			ssl_cert = <{{_dir}}/cert.pem
@@ -85,7 +89,7 @@ public sealed class LoopbackImap : IDisposable
 			}
 			userdb {
 			  driver = static
-			  args = uid=root gid=root home={{_dir}}/mail/%u
+			  args = uid=mail gid=mail home={{_dir}}/mail/%u
 			}
 			service imap-login {
 			  inet_listener imap {
@@ -94,6 +98,11 @@ public sealed class LoopbackImap : IDisposable
 			  }
 			  inet_listener imaps {
 			    port = 0
+			  }
+			}
+			service anvil {
+			  unix_listener anvil-auth-penalty {
+			    mode = 0
 			  }
 			}
 			namespace inbox {
