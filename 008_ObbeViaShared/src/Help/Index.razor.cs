@@ -28,9 +28,9 @@ namespace ObbeVia.Shared.Help
 			// do not change the layout.
 			__builder.AddMarkupContent(3, "\r\n\r\n");
 			// The hrefs have no leading slash, so the browser resolves them against the document
-			// base URI rather than against /Help/. Keep them in step with the link targets on the
-			// settings overview page.
-			__builder.AddMarkupContent(4, "<div class=\"help-section\"><h1>ObbeVia - Hilfe</h1>\r\n\r\n    <p>Willkommen in der Hilfe zu ObbeVia. Hier finden Sie Informationen zur Verwendung der Software.</p>\r\n\r\n    <div class=\"help-item\"><h3>Navigation</h3>\r\n        <p>Verwenden Sie die Navigationsleiste auf der linken Seite, um zu den verschiedenen Hilfeseiten zu gelangen.</p></div>\r\n\r\n    <div class=\"help-item\"><h3>Themen</h3>\r\n        <ul><li><a href=\"DatabaseSettings\">Datenbank-Einstellungen</a> - Konfiguration der Datenbank</li>\r\n            <li><a href=\"ImapSettings\">IMAP-Einstellungen</a> - Einstellungen für den E-Mail-Empfang</li>\r\n            <li><a href=\"MailingSettings\">E-Mail-Einstellungen</a> - Konfiguration des E-Mail-Versands</li>\r\n            <li><a href=\"DocumentSettings\">Dokument-Einstellungen</a> - Einstellungen für Dokumente</li>\r\n            <li><a href=\"Settings\">Allgemeine Einstellungen</a> - Weitere Einstellungen</li></ul></div></div>");
+			// base URI rather than against /Help/; like the settings overview page they therefore
+			// carry the "Help/" prefix. Keep them in step with the link targets on that page.
+			__builder.AddMarkupContent(4, "<div class=\"help-section\"><h1>ObbeVia - Hilfe</h1>\r\n\r\n    <p>Willkommen in der Hilfe zu ObbeVia. Hier finden Sie Informationen zur Verwendung der Software.</p>\r\n\r\n    <div class=\"help-item\"><h3>Navigation</h3>\r\n        <p>Verwenden Sie die Navigationsleiste auf der linken Seite, um zu den verschiedenen Hilfeseiten zu gelangen.</p></div>\r\n\r\n    <div class=\"help-item\"><h3>Themen</h3>\r\n        <ul><li><a href=\"Help/DatabaseSettings\">Datenbank-Einstellungen</a> - Konfiguration der Datenbank</li>\r\n            <li><a href=\"Help/ImapSettings\">IMAP-Einstellungen</a> - Einstellungen für den E-Mail-Empfang</li>\r\n            <li><a href=\"Help/MailingSettings\">E-Mail-Einstellungen</a> - Konfiguration des E-Mail-Versands</li>\r\n            <li><a href=\"Help/DocumentSettings\">Dokument-Einstellungen</a> - Einstellungen für Dokumente</li>\r\n            <li><a href=\"Help/Settings\">Allgemeine Einstellungen</a> - Weitere Einstellungen</li></ul></div></div>");
 		}
 	}
 }

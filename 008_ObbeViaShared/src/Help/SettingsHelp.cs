@@ -7,6 +7,9 @@ namespace ObbeVia.Shared.Help
 {
 	// Generated from Razor component
 	[Route("/Help/Settings")]
+	// No separate page exists for the database settings; the wizard's database step and the
+	// "Datenbank" links (Help/DatabaseSettings) land on this settings overview.
+	[Route("/Help/DatabaseSettings")]
 	public class SettingsHelp : Microsoft.AspNetCore.Components.ComponentBase
 	{
 		/// <summary>

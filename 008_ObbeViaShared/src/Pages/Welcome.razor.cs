@@ -9,6 +9,7 @@ using System.Text.RegularExpressions;
 using ObbeVia.BO;
 using ObbeVia.Interfaces;
 using ObbeVia.Shared.SettingsComponents;
+using ObbeVia.Shared.SettingsComponents.Healthy;
 using ButtonType = Syncfusion.Blazor.Buttons.ButtonType;
 using MMAppType = ObbeVia.Interfaces.MMAppType;
 
@@ -62,6 +63,13 @@ namespace ObbeVia.Shared.Pages
                     "Help/Settings" };
 
         int activeStep;
+
+        // The wizard edits the healthy module's entries of the per-module settings lists;
+        // EnsureTypedSettingsLists creates them wherever settings is (re)assigned.
+        ImapSettings HealthyImapSettings => settings.ImapSettingsList.First(s => s.SettingsType == ProgramModule.Healthy);
+        SmtpSettings HealthySmtpSettings => settings.SmtpSettingsList.First(s => s.SettingsType == ProgramModule.Healthy);
+        MailingSettings HealthyMailingSettings => settings.MailingSettingsList.First(s => s.SettingsType == ProgramModule.Healthy);
+        DocumentSettings HealthyDocumentSettings => settings.DocumentSettingsList.First(s => s.SettingsType == ProgramModule.Healthy);
 
         bool _hideSettingsOnClient;
 
@@ -187,9 +195,10 @@ namespace ObbeVia.Shared.Pages
                     formBuilder.OpenComponent<FluentValidationValidator>(58);
                     formBuilder.CloseComponent();
                     formBuilder.OpenComponent<ImapSettingsEdit>(60);
-                    formBuilder.AddComponentParameter(61, "ImapSettings", settings.ImapSettings);
+                    formBuilder.AddComponentParameter(61, "ImapSettings", HealthyImapSettings);
                     formBuilder.AddComponentParameter(62, "EditContext", imapEditContext);
                     formBuilder.AddComponentParameter(63, "OnFirstRenderCompleted", EventCallback.Factory.Create(this, new Action(EditorReady)));
+                    formBuilder.AddComponentParameter(126, "ImportType", ProgramModule.Healthy);
                     formBuilder.CloseComponent();
                 }));
                 builder.CloseComponent();
@@ -209,8 +218,8 @@ namespace ObbeVia.Shared.Pages
                     formBuilder.OpenComponent<FluentValidationValidator>(72);
                     formBuilder.CloseComponent();
                     formBuilder.OpenComponent<SmtpSettingsEdit>(74);
-                    formBuilder.AddComponentParameter(75, "SmtpSettings", settings.SmtpSettings);
-                    formBuilder.AddComponentParameter(76, "ImapSettings", settings.ImapSettings);
+                    formBuilder.AddComponentParameter(75, "SmtpSettings", HealthySmtpSettings);
+                    formBuilder.AddComponentParameter(76, "ImapSettings", HealthyImapSettings);
                     formBuilder.AddComponentParameter(77, "EditContext", smtpEditContext);
                     formBuilder.CloseComponent();
                 }));
@@ -226,9 +235,10 @@ namespace ObbeVia.Shared.Pages
                     formBuilder.CloseComponent();
                     formBuilder.AddMarkupContent(86, "<p>Bitte geben Sie noch die nötigen Daten zur korrekten Erstellung der Mails an:</p>\r\n");
                     formBuilder.OpenComponent<MailingSettingsEdit>(87);
-                    formBuilder.AddComponentParameter(88, "MailingSettings", settings.MailingHealthySettings);
+                    formBuilder.AddComponentParameter(88, "MailingSettings", HealthyMailingSettings);
                     formBuilder.AddComponentParameter(89, "EditContext", mailEditContext);
                     formBuilder.AddComponentParameter(90, "Settings", settings);
+                    formBuilder.AddComponentParameter(127, "ImportType", ProgramModule.Healthy);
                     formBuilder.CloseComponent();
                 }));
                 builder.CloseComponent();
@@ -244,9 +254,10 @@ namespace ObbeVia.Shared.Pages
                 {
                     formBuilder.AddMarkupContent(96, "<h3>Dokumente</h3>\r\n");
                     formBuilder.OpenComponent<DocumentSettingsEdit>(97);
-                    formBuilder.AddComponentParameter(98, "DocumentSettings", settings.DocumentHealthySettings);
+                    formBuilder.AddComponentParameter(98, "DocumentSettings", HealthyDocumentSettings);
                     formBuilder.AddComponentParameter(99, "EditContext", docEditContext);
                     formBuilder.AddComponentParameter(100, "Settings", settings);
+                    formBuilder.AddComponentParameter(128, "ImportType", ProgramModule.Healthy);
                     formBuilder.AddComponentReferenceCapture(101, value => documentSettingsEditRef = (DocumentSettingsEdit)value);
                     formBuilder.CloseComponent();
                 }));
@@ -314,24 +325,27 @@ namespace ObbeVia.Shared.Pages
             {
                 AppState.HideSidebar = true;
                 settings = new ObbeVia.BO.Settings();
-                // With no database folder in AppState, only the desktop app gets a default: the
-                // directory of the app config file. Other app types leave the folder unset.
-                if (string.IsNullOrEmpty(AppState.DatabaseFolder))
+                settings.EnsureTypedSettingsLists();
+                // The server field is pre-filled with the server address MainForm read from the app
+                // config (ServerHostname). Without one, only the standalone app gets a default: the
+                // directory of the app config file. Other app types leave the field unset.
+                if (string.IsNullOrEmpty(AppState.ServerHostname))
                 {
-                    if (AppState.AppType == MMAppType.Desktop)
+                    if (AppState.AppType == MMAppType.Standalone)
                     {
                         settings.DatabaseSettings.DatabaseFolder = Path.GetDirectoryName(FolderDialogService.GetAppConfigFilename());
                     }
                 }
                 else
                 {
-                    settings.DatabaseSettings.DatabaseFolder = AppState.DatabaseFolder;
+                    settings.DatabaseSettings.DatabaseFolder = AppState.ServerHostname;
                 }
 
             }
             else if (path == "/settings")
             {
                 settings = AppState.Settings;
+                settings.EnsureTypedSettingsLists();
                 // The settings page has no welcome or finished step, so every step index moves
                 // down by one. The value -1 never matches an ActiveStep, so those two keys are
                 // never found by the reverse lookups in Forward and EditorReady.
@@ -364,10 +378,10 @@ namespace ObbeVia.Shared.Pages
             // Each form validates its own section of settings. These contexts must be recreated
             // whenever settings is replaced.
             dbEditContext = new EditContext(settings.DatabaseSettings);
-            imapEditContext = new EditContext(settings.ImapSettings);
-            smtpEditContext = new EditContext(settings.SmtpSettings);
-            mailEditContext = new EditContext(settings.MailingHealthySettings);
-            docEditContext = new EditContext(settings.DocumentHealthySettings);
+            imapEditContext = new EditContext(HealthyImapSettings);
+            smtpEditContext = new EditContext(HealthySmtpSettings);
+            mailEditContext = new EditContext(HealthyMailingSettings);
+            docEditContext = new EditContext(HealthyDocumentSettings);
 
             await base.OnInitializedAsync();
         }
@@ -380,8 +394,8 @@ namespace ObbeVia.Shared.Pages
             {
                 Task.Run(async () =>
                 {
-                    var template = await Proxy.GetDocumentTemplate(CsvImportType.C_PREVENTA_DORROTRA, "");
-                    settings.DocumentHealthySettings.Template = template;
+                    var template = await Proxy.GetDocumentTemplate(ProgramModule.Healthy, "");
+                    HealthyDocumentSettings.Template = template;
                 });
             }
             base.OnAfterRender(firstRender);
@@ -403,7 +417,7 @@ namespace ObbeVia.Shared.Pages
             if (path == "/welcome" && _stepper.ActiveStep == 5)
             {
                 AppState.HideSidebar = false;
-                Navigation.NavigateTo("/dashboard");
+                Navigation.NavigateTo("/healthy/dashboard");
                 return;
             }
             var valid = true;
@@ -442,11 +456,11 @@ namespace ObbeVia.Shared.Pages
                 {
                     // The local app config is written before the server call. The database folder
                     // therefore persists even if SaveSettingsAsync returns false or throws.
-                    FolderDialogService.SaveAppConfig(settings.DatabaseSettings.DatabaseFolder, AppState.AppType == MMAppType.Desktop);
+                    FolderDialogService.SaveAppConfig(settings.DatabaseSettings.DatabaseFolder, AppState.AppType == MMAppType.Standalone);
                     try
                     {
                         var result = await Proxy.SaveSettingsAsync(settings, AppState);
-                        if (result)
+                        if (result.Success)
                         {
                             if (path == "/welcome")
                                 _stepper.NextStepAsync();
@@ -553,11 +567,12 @@ namespace ObbeVia.Shared.Pages
         private void HandleServerSettingsLoaded(object sender, bool b)
         {
             settings = AppState.Settings;
+            settings.EnsureTypedSettingsLists();
             dbEditContext = new EditContext(settings.DatabaseSettings);
-            imapEditContext = new EditContext(settings.ImapSettings);
-            smtpEditContext = new EditContext(settings.SmtpSettings);
-            mailEditContext = new EditContext(settings.MailingHealthySettings);
-            docEditContext = new EditContext(settings.DocumentHealthySettings);
+            imapEditContext = new EditContext(HealthyImapSettings);
+            smtpEditContext = new EditContext(HealthySmtpSettings);
+            mailEditContext = new EditContext(HealthyMailingSettings);
+            docEditContext = new EditContext(HealthyDocumentSettings);
 
             // The new context starts without messages for DatabaseFolder. Clearing them and
             // notifying makes the form re-render its validation state against the new model.
@@ -583,7 +598,7 @@ namespace ObbeVia.Shared.Pages
                 if (path == "/welcome")
                 {
                     AppState.HideSidebar = false;
-                    Navigation.NavigateTo("/dashboard");
+                    Navigation.NavigateTo("/healthy/dashboard");
                 }
                 else
                 {

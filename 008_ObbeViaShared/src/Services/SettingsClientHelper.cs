@@ -20,9 +20,9 @@ namespace ObbeVia.Shared.Services
             if (settings == null || string.IsNullOrEmpty(settings.DatabaseSettings?.ScreeningSystem))
                 return null; // signal to navigate to configuration screen
 
-            // DorrotraPro uses a local database folder; every other app type stores the server host
+            // Standalone uses a local database folder; every other app type stores the server host
             // name in the same field.
-            settings.DatabaseSettings.DatabaseFolder = appState.AppType == MMAppType.DorrotraPro ? appState.DatabaseFolder : appState.ServerHostname;
+            settings.DatabaseSettings.DatabaseFolder = appState.AppType == MMAppType.Standalone ? appState.DatabaseFolder : appState.ServerHostname;
             // This runs after DatabaseFolder is set and before the settings are returned.
             settings.EnsureTypedSettingsLists();
             return settings;

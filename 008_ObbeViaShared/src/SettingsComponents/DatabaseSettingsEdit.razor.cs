@@ -1,6 +1,7 @@
 using FluentValidation;
 using ObbeVia.BO;
 using ObbeVia.Interfaces;
+using ObbeVia.Proxy.Extentions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -98,8 +99,8 @@ namespace ObbeVia.Shared.SettingsComponents
 
         private List<DropDownListModel> _startModules = new List<DropDownListModel>
         {
-            new DropDownListModel { Text = "unauffällige Benachrichtigungen", ValueEnum = ProgramModule.UnauffaelligeBenachrichtigungen },
-            new DropDownListModel { Text = "Arzt-Benachrichtigungen", ValueEnum = ProgramModule.Arztbenachrichtigungen },
+            new DropDownListModel { Text = "unauffällige Benachrichtigungen", ValueEnum = ProgramModule.Healthy },
+            new DropDownListModel { Text = "Arzt-Benachrichtigungen", ValueEnum = ProgramModule.Doctors },
         };
 
         /// <summary>
@@ -127,7 +128,7 @@ namespace ObbeVia.Shared.SettingsComponents
         /// </summary>
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            if (AppState.AppType == MMAppType.Demo)
+            if (AppState.AppType == MMAppType.Standalone)
             {
                 builder.AddMarkupContent(0, "<p>Bitte wählen Sie, in welchem Verzeichnis die Datenbank von ObbeVia gespeichert werden soll.</p>");
                 builder.AddMarkupContent(1, "<p>Wenn Sie sich unsicher sind, lassen Sie die Voreinstellung. Dann wird die Datenbank lokal auf diesem Computer gespeichert.<br>\r\n        Wenn Sie die Datenbank lieber auf einem Netzlaufwerk haben möchten, wählen Sie bitte das gewünschte Verzeichnis.</p>");
@@ -163,7 +164,7 @@ namespace ObbeVia.Shared.SettingsComponents
             }));
             builder.AddAttribute(18, "ChildContent", (RenderFragment)(content =>
             {
-                if (AppState.AppType == MMAppType.Demo)
+                if (AppState.AppType == MMAppType.Standalone)
                 {
                     content.OpenElement(19, "div");
                     content.AddAttribute(20, "class", "row");
@@ -446,7 +447,7 @@ namespace ObbeVia.Shared.SettingsComponents
             base.OnInitialized();
 
             // Zeige alle Einstellungen, wenn Demo-Datenbank-Modus
-            if (AppState.AppType == MMAppType.Demo)
+            if (AppState.AppType == MMAppType.Standalone)
             {
                 _showAllSettings = true;
                 // In demo mode the field is a local folder path, not a server address, so its
@@ -465,13 +466,13 @@ namespace ObbeVia.Shared.SettingsComponents
                 }
             }
             // Wenn eine Healthy Notification läuft, zwinge Telemetrie an
-            if (AppState.Licenses != null && AppState.HasDemoLicense("healthyNotification") || !AppState.HasValidLicense("healthyNotification"))
+            if (AppState.Licenses != null && AppState.HasDemoLicense("healthyNotifications") || !AppState.HasValidLicense("healthyNotifications"))
             {
                 // Telemetry is forced on and the switch locked when the license check condition is
                 // met. The label add-on names the reason.
                 DatabaseSettings.SendTelemetry = true;
                 _telemetryDisabled = true;
-                if (!AppState.HasValidLicense("healthyNotification"))
+                if (!AppState.HasValidLicense("healthyNotifications"))
                     _telemetryLabelAddon = "(ohne Lizenz immer aktiviert)";
                 else
                     _telemetryLabelAddon = "(in der Demoversion immer aktiviert)";
@@ -501,7 +502,7 @@ namespace ObbeVia.Shared.SettingsComponents
             _messageStore = new ValidationMessageStore(EditContext);
 
             // Bei Demo-Datenbank-Modus immer validieren
-            if (AppState.AppType == MMAppType.Demo)
+            if (AppState.AppType == MMAppType.Standalone)
             {
             // Demo mode validates the folder through the proxy on every submit. Errors are
             // attached to the DatabaseFolder field.

@@ -27,12 +27,12 @@ public class DatabaseSettingsValidatorFrontend : AbstractValidator<DatabaseSetti
         // LOCAL/CLIENT-spezifische validations
         RuleFor(db => db.DatabaseFolder)
             .Matches(@"^[A-Za-z]:\\(?!\\).*")
-            .When(db => _appState.AppType == MMAppType.LOCAL)
+            .When(db => _appState.AppType == MMAppType.Standalone)
             .WithMessage("Der Datenpfad muss mit einem Laufwerksbuchstaben beginnen und darf kein UNC-Netzwerkpfad sein.");
 
         RuleFor(db => db.DatabaseFolder)
             .Must(IsValidHttpsAddress)
-            .When(db => _appState.AppType == MMAppType.CLIENT)
+            .When(db => _appState.AppType == MMAppType.Client)
             .WithMessage("Bitte geben Sie eine gültige HTTPS-Adresse mit Port an (z.B. https://server.example.com:8109)");
     }
 

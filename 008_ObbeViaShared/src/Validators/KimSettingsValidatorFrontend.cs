@@ -33,12 +33,12 @@ public class KimSettingsValidatorFrontend : AbstractValidator<KimSettings>
 
         RuleFor(ks => ks.LdapUser)
             .NotEmpty()
-            .When(ks => ks.LdapAuthMode == LdapAuthMode.SimpleBind)
+            .When(ks => ks.LdapAuthMode == LdapAuthMode.Basic)
             .WithMessage("Bitte geben Sie einen LDAP-Benutzer an, wenn die Anmeldung mit Benutzername/Passwort erfolgt.");
 
         RuleFor(ks => ks.LdapPassword)
             .NotEmpty()
-            .When(ks => ks.LdapAuthMode == LdapAuthMode.SimpleBind)
+            .When(ks => ks.LdapAuthMode == LdapAuthMode.Basic)
             .WithMessage("Bitte geben Sie ein LDAP-Passwort an, wenn die Anmeldung mit Benutzername/Passwort erfolgt.");
 
         // A null certificate and a zero-length byte array both fail, so an upload with no content

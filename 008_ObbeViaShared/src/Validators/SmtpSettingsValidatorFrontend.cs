@@ -25,19 +25,19 @@ public class SmtpSettingsValidatorFrontend : AbstractValidator<SmtpSettings>
             .Must(address => EmailRegex.IsMatch(address))
             .WithMessage("Bitte geben Sie eine gültige E-Mail-Adresse an.");
 
-        // The MM module must not send from a KIM address. This rule runs only after the address is
+        // The healthy module (MM) must not send from a KIM address. This rule runs only after the address is
         // well-formed, so a malformed address gets just the format message.
         RuleFor(s => s.FromAddress)
             .Must(address => !IsKimAddress(address))
-            .When(s => s.SettingsType == ProgramModule.MM &&
+            .When(s => s.SettingsType == ProgramModule.Healthy &&
                        EmailRegex.IsMatch(s.FromAddress))
             .WithMessage("Bitte geben Sie eine reguläre E-Mail-Adresse an (keine KIM-Adresse).");
 
-        // The KIMv2 module requires a KIM address. It is guarded by the same format check, so only
+        // The doctors module (KIM) requires a KIM address. It is guarded by the same format check, so only
         // one address message appears at a time.
         RuleFor(s => s.FromAddress)
             .Must(IsKimAddress)
-            .When(s => s.SettingsType == ProgramModule.KIMv2 &&
+            .When(s => s.SettingsType == ProgramModule.Doctors &&
                        EmailRegex.IsMatch(s.FromAddress))
             .WithMessage("Bitte geben Sie eine gültige KIM-Adresse an (Endung kim.telematik).");
 
@@ -48,7 +48,7 @@ public class SmtpSettingsValidatorFrontend : AbstractValidator<SmtpSettings>
 
         RuleFor(s => s.OAuthHomeAccountId)
             .NotEmpty()
-            .When(s => s.AuthMode == MailAuthMode.OAuth2)
+            .When(s => s.AuthMode == MailAuthMode.OAuth2Microsoft)
             .WithMessage("Bitte schließen Sie die Anmeldung am Microsoft-Konto ab.");
 
         RuleFor(s => s.Port)

@@ -2,7 +2,6 @@ using System.Linq;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using ObbeVia.BO;
-using ObbeVia.Interfaces.DI;
 
 namespace ObbeVia.Shared.Help.Healthy
 {

@@ -137,7 +137,7 @@ namespace ObbeVia.Shared.Pages.Components
                 catch (Exception ex)
                 {
                     // A parse failure is only logged; the dialog still opens.
-                    LogService.Log(MMLogLevel.ERROR, "Korrekturinformationen konnten nicht gelesen werden: " + ex.Message, ex);
+                    LogService.Log(MMLogLevel.Error, "Korrekturinformationen konnten nicht gelesen werden: " + ex.Message, ex);
                 }
             }
 
@@ -164,7 +164,7 @@ namespace ObbeVia.Shared.Pages.Components
         private static string DescribeManualChange(CsvManualChange change)
         {
             var column = ColumnLabel(change.ColumnName, change.ColumnIndex);
-            return change.Type == CsvManualChangeType.ClearedCell
+            return change.Type == CsvManualChangeType.CellDelete
                 ? $"Zeile {change.RowNumber}, Spalte {column} gelöscht (Wert: \"{change.OldValue}\")"
                 : $"Zeile {change.RowNumber}, Spalte {column}: \"{change.OldValue}\" → \"{change.NewValue}\"";
         }

@@ -1,6 +1,7 @@
 using ObbeVia.BO;
 using ObbeVia.BO.Doctors;
 using ObbeVia.Interfaces;
+using ObbeVia.Proxy.Extentions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -173,7 +174,7 @@ namespace ObbeVia.Shared.Pages.Doctors
             // Null-safe lookup. Missing settings or no entry for this module count as test mode
             // off.
             bool testMode = AppState.Settings?.MailingSettingsList?
-                .FirstOrDefault(m => m.SettingsType == ProgramModule.DoctorsNotification)?.TestMode ?? false;
+                .FirstOrDefault(m => m.SettingsType == ProgramModule.Doctors)?.TestMode ?? false;
             if (testMode)
             {
                 builder.OpenElement(8, "div");
@@ -182,7 +183,7 @@ namespace ObbeVia.Shared.Pages.Doctors
                 builder.AddAttribute(11, CssScope);
                 builder.AddMarkupContent(12, $"<span class=\"fa-sharp-duotone fa-light fa-flask-vial pe-2\" {CssScope}></span>\r\n                Testversand ist aktiviert - E-Mails werden an Testempfänger (");
                 builder.AddContent(13, AppState.Settings.SmtpSettingsList
-                    .FirstOrDefault(s => s.SettingsType == ProgramModule.DoctorsNotification)?.FromAddress);
+                    .FirstOrDefault(s => s.SettingsType == ProgramModule.Doctors)?.FromAddress);
                 builder.AddMarkupContent(14, ") gesendet.\r\n            ");
                 builder.CloseElement();
             }
@@ -396,16 +397,16 @@ namespace ObbeVia.Shared.Pages.Doctors
             if ((AppState.Settings?.KimSettings == null) || string.IsNullOrEmpty(AppState.Settings.KimSettings.LdapServer))
             {
                 // Wenn keine KIM-Einstellungen vorhanden sind, zur Einstellungs-Seite navigieren
-                if (AppState.Settings.SmtpSettingsList.FirstOrDefault(s => s.SettingsType == ProgramModule.DoctorsNotification) == null)
-                    AppState.Settings.SmtpSettingsList.Add(new SmtpSettings(ProgramModule.DoctorsNotification));
+                if (AppState.Settings.SmtpSettingsList.FirstOrDefault(s => s.SettingsType == ProgramModule.Doctors) == null)
+                    AppState.Settings.SmtpSettingsList.Add(new SmtpSettings(ProgramModule.Doctors));
 
                 // Added only when missing, so opening the page repeatedly never creates
                 // duplicates.
-                if (AppState.Settings.MailingSettingsList.FirstOrDefault(s => s.SettingsType == ProgramModule.DoctorsNotification) == null)
-                    AppState.Settings.MailingSettingsList.Add(new MailingSettings(ProgramModule.DoctorsNotification));
+                if (AppState.Settings.MailingSettingsList.FirstOrDefault(s => s.SettingsType == ProgramModule.Doctors) == null)
+                    AppState.Settings.MailingSettingsList.Add(new MailingSettings(ProgramModule.Doctors));
 
-                if (AppState.Settings.DocumentSettingsList.FirstOrDefault(s => s.SettingsType == ProgramModule.DoctorsNotification) == null)
-                    AppState.Settings.DocumentSettingsList.Add(new DocumentSettings(ProgramModule.DoctorsNotification));
+                if (AppState.Settings.DocumentSettingsList.FirstOrDefault(s => s.SettingsType == ProgramModule.Doctors) == null)
+                    AppState.Settings.DocumentSettingsList.Add(new DocumentSettings(ProgramModule.Doctors));
 
                 NavigationManager.NavigateTo("/doctors/settings");
             }
@@ -598,7 +599,7 @@ namespace ObbeVia.Shared.Pages.Doctors
 
             // In test mode mails go to the test recipient, so zero KIM doctors does not block
             // sending. At least one pending doctor is always required.
-            if ((_dashboardData.CurrentExams.KimCount == 0 && !(AppState.Settings.MailingSettingsList.FirstOrDefault(m => m.SettingsType == ProgramModule.DoctorsNotification)?.TestMode ?? false)) || _dashboardData.CurrentExams.DoctorsCount == 0)
+            if ((_dashboardData.CurrentExams.KimCount == 0 && !(AppState.Settings.MailingSettingsList.FirstOrDefault(m => m.SettingsType == ProgramModule.Doctors)?.TestMode ?? false)) || _dashboardData.CurrentExams.DoctorsCount == 0)
             {
                 ToastService.ShowToast(new ToastOption
                 {
@@ -751,7 +752,7 @@ namespace ObbeVia.Shared.Pages.Doctors
         private void InitOutputFolderTooltip()
         {
             var folder = AppState.Settings.DocumentSettingsList
-                .FirstOrDefault(d => d.SettingsType == ProgramModule.DoctorsNotification)?.OutputFolder ?? "";
+                .FirstOrDefault(d => d.SettingsType == ProgramModule.Doctors)?.OutputFolder ?? "";
             _outputFolderTooltip = folder;
             // An empty folder setting needs no mapping lookup.
             if (string.IsNullOrWhiteSpace(folder)) return;
@@ -772,7 +773,7 @@ namespace ObbeVia.Shared.Pages.Doctors
         private void OpenOutputFolder(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
         {
             var outputFolder = AppState.Settings.DocumentSettingsList
-                .FirstOrDefault(d => d.SettingsType == ProgramModule.DoctorsNotification)?.OutputFolder ?? "";
+                .FirstOrDefault(d => d.SettingsType == ProgramModule.Doctors)?.OutputFolder ?? "";
 
             if (string.IsNullOrWhiteSpace(outputFolder))
             {

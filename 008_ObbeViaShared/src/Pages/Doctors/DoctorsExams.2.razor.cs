@@ -1,8 +1,5 @@
 using ObbeVia.BO;
 using ObbeVia.BO.Doctors;
-using ObbeVia.BO.Exams;
-using ObbeVia.BO.Send.Kim;
-using ObbeVia.Shared.Classes;
 using ObbeVia.Shared.Pages.Doctors.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -36,8 +33,10 @@ namespace ObbeVia.Shared.Pages.Doctors
         /// Builds the doctor grid and its dialogs. The grid always renders. The KIM search dialog
         /// is in the tree only while it is open. The other dialogs stay mounted and are shown or
         /// hidden through their Visible flag.
+        /// DoctorsExams.razor (which holds the templates) renders the page through this method, so
+        /// the component has one BuildRenderTree, the one generated from the .razor file.
         /// </summary>
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        private void BuildDoctorsExamsPage(RenderTreeBuilder builder)
         {
             // Sequence numbers must be fixed literals, one per call site. The renderer diffs by
             // them, so never compute them or reuse one number at two call sites.

@@ -3,6 +3,7 @@ using Microsoft.JSInterop;
 using ObbeVia.BO;
 using ObbeVia.BO.Common;
 using ObbeVia.BO.Doctors;
+using ObbeVia.Proxy.Extentions;
 using ObbeVia.Shared.Pages.Components;
 using ObbeVia.Shared.Services;
 using Syncfusion.Blazor.Buttons;
@@ -315,7 +316,7 @@ namespace ObbeVia.Shared.Pages.Doctors
                 // Either setting is enough: the mailing mode set to SingleMailListPdf, or the
                 // document output mode set to List, for the Doctors module.
                 return (mailing?.MailSendingMode == MailSendingMode.SingleMailListPdf)
-                    || (document?.OutputMode == DocumentOutputMode.List);
+                    || (document?.OutputMode == DocumentOutputMode.ListExams);
             }
         }
 
@@ -356,7 +357,7 @@ namespace ObbeVia.Shared.Pages.Doctors
                         {
                             // A doctor whose state is already set is still saved, but a notice
                             // explains that the last documented state stays in effect.
-                            if (doctor.SendState != SendStates.None)
+                            if (doctor.SendState != SendStates.NotSending)
                             {
                                 notSendingKeptLastState = true;
                             }
@@ -426,7 +427,7 @@ namespace ObbeVia.Shared.Pages.Doctors
                         }
                         if (!string.IsNullOrEmpty(kimAddress))
                         {
-                            await Proxy.MarkKimAddressInvalidAsync(doctor.NormalizedHash, kimAddress, KimInvalidReason.Unknown, []);
+                            await Proxy.MarkKimAddressInvalidAsync(doctor.NormalizedHash, kimAddress, KimInvalidReason.ManuallyInvalidated, []);
                         }
                         else
                         {

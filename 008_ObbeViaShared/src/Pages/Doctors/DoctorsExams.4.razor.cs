@@ -110,7 +110,7 @@ namespace ObbeVia.Shared.Pages.Doctors
 				// One distinct target channel gives a specific wording; several targets (some
 				// doctors by letter, some by KIM) fall back to a generic phrase.
 				_sendImportMixedTarget   = targets.Count == 1
-					? (targets[0] == SendStates.Post ? "ebenfalls per Brief" : "ebenfalls per KIM-Mail")
+					? (targets[0] == SendStates.Printing ? "ebenfalls per Brief" : "ebenfalls per KIM-Mail")
 					: "über den jetzt gewählten Weg";
 				_showSendImportDialog      = false;
 				_showSendImportMixedDialog = true;
@@ -130,7 +130,7 @@ namespace ObbeVia.Shared.Pages.Doctors
 			// Forced print wins over a present KIM address; an empty or null address always yields
 			// Post.
 			return _sendImportForcePrint || string.IsNullOrEmpty(doctor.KimAddress)
-				? SendStates.Post : SendStates.Mail;
+				? SendStates.Printing : SendStates.Mailing;
 		}
 
 		private async Task OnSendImportMixedConfirm()
@@ -165,7 +165,7 @@ namespace ObbeVia.Shared.Pages.Doctors
 
 				// KIM ohne sonstige Ursache = keine KIM-Adresse hinterlegt:
 				// der Druck wurde dann (im Gegensatz zum bewussten Postversand) automatisch zugewiesen
-				if (!_sendImportForcePrint && targetChannel == SendStates.Post)
+				if (!_sendImportForcePrint && targetChannel == SendStates.Printing)
 					mailFallbackToPost = true;
 
 				// force=true: Die Versandart-Abfrage (Warnung „Aktuell eingestellte Versandart“)

@@ -13,7 +13,7 @@ using System.Reflection;
 
 namespace ObbeVia.Shared.Pages.Doctors;
 
-[Route("/doctors/exams")]
+// The route "/doctors/exams" is declared once, by @page in DoctorsExams.razor.
 public partial class DoctorsExams : ComponentBase, IAsyncDisposable
 {
     #region Properties
@@ -146,7 +146,7 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
             doctor.SendCsvImportIds = doctor.SendCsvImportIds.Append(csvImportId).ToArray();
         // The doctor's whole send state is overwritten here, not just this import, so every import
         // queued for the doctor goes out in the same run, post or secure mail.
-        doctor.SendState = perPost ? SendStates.PrintScheduled : SendStates.MailScheduled;
+        doctor.SendState = perPost ? SendStates.Printing : SendStates.Mailing;
 
         try
         {
@@ -186,12 +186,12 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
             // only go out by post. Non-scheduled states fall back to PendingSendState.
             var pendingState = doctor.SendState switch
             {
-                SendStates.OnlineError or SendStates.MailAddressFailed => SendStates.PrintScheduled,
-                SendStates.MailScheduled or SendStates.PrintScheduled => doctor.SendState,
+                SendStates.FailedMail or SendStates.ReturnedMail => SendStates.Printing,
+                SendStates.Mailing or SendStates.Printing => doctor.SendState,
                 _ => doctor.PendingSendState
             };
             // Casting to int indexes SendStateIcons, so the enum order must match the array order
-            // (NotSent = 0 … PrintScheduled = 7). A value past 7 would throw.
+            // (NotSending = 0 … Printing = 7). A value past 7 would throw.
             return (SendStateIcons[(int)pendingState], pendingState.ToDisplayString());
         }
 
@@ -202,7 +202,7 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
         // sent.
         return latestLog is not null
             ? (SendStateIcons[(int)latestLog.SendState], latestLog.SendState.ToDisplayString(latestLog))
-            : ("fa-ban red", SendStates.NotSent.ToDisplayString()); // Untersuchung ohne passenden SendLog-Import
+            : ("fa-ban red", SendStates.NotSending.ToDisplayString()); // Untersuchung ohne passenden SendLog-Import
     }
 
     /// <summary>
@@ -211,8 +211,8 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
     private (string Icon, string Tooltip) GetDoctorStatusIcon(Doctor doctor)
     {
         var state = doctor.SendState;
-        // NotSent gets its red icon here, because the icon table entry for NotSent has no colour.
-        return state is SendStates.NotSent
+        // NotSending gets its red icon here, because the icon table entry for NotSending has no colour.
+        return state is SendStates.NotSending
             ? ("fa-ban red", state.ToDisplayString())
             : (SendStateIcons[(int)state], state.ToDisplayString());
     }
@@ -224,13 +224,13 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
 
         var latestLog = group.SendLogs.OrderByDescending(l => l.SendDateTime ?? DateTime.MinValue).FirstOrDefault();
 
-        // States with no case of their own, such as MailScheduled, PrintScheduled, NotSent or a
+        // States with no case of their own, such as Mailing, Printing, NotSending or a
         // missing log, show as "nicht versendet". They are not marked as an error.
         return latestLog?.SendState switch
         {
-            SendStates.OnlineError => ("Fehlgeschlagen", "badge-status-error"),
-            SendStates.MailAddressFailed or SendStates.PrintError => ("Unzustellbar", "badge-status-error"),
-            SendStates.MailSent or SendStates.PrintSent => ("Versendet", "badge-status-done"),
+            SendStates.FailedMail => ("Fehlgeschlagen", "badge-status-error"),
+            SendStates.ReturnedMail or SendStates.ReturnedPrint => ("Unzustellbar", "badge-status-error"),
+            SendStates.Mailed or SendStates.Printed => ("Versendet", "badge-status-done"),
             _ => ("nicht versendet", "badge-status-open")
         };
     }
@@ -250,10 +250,10 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
 
         return doctor.MailSendingMode switch
         {
-            MailSendingMode.OneMailOnePdf => "eine Mail, eine PDF",
-            MailSendingMode.OneMailManyPdf => "eine Mail, mehrere PDF",
-            MailSendingMode.ManyMails => "mehrere Mails",
-            MailSendingMode.OneMailOnePdfWithList => "eine Mail, Listen-PDF",
+            MailSendingMode.SingleMailSinglePdf => "eine Mail, eine PDF",
+            MailSendingMode.SingleMailMultiplePdfs => "eine Mail, mehrere PDF",
+            MailSendingMode.MultipleMails => "mehrere Mails",
+            MailSendingMode.SingleMailListPdf => "eine Mail, Listen-PDF",
             _ => "Standard"
         };
     }
@@ -295,8 +295,8 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
             doctor.KimAddressFailureReason = null;
             // Only a doctor who is unsent or scheduled for post is switched to secure mail.
             // Doctors with a sent, failed or mail-scheduled state keep their state.
-            if (doctor.SendState is SendStates.NotSent or SendStates.PrintScheduled)
-                doctor.SendState = SendStates.MailScheduled;
+            if (doctor.SendState is SendStates.NotSending or SendStates.Printing)
+                doctor.SendState = SendStates.Mailing;
         }
 
         // Blank BSNR/LANR values in the result never overwrite stored values.
@@ -358,14 +358,14 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
     // State icons
     public string[] SendStateIcons =
     [
-        "fa-ban",                                                          // NotSent
-        "fa-envelope red",                                                 // OnlineError
-        "fa-envelope red",                                                 // MailAddressFailed
-        "fa-print red",                                                    // PrintError
-        "fa-envelope-circle-check green",                                  // MailSent
-        "fa-print green",                                                  // PrintSent
-        "fa-envelope grey",                                                // MailScheduled
-        "fa-print grey"                                                    // PrintScheduled
+        "fa-ban",                                                          // NotSending
+        "fa-envelope red",                                                 // FailedMail
+        "fa-envelope red",                                                 // ReturnedMail
+        "fa-print red",                                                    // ReturnedPrint
+        "fa-envelope-circle-check green",                                  // Mailed
+        "fa-print green",                                                  // Printed
+        "fa-envelope grey",                                                // Mailing
+        "fa-print grey"                                                    // Printing
     ];
 
     private List<object> contextMenu = [];
@@ -481,13 +481,15 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
         public IObbeViaProxy Proxy { get; set; } = proxy;
         public ToastService ToastService { get; set; } = toastService;
 
-        public override async Task<object> ReadAsync(DataManagerRequest dm, string? key = null)
-        {
-            // The whole doctor list is loaded on every read. The paging, sorting and filtering in
-            // dm are ignored here.
-            var doctors = await Proxy.GetDoctorsAsync();
-            return doctors;
-        }
+        // Older ReadAsync, left out: the one in DoctorsExams.6.razor.cs (search, sort, filter,
+        // paging and the load-failure toast) is the one built.
+        //public override async Task<object> ReadAsync(DataManagerRequest dm, string? key = null)
+        //{
+        //    // The whole doctor list is loaded on every read. The paging, sorting and filtering in
+        //    // dm are ignored here.
+        //    var doctors = await Proxy.GetDoctorsAsync();
+        //    return doctors;
+        //}
 
         public override async Task<object> UpdateAsync(Syncfusion.Blazor.DataManager DataManager, object Value, string KeyField, string Key)
         {

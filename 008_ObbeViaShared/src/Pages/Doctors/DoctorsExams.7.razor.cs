@@ -1,13 +1,8 @@
-using Blazilla;
 using FluentValidation;
 using ObbeVia.BO.Doctors;
-using ObbeVia.BO.Docuware;
-using ObbeVia.BO.Process;
 using ObbeVia.Interfaces;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Authorization;
-using ObbeVia.Shared.Forms.Process;
-using ObbeVia.Shared.Services.UserSettingsState;
+using Microsoft.AspNetCore.Components.Rendering;
 using System.Net.Mail;
 using Syncfusion.Blazor.Data;
 using Syncfusion.Blazor.Grids;
@@ -16,18 +11,15 @@ using Syncfusion.Blazor.Notifications;
 using static Microsoft.AspNetCore.Components.Web.RenderMode;
 using Syncfusion.Blazor.Navigations;
 using Syncfusion.Blazor.Calendars;
-using static ObbeVia.BO.Overview.Config;
-using static ObbeVia.BO.Overview.FilterOptions;
 using Syncfusion.Blazor.DropDowns;
 using ContextMenuItem = Syncfusion.Blazor.Navigations.ContextMenuItem;
 using Syncfusion.Blazor.RichTextEditor;
 using System.Linq.Expressions;
 using Syncfusion.Blazor.DocumentEditor;
-using static ObbeVia.BO.ApplicationUserPublic;
 
 namespace ObbeVia.Shared.Pages.Doctors
 {
-    [Route("/doctors/exams")]
+    // The route "/doctors/exams" is declared once, by @page in DoctorsExams.razor.
     public partial class DoctorsExams : ComponentBase, IAsyncDisposable
     {
         private RenderFragment AliasAddressesDetail(Doctor doctor) => builder =>
@@ -92,11 +84,97 @@ namespace ObbeVia.Shared.Pages.Doctors
         private RenderFragment<object> DoctorTypeTemplate => context => builder =>
         {
             // The template receives an untyped row. A missing or non-Doctor row is labelled
-            // "Facharzt", as is every type other than GeneralPractitioner.
+            // "Facharzt", as is every type other than Hausarzt.
             var doctor = context as Doctor;
             builder.OpenElement(0, "span");
-            builder.AddContent(1, doctor != null && doctor.Type == DoctorType.GeneralPractitioner ? "Hausarzt" : "Facharzt");
+            builder.AddContent(1, doctor != null && doctor.Type == DoctorType.Hausarzt ? "Hausarzt" : "Facharzt");
             builder.CloseElement();
         };
+
+        /// <summary>
+        /// Detail row of the doctor grid (DoctorsExams.2): the imports and alias tabs of
+        /// normalGridTemplate in DoctorsExams.razor.
+        /// </summary>
+        private void BuildDetailTemplate(RenderTreeBuilder builder, object context)
+        {
+            builder.AddContent(0, normalGridTemplate(context));
+        }
+
+        /// <summary>
+        /// Cell of the "Typ" column (DoctorsExams.2): Hausarzt or Facharzt, as DoctorTypeTemplate renders it.
+        /// </summary>
+        private void BuildTypeTemplate(RenderTreeBuilder builder, object context)
+        {
+            builder.AddContent(0, DoctorTypeTemplate(context));
+        }
+
+        /// <summary>
+        /// Columns of the alias grid in AliasGridContent: the address and identifier columns of the doctor grid.
+        /// </summary>
+        private void AliasColumns(RenderTreeBuilder builder)
+        {
+            BuildDoctorAddressColumns(builder);
+        }
+
+        /// <summary>
+        /// "Nicht verschicken" (datanormalGridTemplate): wie der Kontextmenüpunkt "nicht verschicken",
+        /// für den ausgewählten Arzt.
+        /// </summary>
+        private async Task OnCancelDoctorSend(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
+        {
+            if (_selectedDoctor is not { } doctor)
+            {
+                return;
+            }
+
+            if (!doctor.TryMarkNotSending(id => _csvImportsLookup.GetValueOrDefault(id)?.ImportDateTime))
+            {
+                ToastService.ShowToast(new ToastOption
+                {
+                    Type = ToastType.Info,
+                    Title = "Kein offener Versand",
+                    Content = "Für diesen Arzt liegt kein zu versendender Import vor –<br/>der Status wurde nicht auf \"nicht versenden\" geändert."
+                });
+                return;
+            }
+
+            await Proxy.UpdateDoctorAsync(doctor, "", true);
+            _pendingSelectionHash = doctor.NormalizedHash;
+            await _grid!.Refresh(false);
+        }
+
+        /// <summary>
+        /// "Erneut versenden" (datanormalGridTemplate): merkt den neuesten Import des ausgewählten
+        /// Arztes zum erneuten Versand vor (KIM- oder Druck-/Postlauf), wie OnResendImport.
+        /// </summary>
+        private async Task OnResendDoctor(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
+        {
+            if (_selectedDoctor is not { } doctor)
+            {
+                return;
+            }
+
+            if (GetNewestImportId(doctor) is not int csvImportId)
+            {
+                ShowNoImportToast();
+                return;
+            }
+
+            await OnResendImport(doctor, csvImportId);
+        }
+
+        /// <summary>
+        /// "Brief" (datanormalGridTemplate): öffnet für den ausgewählten Arzt den Dialog
+        /// "Importe (erneut) per Brief versenden".
+        /// </summary>
+        private void OnOpenCorrespondence(Microsoft.AspNetCore.Components.Web.MouseEventArgs args)
+        {
+            if (_selectedDoctor is not { } doctor)
+            {
+                return;
+            }
+
+            OpenSendImportDialog([doctor], forcePrint: true);
+        }
     }
 }

@@ -1,15 +1,11 @@
-using Blazilla;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using ObbeVia.BO.Doctors;
-using ObbeVia.BO.Exams;
 using ObbeVia.Interfaces;
 using ObbeVia.Proxy;
 using ObbeVia.Proxy.Extentions;
-using ObbeVia.Shared.Components;
-using ObbeVia.Shared.HubConnections;
 using ObbeVia.Shared.Services;
 using ObbeVia.Shared.Validators;
 using Syncfusion.Blazor.Data;
@@ -17,22 +13,16 @@ using Syncfusion.Blazor.DropDowns;
 using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Notifications;
-using NotificationMessage = ObbeVia.BO.Notifications.Message;
 using System.Text.Json;
-using ObbeVia.Models;
 using Syncfusion.Blazor.RichTextEditor;
 using System.Linq.Expressions;
 using SelectionType = Syncfusion.Blazor.Grids.SelectionType;
 using Syncfusion.Blazor.SplitButtons;
 using Syncfusion.Blazor.Navigations;
-using ObbeVia.BO.Doctors.Lookups;
-using ObbeVia.BO.Exams.Lookups;
-using ObbeVia.BO.Notes;
-using ObbeVia.BO.Studies;
 
 namespace ObbeVia.Shared.Pages.Doctors;
 
-[Route("/doctors/exams")]
+// The route "/doctors/exams" is declared once, by @page in DoctorsExams.razor.
 public partial class DoctorsExams : ComponentBase, IAsyncDisposable
 {
     /// <summary>
@@ -119,22 +109,24 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
     /// <summary>
     /// Names here must match the text the click handler compares against; the plain "Search" entry
     /// is the grid's built-in search box, not a custom item.
+    /// OnInitializedAsync (DoctorsExams.3) replaces this list with the page's toolbar before the
+    /// first render; the entries below are Syncfusion ItemModels standing where Segno toolbar items stood.
     /// </summary>
     public List<Object> ToolbarItems = new List<Object>()
     {
-        new Segno.Toolbar.CustomToolbarItem("Send Import", "fa-solid fa-envelope", "segno-icon-green"),
-        new Segno.Toolbar.CustomToolbarItem("KIM Search", "fa-solid fa-address-card", "segno-icon-pink", new(){IconSize = "16px", Color = "white"}),
-        new Segno.Toolbar.CustomToolbarItem("Batch Completed", "fa-solid fa-check", "segno-icon-blue"),
-        new Segno.Toolbar.CustomToolbarItem("Add Doctor", "fa-solid fa-plus", "segno-icon-pink"),
-        new Segno.Toolbar.CustomToolbarItem("Edit Doctor", "fa-solid fa-pencil", "segno-icon-blue"),
-        new Segno.Toolbar.CustomToolbarItem("Save Radiologist", "fa-solid fa-user-doctor", "segno-icon-pink"),
-        new Segno.Toolbar.CustomToolbarItem("Save Staff", "fa-solid fa-user-nurse", "segno-icon-pink"),
-        new Segno.Toolbar.CustomToolbarItem("Exam Search", "fa-solid fa-magnifying-glass", "segno-icon-pink"),
-        new Segno.Toolbar.CustomToolbarItem("Clear Search", "fa-solid fa-eraser", "segno-icon-yellow"),
-        new Segno.Toolbar.CustomToolbarItem("Record Send Import", "fa-solid fa-keyboard", "segno-icon-pink"),
+        new ItemModel { Text = "Send Import", PrefixIcon = "fa-solid fa-envelope", CssClass = "segno-icon-green" },
+        new ItemModel { Text = "KIM Search", PrefixIcon = "fa-solid fa-address-card", CssClass = "segno-icon-pink" },
+        new ItemModel { Text = "Batch Completed", PrefixIcon = "fa-solid fa-check", CssClass = "segno-icon-blue" },
+        new ItemModel { Text = "Add Doctor", PrefixIcon = "fa-solid fa-plus", CssClass = "segno-icon-pink" },
+        new ItemModel { Text = "Edit Doctor", PrefixIcon = "fa-solid fa-pencil", CssClass = "segno-icon-blue" },
+        new ItemModel { Text = "Save Radiologist", PrefixIcon = "fa-solid fa-user-doctor", CssClass = "segno-icon-pink" },
+        new ItemModel { Text = "Save Staff", PrefixIcon = "fa-solid fa-user-nurse", CssClass = "segno-icon-pink" },
+        new ItemModel { Text = "Exam Search", PrefixIcon = "fa-solid fa-magnifying-glass", CssClass = "segno-icon-pink" },
+        new ItemModel { Text = "Clear Search", PrefixIcon = "fa-solid fa-eraser", CssClass = "segno-icon-yellow" },
+        new ItemModel { Text = "Record Send Import", PrefixIcon = "fa-solid fa-keyboard", CssClass = "segno-icon-pink" },
         "Search",
-        new Segno.Toolbar.CustomToolbarItem("Clear Sorting", "fa-solid fa-arrows-down-to-line", "segno-icon-blue"),
-        new Segno.Toolbar.CustomToolbarItem("Select All Info", "fa-solid fa-circle-question", "segno-icon-blue"),
+        new ItemModel { Text = "Clear Sorting", PrefixIcon = "fa-solid fa-arrows-down-to-line", CssClass = "segno-icon-blue" },
+        new ItemModel { Text = "Select All Info", PrefixIcon = "fa-solid fa-circle-question", CssClass = "segno-icon-blue" },
     };
 
     // One-at-a-time removal of an email address (alias) from its doctor record.

@@ -6,6 +6,7 @@ using ObbeVia.BO;
 using ObbeVia.BO.Common;
 using ObbeVia.BO.Healthy;
 using ObbeVia.Interfaces;
+using ObbeVia.Proxy.Extentions;
 using ObbeVia.Shared.SettingsComponents.Common;
 using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.Popups;
@@ -84,7 +85,7 @@ namespace ObbeVia.Shared.Pages.Healthy
         /// Non-null from the start, so the first render before the proxy answers reads the counts
         /// through ?. and shows them empty.
         /// </summary>
-        private DashboardData _dashboardData = new();
+        private ObbeVia.BO.Healthy.DashboardData _dashboardData = new();
 
         private bool _healthyNotificationsLicenseValid = false;
         private bool _healthyNotificationsDemoLicense = false;
@@ -552,7 +553,7 @@ namespace ObbeVia.Shared.Pages.Healthy
 
             // Only OAuth accounts are checked. With user name and password, status stays null and
             // no hint is shown.
-            if (imap is not null && imap.AuthMode == MailAuthMode.OAuth)
+            if (imap is not null && imap.AuthMode == MailAuthMode.OAuth2Microsoft)
             {
                 // Falls back to the account name stored in the settings when the status carries
                 // none.
@@ -562,7 +563,7 @@ namespace ObbeVia.Shared.Pages.Healthy
             }
 
             // SMTP zusätzlich prüfen, falls IMAP keine erneute Anmeldung verlangt und SMTP eine eigene OAuth-Anmeldung nutzt.
-            if (status?.ReauthRequired != true && smtp is not null && !smtp.UseImapLogin && smtp.AuthMode == MailAuthMode.OAuth)
+            if (status?.ReauthRequired != true && smtp is not null && !smtp.UseImapLogin && smtp.AuthMode == MailAuthMode.OAuth2Microsoft)
             {
                 // SMTP is queried only when IMAP needs no re-sign-in and SMTP has its own OAuth
                 // login. Its status replaces the IMAP one only when it requires a re-sign-in, so
@@ -606,7 +607,7 @@ namespace ObbeVia.Shared.Pages.Healthy
         {
             // Only a completed sign-in with an account id is handled. Any other state leaves the
             // settings and the hint unchanged.
-            if (status.State == OAuthDeviceCodeState.Completed && !string.IsNullOrEmpty(status.HomeAccountId))
+            if (status.State == OAuthDeviceCodeState.Succeeded && !string.IsNullOrEmpty(status.HomeAccountId))
             {
                 // Konto für IMAP und SMTP (falls OAuth) speichern, damit die Benutzerin nicht in die Einstellungen muss.
                 ImapSettings? imap = AppState.Settings?.ImapSettingsList?.FirstOrDefault(s => s.SettingsType == ProgramModule.Healthy);
@@ -614,13 +615,13 @@ namespace ObbeVia.Shared.Pages.Healthy
                 bool changed = false;
                 // An entry is changed only if it uses OAuth and points at a different account. If
                 // the ids already match, changed stays false and nothing is saved.
-                if (imap is not null && imap.AuthMode == MailAuthMode.OAuth && imap.OAuthHomeAccountId != status.HomeAccountId)
+                if (imap is not null && imap.AuthMode == MailAuthMode.OAuth2Microsoft && imap.OAuthHomeAccountId != status.HomeAccountId)
                 {
                     imap.OAuthHomeAccountId = status.HomeAccountId;
                     imap.OAuthAccountName = status.AccountName;
                     changed = true;
                 }
-                if (smtp is not null && smtp.AuthMode == MailAuthMode.OAuth && smtp.OAuthHomeAccountId != status.HomeAccountId)
+                if (smtp is not null && smtp.AuthMode == MailAuthMode.OAuth2Microsoft && smtp.OAuthHomeAccountId != status.HomeAccountId)
                 {
                     smtp.OAuthHomeAccountId = status.HomeAccountId;
                     smtp.OAuthAccountName = status.AccountName;
@@ -639,12 +640,12 @@ namespace ObbeVia.Shared.Pages.Healthy
                         Settings? latest = await ObbeVia.Shared.Services.SettingsClientHelper.LoadFromServerAsync(Proxy, AppState);
                         if (latest is not null)
                         {
-                            foreach (ImapSettings i in latest.ImapSettingsList.Where(s => s.SettingsType == ProgramModule.Healthy && s.AuthMode == MailAuthMode.OAuth))
+                            foreach (ImapSettings i in latest.ImapSettingsList.Where(s => s.SettingsType == ProgramModule.Healthy && s.AuthMode == MailAuthMode.OAuth2Microsoft))
                             {
                                 i.OAuthHomeAccountId = status.HomeAccountId;
                                 i.OAuthAccountName = status.AccountName;
                             }
-                            foreach (SmtpSettings s in latest.SmtpSettingsList.Where(s => s.SettingsType == ProgramModule.Healthy && s.AuthMode == MailAuthMode.OAuth))
+                            foreach (SmtpSettings s in latest.SmtpSettingsList.Where(s => s.SettingsType == ProgramModule.Healthy && s.AuthMode == MailAuthMode.OAuth2Microsoft))
                             {
                                 s.OAuthHomeAccountId = status.HomeAccountId;
                                 s.OAuthAccountName = status.AccountName;

@@ -6,10 +6,10 @@ using System.Linq.Expressions;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Blazilla;
 using ObbeVia.BO;
 using ObbeVia.BO.Common;
 using ObbeVia.Interfaces;
+using ObbeVia.Proxy.Extentions;
 using ObbeVia.Shared.Pages.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -1027,9 +1027,9 @@ namespace ObbeVia.Shared.Pages.Healthy
                 _resendCancelText = "Nein";
             }
 
-            // The hint depends on the state before the change. NoSending wins over the
+            // The hint depends on the state before the change. NotSending wins over the
             // already-sent check, and otherwise the hint is empty and is not rendered.
-            _resendHint = exam.SendState == SendStates.NoSending
+            _resendHint = exam.SendState == SendStates.NotSending
                 ? "Diese Benachrichtigung ist derzeit vom Versand ausgenommen."
                 : exam.IsSent() || exam.IsPrinted()
                     ? "Diese Benachrichtigung wurde bereits verschickt - sie würde erneut ausgesendet."
@@ -1111,13 +1111,13 @@ namespace ObbeVia.Shared.Pages.Healthy
 
         private void OnResendDialogConfirm()
         {
-            // The radio values map to states: "Mailing" becomes Scheduled and "Printing" becomes
-            // Printed. ResendChoiceNone, or any other value, gives null, which the caller treats
+            // The radio values map to states: "Mailing" becomes Mailing and "Printing" becomes
+            // Printing (both pending, as the BL's mail and print runs pick them up). ResendChoiceNone, or any other value, gives null, which the caller treats
             // like a cancel.
             SendStates? choice = _resendChoice switch
             {
-                "Mailing" => SendStates.Scheduled,
-                "Printing" => SendStates.Printed,
+                "Mailing" => SendStates.Mailing,
+                "Printing" => SendStates.Printing,
                 _ => null,
             };
 
@@ -1506,7 +1506,7 @@ namespace ObbeVia.Shared.Pages.Healthy
                         exam.SendState = exam.SendLogs?
                             .OrderByDescending(log => log.SendDateTime ?? DateTime.MinValue)
                             .ThenByDescending(log => log.SendLogID)
-                            .FirstOrDefault()?.SendState ?? SendStates.NoSending;
+                            .FirstOrDefault()?.SendState ?? SendStates.NotSending;
 
                         // Updates run one at a time without a try. A failure stops the loop, so
                         // earlier exams stay changed and later ones do not.
@@ -1524,7 +1524,7 @@ namespace ObbeVia.Shared.Pages.Healthy
                         // warning toast is shown after the loop.
                         if (!string.IsNullOrEmpty(exam.Email))
                         {
-                            exam.SendState = SendStates.Scheduled;
+                            exam.SendState = SendStates.Mailing;
                             await Proxy.UpdateExamsAsync(exam);
                         }
                         else
@@ -1540,7 +1540,7 @@ namespace ObbeVia.Shared.Pages.Healthy
 
                     foreach (var exam in selected)
                     {
-                        exam.SendState = SendStates.Printed;
+                        exam.SendState = SendStates.Printing;
                         await Proxy.UpdateExamsAsync(exam);
                     }
 
@@ -1551,7 +1551,7 @@ namespace ObbeVia.Shared.Pages.Healthy
 
                     foreach (var exam in selected)
                     {
-                        exam.SendState = SendStates.SendFailure;
+                        exam.SendState = SendStates.ReturnedPrint;
 
                         // The newest log is chosen by date, with undated logs last and ties broken
                         // by the higher SendLogID, the same order that NotSending uses.
@@ -1561,10 +1561,10 @@ namespace ObbeVia.Shared.Pages.Healthy
                             .FirstOrDefault();
 
                         // Only a newest log that records a successful print is rewritten as a
-                        // failure. The exam itself is set to SendFailure in every case.
-                        if (log != null && log.SendState == SendStates.PrintingSuccess)
+                        // failure. The exam itself is set to ReturnedPrint in every case.
+                        if (log != null && log.SendState == SendStates.Printed)
                         {
-                            log.SendState = SendStates.SendFailure;
+                            log.SendState = SendStates.ReturnedPrint;
                             log.FailureDate = DateTime.Now;
                             log.FailureReason = "Brief unzustellbar";
                         }
@@ -1636,7 +1636,7 @@ namespace ObbeVia.Shared.Pages.Healthy
                         exam.SendState = exam.SendLogs?
                             .OrderByDescending(log => log.SendDateTime ?? DateTime.MinValue)
                             .ThenByDescending(log => log.SendLogID)
-                            .FirstOrDefault()?.SendState ?? SendStates.NoSending;
+                            .FirstOrDefault()?.SendState ?? SendStates.NotSending;
 
                         await Proxy.UpdateExamsAsync(exam);
                     }
@@ -1652,7 +1652,7 @@ namespace ObbeVia.Shared.Pages.Healthy
                         // shown after the loop.
                         if (!string.IsNullOrEmpty(exam.Email))
                         {
-                            exam.SendState = SendStates.Scheduled;
+                            exam.SendState = SendStates.Mailing;
                             await Proxy.UpdateExamsAsync(exam);
                         }
                         else
@@ -1668,7 +1668,7 @@ namespace ObbeVia.Shared.Pages.Healthy
 
                     foreach (var exam in selected)
                     {
-                        exam.SendState = SendStates.Printed;
+                        exam.SendState = SendStates.Printing;
                         await Proxy.UpdateExamsAsync(exam);
                     }
 
@@ -1679,7 +1679,7 @@ namespace ObbeVia.Shared.Pages.Healthy
 
                     foreach (var exam in selected)
                     {
-                        exam.SendState = SendStates.SendFailure;
+                        exam.SendState = SendStates.ReturnedPrint;
 
                         SendLog log = exam.SendLogs?
                             .OrderByDescending(log => log.SendDateTime ?? DateTime.MinValue)
@@ -1687,10 +1687,10 @@ namespace ObbeVia.Shared.Pages.Healthy
                             .FirstOrDefault();
 
                         // Only a newest log that records a successful print is rewritten. The exam
-                        // is set to SendFailure in every case.
-                        if (log != null && log.SendState == SendStates.PrintingSuccess)
+                        // is set to ReturnedPrint in every case.
+                        if (log != null && log.SendState == SendStates.Printed)
                         {
-                            log.SendState = SendStates.SendFailure;
+                            log.SendState = SendStates.ReturnedPrint;
                             log.FailureDate = DateTime.Now;
                             log.FailureReason = "Brief unzustellbar";
                         }

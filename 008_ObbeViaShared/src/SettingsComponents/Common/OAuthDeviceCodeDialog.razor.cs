@@ -259,7 +259,7 @@ namespace ObbeVia.Shared.SettingsComponents.Common
             OAuthDeviceCodeState.Succeeded => $"Anmeldung erfolgreich für {_accountName}.",
             OAuthDeviceCodeState.Expired => "Der Code ist abgelaufen. Bitte versuchen Sie es erneut.",
             OAuthDeviceCodeState.Failed => $"Die Anmeldung ist fehlgeschlagen: {_errorMessage}",
-            OAuthDeviceCodeState.Cancelled => "Die Anmeldung wurde abgebrochen.",
+            OAuthDeviceCodeState.Canceled => "Die Anmeldung wurde abgebrochen.",
             _ => string.IsNullOrEmpty(_userCode) ? "Anmeldung wird vorbereitet..." : "Warte auf Ihre Anmeldung im Browser..."
         };
 

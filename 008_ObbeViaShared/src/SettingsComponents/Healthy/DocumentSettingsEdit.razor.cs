@@ -187,14 +187,14 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
         List<DropDownListModel> sortings = new List<DropDownListModel>
         {
             new DropDownListModel() { Text = "keine Sortierung", ValueEnum = DocumentSorting.None },
-            new DropDownListModel() { Text = "PLZ, Nachname, Vorname", ValueEnum = DocumentSorting.ZipCodeName },
-            new DropDownListModel() { Text = "Nachname, Vorname", ValueEnum = DocumentSorting.NameOnly },
+            new DropDownListModel() { Text = "PLZ, Nachname, Vorname", ValueEnum = DocumentSorting.PlzNachnameVorname },
+            new DropDownListModel() { Text = "Nachname, Vorname", ValueEnum = DocumentSorting.NachnameVorname },
         };
 
         private List<DropDownListModel> _outputModes = new List<DropDownListModel>
         {
-            new DropDownListModel() { Text = "Arzt erhält für jede Untersuchung eine einzelne PDF-Seite", ValueEnum = DocumentOutputMode.PerParticipant },
-            new DropDownListModel() { Text = "Arzt erhält ein Anschreiben mit einer Tabelle aller Untersuchungen", ValueEnum = DocumentOutputMode.PerDoctorWithTable },
+            new DropDownListModel() { Text = "Arzt erhält für jede Untersuchung eine einzelne PDF-Seite", ValueEnum = DocumentOutputMode.SingleExams },
+            new DropDownListModel() { Text = "Arzt erhält ein Anschreiben mit einer Tabelle aller Untersuchungen", ValueEnum = DocumentOutputMode.ListExams },
         };
 
         /// <summary>
@@ -263,15 +263,15 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
         /// oder der Arzt-Mailversand die Liste verschickt.
         /// </summary>
         private bool ListPdfRequired =>
-            DocumentSettings.OutputMode == DocumentOutputMode.PerDoctorWithTable
-            || DoctorsMailing?.MailSendingMode == MailSendingMode.ListPdf;
+            DocumentSettings.OutputMode == DocumentOutputMode.ListExams
+            || DoctorsMailing?.MailSendingMode == MailSendingMode.SingleMailListPdf;
 
         /// <summary>
         /// This is the first mailing setting of the doctors module. null when there is none or no
         /// settings are present.
         /// </summary>
         private MailingSettings DoctorsMailing =>
-            Settings?.MailingSettingsList?.FirstOrDefault(m => m.SettingsType == ProgramModule.AERZTE);
+            Settings?.MailingSettingsList?.FirstOrDefault(m => m.SettingsType == ProgramModule.Doctors);
 
         private string _busyText = "";
 
@@ -361,8 +361,8 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             settings.FontFamilies = _fontFamilies;
             var addressZoneItem = ImportType switch
             {
-                ProgramModule.AUFFAELLIG => "auffällig",
-                ProgramModule.AERZTE => "Ärzte",
+                ProgramModule.Abnormal => "auffällig",
+                ProgramModule.Doctors => "Ärzte",
                 _ => "unauffällig"
             };
             // The inserted text is the module name itself, without braces.
@@ -375,13 +375,13 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
                 _tooltipList[2] = new TooltipModel() { ID = "outputpath", Name = "Ausgabepfad", Description = "Geben Sie hier den Netzwerkpfad an, auf dem der Server die Druckdokumente entweder als PDF und/oder als CSV-Datei speichern soll. Das Netzlaufwerk muss sowohl vom Client, als auch vom Server aus erreichbar sein." };
             }
 
-            if (ImportType == ProgramModule.AERZTE)
+            if (ImportType == ProgramModule.Doctors)
             {
                 // Einstellungen ohne Angabe (älter als dieses Feature) entsprechen dem bisherigen
                 // Verhalten: eine Seite je Teilnehmerin.
-                if (DocumentSettings.OutputMode == DocumentOutputMode.Unknown)
+                if (DocumentSettings.OutputMode == DocumentOutputMode.NeverList)
                 {
-                    DocumentSettings!.OutputMode = DocumentOutputMode.PerParticipant;
+                    DocumentSettings!.OutputMode = DocumentOutputMode.SingleExams;
                 }
 
                 _tooltipList.Add(new TooltipModel() { ID = "outputmode", Name = "Druckmodus", Description = "Legen Sie fest, wie Druck-PDFs für Ärzte erstellt werden: als einzelne Seite pro Teilnehmerin oder als Anschreiben mit einer Tabelle aller Teilnehmerinnen pro Arzt. Für das Anschreiben mit Tabelle wird zusätzlich die Listen-PDF-Vorlage benötigt." });
@@ -391,7 +391,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
 
             // The field list depends on the module and on the configured screening system. If no
             // branch matches, the default list above stays in place.
-            if (ImportType == ProgramModule.AERZTE && AppState.Settings.DatabaseSettings.ScreeningSystem == "MammaSoft")
+            if (ImportType == ProgramModule.Doctors && AppState.Settings.DatabaseSettings.ScreeningSystem == "MammaSoft")
             {
                 _mergeFieldItems =
                 [
@@ -425,7 +425,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
                     "MEName"
                 ];
             }
-            else if (ImportType == ProgramModule.AERZTE && AppState.Settings.DatabaseSettings.ScreeningSystem == "QuadeNo")
+            else if (ImportType == ProgramModule.Doctors && AppState.Settings.DatabaseSettings.ScreeningSystem == "QuadeNo")
             {
                 _mergeFieldItems =
                 [
@@ -982,7 +982,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
         {
             // Outside the doctors module there is nothing to replace. Returning true then marks
             // the scan as done.
-            if (DocEditorRef?.DocumentEditor is not { } ed || ImportType != ProgramModule.AERZTE)
+            if (DocEditorRef?.DocumentEditor is not { } ed || ImportType != ProgramModule.Doctors)
             {
                 return true;
             }
@@ -1268,13 +1268,13 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             switch (args.Item.Id)
             {
                 case "Seitentrenner":
-                    await InsertEPostFieldRoundtripAsync(EPostFieldType.Separator);
+                    await InsertEPostFieldRoundtripAsync(EPostFieldType.Seitentrenner);
                     break;
                 case "Absender":
-                    await InsertEPostFieldRoundtripAsync(EPostFieldType.Sender);
+                    await InsertEPostFieldRoundtripAsync(EPostFieldType.Absender);
                     break;
                 case "Empfaenger":
-                    await InsertEPostFieldRoundtripAsync(EPostFieldType.Recipient);
+                    await InsertEPostFieldRoundtripAsync(EPostFieldType.Empfaenger);
                     break;
             }
         }
@@ -1284,10 +1284,10 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             switch (args.Item.Id)
             {
                 case "previewPrint":
-                    await CreatePreviewRoundtripAsync(PreviewOutputMode.Print);
+                    await CreatePreviewRoundtripAsync(PreviewOutputMode.Postdruck);
                     break;
                 case "previewMail":
-                    await CreatePreviewRoundtripAsync(PreviewOutputMode.Mail);
+                    await CreatePreviewRoundtripAsync(PreviewOutputMode.Mailversand);
                     break;
             }
         }
@@ -1365,14 +1365,14 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             // checkmarks unchanged.
             switch (field)
             {
-                case EPostFieldType.Separator:
+                case EPostFieldType.Seitentrenner:
                     _seitentrennerInserted = true;
                     seitentrennerJustInserted = true;
                     break;
-                case EPostFieldType.Sender:
+                case EPostFieldType.Absender:
                     _absenderInserted = true;
                     break;
-                case EPostFieldType.Recipient:
+                case EPostFieldType.Empfaenger:
                     _empfaengerInserted = true;
                     break;
             }
@@ -1462,7 +1462,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             {
                 return;
             }
-            var modeName = outputMode == PreviewOutputMode.Mail ? "Mailversand" : "Postdruck";
+            var modeName = outputMode == PreviewOutputMode.Mailversand ? "Mailversand" : "Postdruck";
             try
             {
                 _epostBusy = true;
@@ -1852,10 +1852,10 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             RenderContextMenus(builder);
             builder.CloseRegion();
 
-            // The styles and scripts are emitted as markup on every render. The JS functions
-            // called through JS.Invoke* must be defined by this markup.
+            // The styles are emitted as markup on every render. The JS functions called through
+            // JS.Invoke* live in wwwroot/js/obbevia-shared.js, which the host page loads: Blazor
+            // does not run <script> markup.
             builder.AddMarkupContent(5, EditorStyles);
-            builder.AddMarkupContent(6, EditorScripts);
         }
 
         private void RenderSettingsTooltip(RenderTreeBuilder builder)
@@ -1906,7 +1906,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             builder.CloseElement();
 
             // The print mode and the combine switch exist only in the doctors module.
-            if (ImportType == ProgramModule.AERZTE)
+            if (ImportType == ProgramModule.Doctors)
             {
                 builder.OpenElement(10, "div");
                 builder.AddAttribute(11, "class", "row");
@@ -2021,7 +2021,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
 
             // The list button depends on the print mode and on the doctors mail mode, so changing
             // either shows or hides it on the next render.
-            if (ImportType == ProgramModule.AERZTE && ListPdfRequired)
+            if (ImportType == ProgramModule.Doctors && ListPdfRequired)
             {
                 RenderEditorButtonRow(builder, 77, "listdoceditorbtn", "Dokumententext für Listen-PDF bearbeiten", true, () => DocumentSettings.ListTemplate);
             }
@@ -2434,257 +2434,6 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
                 }
             </style>
 
-            """;
-
-        /// <summary>
-        /// toggleAddressZone computes the page height from the container: pageH = (Hc - 40 -
-        /// (N-1)*20) / N. Example: Hc = 2000 px with 2 pages gives pageH = 970 px and about 3.27 px
-        /// per mm. A 1000 px wide container then gives pageLeft of about (1000 - 686) / 2 = 157 px,
-        /// and the first zone's top of about 20 + 45 * 3.27 = 167 px. isCaretInsidePlaceholder
-        /// treats an open "{" before the caret as inside. For example, with "a{Da" and the caret at
-        /// the end, lastOpen is 1 and lastClose is -1, so it returns true.
-        /// </summary>
-        private const string EditorScripts = """
-            <script>
-                function showBackdrop() {
-                    document.querySelector("#modal-doceditordlg .e-dlg-overlay").style["display"] = "block";
-                    document.getElementById("doceditordlg").style["max-height"]="none"
-                }
-
-                // Wartet auf den nächsten Layout-/Paint-Durchlauf des Browsers. Wird im Opened-Event des
-                // Editor-Dialogs benötigt: showBackdrop() hebt dort erst die max-height des Dialogs auf,
-                // die Endgröße steht also erst nach dem folgenden Layout-Durchlauf im DOM. Ohne dieses
-                // Warten vermisst sich der DocumentEditorContainer an der noch alten Dialoggröße.
-                function mmNextFrame() {
-                    return new Promise(function (resolve) {
-                        requestAnimationFrame(function () { requestAnimationFrame(function () { resolve(true); }); });
-                    });
-                }
-
-                // Liefert aus der übergebenen Liste die Schriftnamen zurück, die der Browser NICHT auflösen kann.
-                // Gemessen wird wie im DocumentEditor selbst (isFontInstalled): Ist die Textbreite mit
-                // "Name, Ersatzschrift" identisch zur Breite der reinen Ersatzschrift, kennt der Browser den
-                // Namen nicht. Die Prüfung muss der Browser machen - der Windows-Familienname einer Schriftdatei
-                // und die Familie, unter der DirectWrite sie führt, sind oft verschieden (die Datei HARLOWSI.TTF
-                // heißt unter Windows "Harlow Solid Italic", der Browser kennt nur "Harlow Solid" + Schnitt Italic).
-                function mmUnavailableFonts(names) {
-                    function width(family) {
-                        var span = document.createElement("span");
-                        span.textContent = "wiwiwiwiwiwiwiwiwiwi";
-                        span.style.cssText = "position:absolute;left:-9999px;top:-9999px;font-size:72px;font-family:" + family;
-                        document.body.appendChild(span);
-                        var w = span.offsetWidth;
-                        document.body.removeChild(span);
-                        return w;
-                    }
-                    var mono = width("monospace"), sans = width("sans-serif"), serif = width("serif");
-                    var result = [];
-                    (names || []).forEach(function (name) {
-                        var quoted = '"' + String(name).replace(/["\\]/g, "") + '"';
-                        var available = mono !== width(quoted + ",monospace")
-                            || sans !== width(quoted + ",sans-serif")
-                            || serif !== width(quoted + ",serif");
-                        if (!available) result.push(name);
-                    });
-                    return result;
-                }
-
-                // Wartet, bis die dem Editor übergebenen Schriftarten (SetCustomFontsAsync erzeugt daraus
-                // @font-face-Regeln) tatsächlich geladen sind. Der DocumentEditor vermisst den Text über ein
-                // Canvas; wird das Dokument geöffnet, bevor die Schrift bereitsteht, rechnet er mit den
-                // Maßen der Ersatzschrift und der Zeilenumbruch stimmt nicht. document.fonts.load() stößt das
-                // Laden aktiv an (@font-face-Regeln werden sonst erst bei der ersten Verwendung geladen).
-                function mmPreloadFonts(names) {
-                    if (!document.fonts) return Promise.resolve(true);
-                    var jobs = (names || []).map(function (n) {
-                        return document.fonts.load('12pt "' + n + '"').catch(function () { });
-                    });
-                    return Promise.all(jobs)
-                        .then(function () { return document.fonts.ready; })
-                        .then(function () { return true; })
-                        .catch(function () { return false; });
-                }
-
-                // Stößt den Window-Resize-Handler des DocumentEditors an. Nur dieser Weg (und eine echte
-                // Zoomänderung) lässt Syncfusion die Lineal-Skala komplett neu zeichnen - es ist derselbe
-                // Vorgang, über den sich die Lineale korrigieren, wenn der Anwender das ObbeVia-Fenster
-                // in der Größe verändert. Resize()/FitPage() allein reichen dafür nicht aus.
-                // Syncfusion entprellt den Handler mit 200 ms; die beiden Ereignisse liegen deshalb bewusst
-                // weiter auseinander, damit das zweite nicht mit dem ersten verrechnet wird. Das zweite dient
-                // als Absicherung, falls der Dialog beim ersten Ereignis noch nicht endgültig eingemessen war.
-                function mmForceRulerRefresh() {
-                    window.dispatchEvent(new Event("resize"));
-                    setTimeout(function () { window.dispatchEvent(new Event("resize")); }, 400);
-                }
-
-                // Liefert die Position (Unterkante/links) des Toolbar-Buttons, damit das ContextMenu
-                // direkt darunter geöffnet werden kann.
-                function getElementRect(id) {
-                    var el = document.getElementById(id);
-                    if (!el) {
-                        // Fallback: Toolbar-Button über den angezeigten Text finden, falls die
-                        // DocumentEditor-Toolbar die Id nicht 1:1 als DOM-id übernimmt.
-                        var btns = document.querySelectorAll(".e-de-ctnr-toolbar .e-tbar-btn");
-                        for (var i = 0; i < btns.length; i++) {
-                            if ((btns[i].textContent || "").indexOf("E-Post") !== -1) { el = btns[i]; break; }
-                        }
-                    }
-                    if (!el) return null;
-                    var r = el.getBoundingClientRect();
-                    return { top: r.bottom, left: r.left };
-                }
-
-                // Zeichnet/entfernt die halbtransparenten Adressbereich-Rechtecke auf der ERSTEN Seite.
-                // Der DocumentEditor rendert die Seiten innerhalb von ".e-de-background" (Seitencontainer,
-                // position:relative). Der Container-Aufbau ist zoomunabhängig: 20px oberer Rand, 20px unterer
-                // Rand und zwischen zwei Seiten je 20px Abstand (= PageGap). Nur die Seitenhöhe skaliert mit
-                // dem Zoom. Für N Seiten gilt daher: Hc = 40 + N*pageH + (N-1)*20, also
-                //   pageH (eine A4-Seite) = (Hc - 40 - (N-1)*20) / N.
-                // Die Boxen werden in echten px relativ zur zentrierten Seite 1 gesetzt; ein ResizeObserver
-                // berechnet bei Zoom (und Höhenänderung durch Seitenwechsel) neu. Scrollen ist automatisch
-                // korrekt (Box ist Kind des mitscrollenden Containers).
-                function toggleAddressZone(containerId, show, pageCount) {
-                    // Adressbereiche (mm): Position vom Seitenrand, Breite/Höhe, Farben. Gemeinsam ein-/ausgeblendet.
-                    var zones = [
-                        { left: 23, top: 45, width: 85, height: 5.5, border: "#00337a", bg: "rgba(173,216,230,0.4)" }, // Bereich 1
-                        { left: 23, top: 52, width: 85, height: 16,  border: "#c00000", bg: "rgba(255,0,0,0.15)" },     // Bereich rot
-                        { left: 23, top: 69, width: 85, height: 21,  border: "#00337a", bg: "rgba(173,216,230,0.4)" }   // Bereich 2
-                    ];
-                    if (!show) {
-                        document.querySelectorAll(".mm-address-zone").forEach(function (e) { e.remove(); });
-                        if (window._mmAddr && window._mmAddr.obs) { window._mmAddr.obs.disconnect(); }
-                        window._mmAddr = { show: false };
-                        return;
-                    }
-                    var scope = document.getElementById(containerId) || document;
-                    var pageContainer = scope.querySelector(".e-de-background");
-                    var viewer = scope.querySelector(".e-de-viewercontainer");
-                    if (!pageContainer || !viewer) return;
-                    viewer.scrollTop = 0; // erste Seite in den sichtbaren Bereich
-
-                    var MARGIN = 20; // fester (zoomunabhängiger) Abstand oben/unten
-                    var GAP = 20;    // fester (zoomunabhängiger) Abstand zwischen zwei Seiten (= PageGap)
-
-                    function place() {
-                        var st = window._mmAddr;
-                        if (!st || !st.show) return;
-                        var pc = (document.getElementById(st.containerId) || document).querySelector(".e-de-background");
-                        if (!pc) return;
-                        var Wc = pc.offsetWidth, Hc = pc.offsetHeight;
-                        if (!Wc || !Hc) return;
-                        var N = st.pageCount || 1;
-                        var pageH = (Hc - 2 * MARGIN - (N - 1) * GAP) / N; // Höhe EINER A4-Seite in px
-                        if (pageH <= 0) return;
-                        var pxPerMm = pageH / 297;         // A4-Höhe = 297 mm
-                        var pageW = 210 * pxPerMm;         // A4-Breite = 210 mm
-                        var pageLeft = (Wc - pageW) / 2;   // horizontale Zentrierung im Container
-                        var pageTop = MARGIN;              // Seite 1 beginnt am oberen Rand
-                        zones.forEach(function (z, i) {
-                            var id = "mm-address-zone-" + i;
-                            var box = document.getElementById(id) || document.createElement("div");
-                            box.id = id;
-                            box.className = "mm-address-zone";
-                            box.style.cssText =
-                                "position:absolute;box-sizing:border-box;pointer-events:none;z-index:5;" +
-                                "left:" + (pageLeft + z.left * pxPerMm) + "px;" +
-                                "top:"  + (pageTop  + z.top  * pxPerMm) + "px;" +
-                                "width:" + (z.width * pxPerMm) + "px;" +
-                                "height:" + (z.height * pxPerMm) + "px;" +
-                                "border:1px solid " + z.border + ";background:" + z.bg + ";";
-                            if (!box.parentElement) pc.appendChild(box);
-                        });
-                    }
-
-                    // Zustand für place() und spätere Seitenzahl-Updates (updateAddressZonePageCount) merken.
-                    if (window._mmAddr && window._mmAddr.obs) { window._mmAddr.obs.disconnect(); }
-                    window._mmAddr = {
-                        show: true,
-                        containerId: containerId,
-                        pageCount: pageCount || 1,
-                        place: place,
-                        obs: new ResizeObserver(function () { place(); })
-                    };
-                    requestAnimationFrame(place);
-                    window._mmAddr.obs.observe(pageContainer); // bei Zoom/Seitenwechsel neu berechnen
-                }
-
-                // Aktualisiert nur die Seitenzahl der bereits eingeblendeten Adressbereiche und positioniert neu.
-                // Wird von Blazor bei Änderung der Seitenanzahl (ContentChanged) aufgerufen.
-                function updateAddressZonePageCount(pageCount) {
-                    var st = window._mmAddr;
-                    if (!st || !st.show) return; // nur wenn Bereiche gerade sichtbar sind
-                    st.pageCount = pageCount || 1;
-                    if (st.place) st.place();
-                }
-
-                // Fügt den übergebenen Text an der aktuellen Cursorposition des Eingabefeldes ein
-                // und gibt den neuen Gesamtwert zurück (robust, falls die ID nicht direkt am <input> liegt).
-                function insertAtCursor(inputId, text) {
-                    var el = document.getElementById(inputId);
-                    if (el && el.tagName !== 'INPUT') { el = el.querySelector('input'); }
-                    if (!el) return null;
-                    var start = el.selectionStart, end = el.selectionEnd;
-                    var val = el.value || "";
-                    el.value = val.substring(0, start) + text + val.substring(end);
-                    // Cursorposition hinter dem eingefügten Text merken, damit sie nach dem
-                    // Blazor-Re-Render erneut gesetzt werden kann (siehe focusAtCaret).
-                    window._mmCaretPos = start + text.length;
-                    el.selectionStart = el.selectionEnd = window._mmCaretPos;
-                    el.focus();
-                    return el.value;
-                }
-
-                // Prüft, ob die aktuelle Cursorposition innerhalb eines bereits vorhandenen
-                // Platzhalters ({...}) liegt. Liefert true, wenn vor dem Cursor ein nicht geschlossenes
-                // '{' steht (letztes '{' liegt hinter dem letzten '}').
-                function isCaretInsidePlaceholder(inputId) {
-                    var el = document.getElementById(inputId);
-                    if (el && el.tagName !== 'INPUT') { el = el.querySelector('input'); }
-                    if (!el) return false;
-                    var pos = el.selectionStart;
-                    if (pos == null) return false;
-                    var val = el.value || "";
-                    var lastOpen = val.lastIndexOf('{', pos - 1);
-                    var lastClose = val.lastIndexOf('}', pos - 1);
-                    return lastOpen > lastClose;
-                }
-
-                // Setzt nach dem Blazor-Re-Render Fokus und Cursor wieder in das Feld,
-                // hinter den zuvor eingefügten Platzhalter. Der Syncfusion-DropDownButton zieht den
-                // Fokus beim Schließen des Popups nachträglich auf sich; daher wird der Fokus mehrfach
-                // (per requestAnimationFrame und verzögert per setTimeout) erneut gesetzt, sodass er
-                // nach der Syncfusion-internen Fokuswiederherstellung greift.
-                function focusAtCaret(inputId) {
-                    var el = document.getElementById(inputId);
-                    if (el && el.tagName !== 'INPUT') { el = el.querySelector('input'); }
-                    if (!el) return;
-                    var pos = (window._mmCaretPos != null) ? window._mmCaretPos : (el.value || "").length;
-                    var apply = function () {
-                        el.focus();
-                        try { el.setSelectionRange(pos, pos); } catch (e) { }
-                    };
-                    requestAnimationFrame(apply);
-                    setTimeout(apply, 60);
-                    setTimeout(apply, 150);
-                }
-
-                // Setzt den Fokus im Seriendruck-Dialog auf den "Einfügen"-Button. Dort - und nicht im DropDown -
-                // liegt der Fokus im Normalfall, denn ein fokussierter Button löst mit ENTER nativ das Einfügen
-                // aus, während Syncfusion ENTER im DropDown selbst verarbeitet und nur die Liste aufklappen würde.
-                // Wie bei focusAtCaret wird der Fokus mehrfach gesetzt: Syncfusion holt ihn beim Schließen des
-                // Popups nachträglich zurück in das Eingabefeld.
-                function mmFocusInsertFieldButton(buttonId) {
-                    var apply = function () {
-                        var btn = document.getElementById(buttonId);
-                        if (btn) btn.focus();
-                    };
-                    apply();
-                    requestAnimationFrame(apply);
-                    setTimeout(apply, 60);
-                    setTimeout(apply, 150);
-                }
-
-            </script>
             """;
     }
 }

@@ -20,7 +20,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
         /// markup bind without null checks.
         /// </summary>
         [Parameter]
-        public ImapSettings ImapSettings { get; set; } = new ImapSettings(ProgramModule.Mammoth);
+        public ImapSettings ImapSettings { get; set; } = new ImapSettings(ProgramModule.Healthy);
         [Parameter]
         public ProgramModule ImportType { get; set; }
         [Parameter]
@@ -113,7 +113,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
         /// </summary>
         private void NormalizeOAuthUserName ()
         {
-            if (ImapSettings.AuthMode != MailAuthMode.OAuthMicrosoft)
+            if (ImapSettings.AuthMode != MailAuthMode.OAuth2Microsoft)
                 return;
             string resolved = ImapSettings.EffectiveLoginName();
             if (!string.IsNullOrWhiteSpace(resolved))
@@ -154,7 +154,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             // Bei OAuth oder einem erkennbaren Microsoft-Postfach reicht bzw. entfaellt die Passwortpruefung
             bool microsoftByHost = string.IsNullOrEmpty(ImapSettings.Password)
                 && MailSettingsExtensions.LooksLikeMicrosoftMailbox(ImapSettings.Host, ImapSettings.Username);
-            if (ImapSettings.AuthMode == MailAuthMode.Basic && !microsoftByHost)
+            if (ImapSettings.AuthMode == MailAuthMode.Password && !microsoftByHost)
             {
                 fieldIdentifier = new FieldIdentifier(ImapSettings, nameof(ImapSettings.Password));
                 EditContext.NotifyFieldChanged(fieldIdentifier);
@@ -336,7 +336,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             if (status.State != OAuthDeviceCodeState.Succeeded || string.IsNullOrEmpty(status.HomeAccountId))
                 return;
 
-            ImapSettings.AuthMode = MailAuthMode.OAuthMicrosoft;
+            ImapSettings.AuthMode = MailAuthMode.OAuth2Microsoft;
             ImapSettings.OAuthHomeAccountId = status.HomeAccountId;
             ImapSettings.OAuthAccountName = status.AccountName;
             // The password is cleared when switching to OAuth. The notifications that follow make
@@ -368,7 +368,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             if (!string.IsNullOrEmpty(ImapSettings.OAuthHomeAccountId))
                 await Proxy.SignOutMailOAuthAsync(ImapSettings.OAuthHomeAccountId, ""); // best-effort
 
-            ImapSettings.AuthMode = MailAuthMode.Basic;
+            ImapSettings.AuthMode = MailAuthMode.Password;
             ImapSettings.OAuthHomeAccountId = string.Empty;
             ImapSettings.OAuthAccountName = string.Empty;
             imapResult = new ImapResult

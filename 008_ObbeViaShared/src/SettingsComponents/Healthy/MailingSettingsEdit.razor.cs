@@ -53,10 +53,10 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             new TooltipModel {ID = "testmode", Name = "Testversand", Description = "Beim Testversand werden immer die ersten 10 Benachrichtigungen an die Praxis-E-Mail-Adresse verschickt und 5 weitere an die Adressen fehler1@bounce-test.example bis fehler5@bounce-test.example, die nicht existieren und Rückläufer produzieren. Damit kann die Funktion des ObbeVias getestet werden, ohne dass Mailadressen bei den Teilnehmerinnen hinterlegt sein müssen."}
         };
         private List<DropDownListModel> _sendingModeFields = new() {
-            new DropDownListModel { Text = "Eine Mail pro Arzt und einer einzigen PDF mit allen Teilnehmerinnen", ValueEnum = MailSendingMode.OneMailOnePdf },
-            new DropDownListModel { Text = "Eine Mail pro Arzt und je Teilnehmerin eine PDF", ValueEnum = MailSendingMode.OneMailPerPartiPdf },
-            new DropDownListModel { Text = "Pro Teilnehmerin eine Mail an den Arzt", ValueEnum = MailSendingMode.OneMailPerParticipantOnePdf },
-            new DropDownListModel { Text = "Eine Liste aller Teilnehmerinnen pro Arzt in einer PDF", ValueEnum = MailSendingMode.ListPdf },
+            new DropDownListModel { Text = "Eine Mail pro Arzt und einer einzigen PDF mit allen Teilnehmerinnen", ValueEnum = MailSendingMode.SingleMailSinglePdf },
+            new DropDownListModel { Text = "Eine Mail pro Arzt und je Teilnehmerin eine PDF", ValueEnum = MailSendingMode.SingleMailMultiplePdfs },
+            new DropDownListModel { Text = "Pro Teilnehmerin eine Mail an den Arzt", ValueEnum = MailSendingMode.MultipleMails },
+            new DropDownListModel { Text = "Eine Liste aller Teilnehmerinnen pro Arzt in einer PDF", ValueEnum = MailSendingMode.SingleMailListPdf },
         };
         private Dictionary<string, string> _mailTemplates = new Dictionary<string, string>
         {
@@ -94,7 +94,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
         private bool _ifDialogVisible = false;
         private bool _ifEditsExistingChip = false;
         private string _ifField = string.Empty;
-        private ConditionalOperator _ifOperator = ConditionalOperator.NotEmpty;
+        private ConditionalOperator _ifOperator = ConditionalOperator.NichtLeer;
         private string _ifCompareValue = string.Empty;
         private string _ifThenText = string.Empty;
         private string _ifElseText = string.Empty;
@@ -157,7 +157,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
                 // is replaced with a version whose images are loaded; the editor shows this value
                 // once it is opened.
                 MailingSettings.Body = await Proxy.LoadMailBodyWithBase64Images(MailingSettings.SettingsType, MailingSettings.Body);
-                if (ImportType == ProgramModule.ListPdfMultipleMails)
+                if (ImportType == ProgramModule.Doctors)
                 {
                     MailingSettings.MultipleMailsBody = await Proxy.LoadMailBodyWithBase64Images(MailingSettings.SettingsType, MailingSettings.MultipleMailsBody);
                     // KIM-Nachrichten gehen als reiner Text hinaus - Formatierungen früherer Versionen entfernen.
@@ -184,7 +184,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
         protected override void OnParametersSet()
         {
             base.OnParametersSet();
-            if (ImportType == ProgramModule.ListPdfMultipleMails)
+            if (ImportType == ProgramModule.Doctors)
             {
                 // For this module the tooltips, templates and field list are replaced completely.
                 // The participant default texts and fields from the field initialisers do not
@@ -352,7 +352,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
 
         private async Task DialogOKClick(MouseEventArgs? obj)
         {
-            if (ImportType == ProgramModule.ListPdfMultipleMails)
+            if (ImportType == ProgramModule.Doctors)
             {
                 // KIM-Nachrichten gehen als reiner Text hinaus - beim Übernehmen alle
                 // Formatierungen und eingebetteten Bilder entfernen.
@@ -444,14 +444,14 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
                     { 
                         // Modules other than Healthy and ListPdfMultipleMails get no default text,
                         // so the body stays empty.
-                        if (ImportType == ProgramModule.ListPdfMultipleMails)
+                        if (ImportType == ProgramModule.Doctors)
                         {
                             // Vorschlag vom Versandmodus des Arztes abhängig machen
                             EditorValue = new Func<string>(() => MailingSettings.MailSendingMode switch
                             {
-                                MailSendingMode.OneMailOnePdf => _mailTemplates["SingleMailSinglePdf"],
-                                MailSendingMode.OneMailPerPartiPdf => _mailTemplates["SingleMailMultiplePdfs"],
-                                MailSendingMode.ListPdf => _mailTemplates["SingleMailListPdf"],
+                                MailSendingMode.SingleMailSinglePdf => _mailTemplates["SingleMailSinglePdf"],
+                                MailSendingMode.SingleMailMultiplePdfs => _mailTemplates["SingleMailMultiplePdfs"],
+                                MailSendingMode.SingleMailListPdf => _mailTemplates["SingleMailListPdf"],
                                 _ => _mailTemplates["MultipleMails"]
                             })();
                         }
@@ -510,7 +510,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             else
             {
                 _ifField = _fieldNames.FirstOrDefault() ?? string.Empty;
-                _ifOperator = ConditionalOperator.NotEmpty;
+                _ifOperator = ConditionalOperator.NichtLeer;
                 _ifCompareValue = string.Empty;
                 _ifThenText = string.Empty;
                 _ifElseText = string.Empty;
@@ -779,7 +779,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
         {
             // Subject validation applies only to the single-mail subject of the
             // ListPdfMultipleMails module.
-            if (_messageStore == null || EditContext == null || ImportType != ProgramModule.ListPdfMultipleMails) return;
+            if (_messageStore == null || EditContext == null || ImportType != ProgramModule.Doctors) return;
             var fieldIdentifier = FieldIdentifier.Create(() => MailingSettings.MultipleMailsSubject);
             _messageStore.Clear(fieldIdentifier);
             ValidatePlaceholders(fieldIdentifier, value, _singleSubjectItems);
@@ -924,13 +924,13 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
                 return;
             }
 
-            if (ImportType == ProgramModule.ListPdfMultipleMails)
+            if (ImportType == ProgramModule.Doctors)
             {
                 EditorValue = new Func<string>(() => MailingSettings.MailSendingMode switch
                 {
-                    MailSendingMode.OneMailOnePdf => _mailTemplates["SingleMailSinglePdf"],
-                    MailSendingMode.OneMailPerPartiPdf => _mailTemplates["SingleMailMultiplePdfs"],
-                    MailSendingMode.ListPdf => _mailTemplates["SingleMailListPdf"],
+                    MailSendingMode.SingleMailSinglePdf => _mailTemplates["SingleMailSinglePdf"],
+                    MailSendingMode.SingleMailMultiplePdfs => _mailTemplates["SingleMailMultiplePdfs"],
+                    MailSendingMode.SingleMailListPdf => _mailTemplates["SingleMailListPdf"],
                     _ => _mailTemplates["MultipleMails"]
                 })();
             }
@@ -941,14 +941,14 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
         {
             // Only an interactive change to the list PDF mode triggers the check; values set by
             // code or other modes do nothing.
-            if (!args.IsInteracted || args.Value != MailSendingMode.ListPdf)
+            if (!args.IsInteracted || args.Value != MailSendingMode.SingleMailListPdf)
             {
                 return;
             }
 
             // The warning appears when the settings list, the document entry or its list template
             // is missing or empty. The mode change is still kept.
-            if (Settings?.DocumentSettingsList?.FirstOrDefault(d => d.SettingsType == ProgramModule.ListPdfMultipleMails)?.ListTemplate?.Length is not > 0)
+            if (Settings?.DocumentSettingsList?.FirstOrDefault(d => d.SettingsType == ProgramModule.Doctors)?.ListTemplate?.Length is not > 0)
             {
                 await DialogService.AlertAsync("Für den Versand als Listen-PDF wird eine Listen-Druckvorlage benötigt. " +
                     "Bitte legen Sie im Schritt DOKUMENTE den Dokumententext für die Listen-PDF an.",
@@ -1074,7 +1074,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
         {
             // The plain-text module gets no formatting, image or source buttons, so no markup can
             // be added through the toolbar.
-            if (ImportType == ProgramModule.ListPdfMultipleMails)
+            if (ImportType == ProgramModule.Doctors)
             {
                 return new List<ToolbarItemModel>
                 {
@@ -1225,9 +1225,9 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             // The style is written into the component's own markup, because the chip rules must
             // reach content inside the rich-text editor.
             builder.AddMarkupContent(34, "<style>\r\n    /* Platzhalter und Bedingungen im Nachrichtentext farblich vom normalen Text abheben.\r\n       Die Bausteine sind contenteditable=\"false\", lassen sich also nur als Ganzes markieren\r\n       und löschen - das soll man ihnen ansehen. Das Fluent2-Theme stylt .e-mention-chip nur\r\n       innerhalb der Mention-Komponente, im RichTextEditor sähen die Chips sonst aus wie\r\n       gewöhnlicher Text. Die Regeln greifen nur im Editor; die versendete Mail bleibt\r\n       unverändert, da keine Inline-Styles in den Body geschrieben werden. */\r\n    .e-richtexteditor .e-content .e-mention-chip {\r\n        background-color: var(--color-sf-primary-lighter, #ebf3fc);\r\n        border: 1px solid var(--color-sf-primary-light, #b4d6fa);\r\n        border-radius: 3px;\r\n        color: var(--color-sf-primary, #0f6cbd);\r\n        padding: 0 3px;\r\n        white-space: nowrap;\r\n        cursor: default;\r\n    }\r\n\r\n    /* Bedingungs-Bausteine zusätzlich vom einfachen Platzhalter unterscheidbar machen und\r\n       als anklickbar kennzeichnen (Klick öffnet den Dialog erneut). */\r\n    .e-richtexteditor .e-content .mm-if-chip {\r\n        background-color: #fdf1d5;\r\n        border-color: #e0b64a;\r\n        color: #7a5a10;\r\n        cursor: pointer;\r\n    }\r\n\r\n    .e-richtexteditor .e-content .mm-if-chip:hover {\r\n        background-color: #fbe6b4;\r\n    }\r\n\r\n    /* Wrapper um den Editor, damit das Lade-Overlay (Spinner) darüber positioniert werden kann.\r\n       Die Regeln entsprechen denen des Dokumenten-Editors; dessen Stylesheet gehört aber zu\r\n       seiner eigenen Komponente und muss hier nicht im DOM stehen. */\r\n    .mailpreview-editor-wrapper {\r\n        position: relative;\r\n        width: 100%;\r\n        height: 100%;\r\n    }\r\n\r\n    /* Halbtransparentes Overlay mit Spinner, während der Server die Muster-Mail erzeugt. */\r\n    .mailpreview-busy-overlay {\r\n        position: absolute;\r\n        inset: 0;\r\n        background: rgba(255, 255, 255, 0.8);\r\n        backdrop-filter: blur(4px);\r\n        display: flex;\r\n        flex-direction: column;\r\n        align-items: center;\r\n        justify-content: center;\r\n        z-index: 1000;\r\n    }\r\n\r\n    .mailpreview-spinner {\r\n        width: 48px;\r\n        height: 48px;\r\n        border: 5px solid rgba(0, 51, 122, 0.25);\r\n        border-top-color: var(--mm-primary-color);\r\n        border-radius: 50%;\r\n        animation: mailpreview-spin 0.8s linear infinite;\r\n    }\r\n\r\n    .mailpreview-busy-text {\r\n        margin-top: 12px;\r\n        color: var(--mm-primary-color);\r\n        font-size: 18px;\r\n        font-weight: 600;\r\n        white-space: pre-line;\r\n        text-align: center;\r\n    }\r\n\r\n    @keyframes mailpreview-spin {\r\n        to { transform: rotate(360deg); }\r\n    }\r\n\r\n    /* Färbt das Icon des Vorschau-Buttons schwarz. Bei FontAwesome-Duotone-Icons setzen\r\n       ::before (Primär-) und ::after (Sekundärebene) die Farbe. */\r\n    .mm-icon-black::before {\r\n        color: #000 !important;\r\n    }\r\n\r\n    .mm-icon-black::after {\r\n        color: #fff !important;\r\n    }\r\n\r\n    /* Abstand zwischen Icon und Beschriftung des Vorschau-Buttons. */\r\n    #mailPreview .e-btn-icon {\r\n        margin-right: 6px;\r\n    }\r\n</style>\r\n\r\n");
-            // These global functions are called by name from the C# code above. Renaming any of
-            // them breaks those calls.
-            builder.AddMarkupContent(35, "<script>\r\n    // Merkt sich die aktuelle Cursorposition im angegebenen Eingabefeld, bevor der Fokus\r\n    // (z.B. durch das Öffnen des Baustein-Dialogs) auf ein anderes Element wechselt.\r\n    // Liefert das eigentliche Eingabeelement zu einer ID (SfTextBox rendert je nach Multiline\r\n    // ein <input> oder ein <textarea>; bei Wrapper-Elementen wird eines davon gesucht).\r\n    function mmInputElement(inputId) {\r\n        var el = document.getElementById(inputId);\r\n        if (el && el.tagName !== 'INPUT' && el.tagName !== 'TEXTAREA') {\r\n            el = el.querySelector('input,textarea');\r\n        }\r\n        return el;\r\n    }\r\n\r\n    function mmRememberCaret(inputId) {\r\n        var el = mmInputElement(inputId);\r\n        if (!el) return;\r\n        window._mmStoredId = inputId;\r\n        window._mmStoredStart = el.selectionStart;\r\n        window._mmStoredEnd = el.selectionEnd;\r\n    }\r\n\r\n    // Prüft, ob die (gemerkte bzw. aktuelle) Cursorposition innerhalb eines bereits vorhandenen\r\n    // Platzhalters ({...}) liegt. Liefert true, wenn vor dem Cursor ein nicht geschlossenes\r\n    // '{' steht (letztes '{' liegt hinter dem letzten '}').\r\n    function mmIsCaretInsidePlaceholder(inputId) {\r\n        var el = mmInputElement(inputId);\r\n        if (!el) return false;\r\n        var pos = (document.activeElement === el || window._mmStoredId !== inputId)\r\n            ? el.selectionStart : window._mmStoredStart;\r\n        if (pos == null) pos = el.selectionStart;\r\n        if (pos == null) return false;\r\n        var val = el.value || \"\";\r\n        var lastOpen = val.lastIndexOf('{', pos - 1);\r\n        var lastClose = val.lastIndexOf('}', pos - 1);\r\n        return lastOpen > lastClose;\r\n    }\r\n\r\n    // Fügt den übergebenen Text an der (gemerkten) Cursorposition ein und gibt den neuen\r\n    // Gesamtwert zurück. Greift auf die gemerkte Position zurück, falls das Feld zwischenzeitlich\r\n    // den Fokus verloren hat (Dialog).\r\n    function mmInsertAtCursor(inputId, text) {\r\n        var el = mmInputElement(inputId);\r\n        if (!el) return null;\r\n        var start = el.selectionStart, end = el.selectionEnd;\r\n        // Gemerkte Position nur verwenden, wenn sie zu genau diesem Feld gehoert - sonst wuerde\r\n        // z.B. die Position aus dem Passwortfeld in einem Dialogfeld landen.\r\n        if ((document.activeElement !== el) && (window._mmStoredId === inputId)\r\n            && (window._mmStoredStart != null)) {\r\n            start = window._mmStoredStart; end = window._mmStoredEnd;\r\n        }\r\n        if (start == null) { start = (el.value || \"\").length; end = start; }\r\n        var val = el.value || \"\";\r\n        el.value = val.substring(0, start) + text + val.substring(end);\r\n        window._mmCaretPos = start + text.length;\r\n        window._mmStoredId = inputId;\r\n        window._mmStoredStart = window._mmCaretPos;\r\n        window._mmStoredEnd = window._mmCaretPos;\r\n        el.selectionStart = el.selectionEnd = window._mmCaretPos;\r\n        el.focus();\r\n        return el.value;\r\n    }\r\n\r\n    // Setzt nach dem Blazor-Re-Render Fokus und Cursor wieder hinter den eingefügten Platzhalter.\r\n    function mmFocusAtCaret(inputId) {\r\n        var el = mmInputElement(inputId);\r\n        if (!el) return;\r\n        var pos = (window._mmCaretPos != null) ? window._mmCaretPos : (el.value || \"\").length;\r\n        var apply = function () {\r\n            el.focus();\r\n            try { el.setSelectionRange(pos, pos); } catch (e) { }\r\n        };\r\n        requestAnimationFrame(apply);\r\n        setTimeout(apply, 60);\r\n        setTimeout(apply, 150);\r\n    }\r\n\r\n    // ---------------------------------------------------------------- Wenn-Dann-Sonst-Baustein\r\n\r\n    // Der Baustein liegt als nicht editierbarer Chip im Nachrichtentext. Ein Klick darauf soll den\r\n    // Dialog erneut öffnen. Der Listener haengt am Dokument (Capture-Phase), damit er unabhaengig\r\n    // davon funktioniert, wann der RichTextEditor im modalen Dialog erzeugt wird.\r\n    window._mmIfChip = window._mmIfChip || { el: null, dotnet: null, handler: null };\r\n\r\n    function mmIfAttachChipHandler(dotNetRef) {\r\n        mmIfDetachChipHandler();\r\n        var state = window._mmIfChip;\r\n        state.dotnet = dotNetRef;\r\n        state.handler = function (e) {\r\n            var chip = (e.target && e.target.closest) ? e.target.closest('.mm-if-chip') : null;\r\n            if (!chip || !state.dotnet) return;\r\n            e.preventDefault();\r\n            e.stopPropagation();\r\n            state.el = chip;\r\n            state.dotnet.invokeMethodAsync('OnConditionChipClicked', chip.textContent || '');\r\n        };\r\n        document.addEventListener('click', state.handler, true);\r\n    }\r\n\r\n    function mmIfDetachChipHandler() {\r\n        var state = window._mmIfChip;\r\n        if (state && state.handler) {\r\n            document.removeEventListener('click', state.handler, true);\r\n        }\r\n        if (state) { state.handler = null; state.dotnet = null; state.el = null; }\r\n    }\r\n\r\n    // Markiert den zuletzt angeklickten Baustein als Auswahl, damit das anschliessende InsertHTML\r\n    // ihn ersetzt statt einen zweiten daneben zu setzen.\r\n    function mmIfSelectChip() {\r\n        var el = window._mmIfChip ? window._mmIfChip.el : null;\r\n        if (!el || !el.parentNode) return false;\r\n\r\n        var content = el.closest('.e-content');\r\n        if (content) { content.focus(); }\r\n\r\n        var range = document.createRange();\r\n        range.selectNode(el);\r\n        var sel = window.getSelection();\r\n        sel.removeAllRanges();\r\n        sel.addRange(range);\r\n        return true;\r\n    }\r\n\r\n    function mmIfForgetChip() {\r\n        if (window._mmIfChip) { window._mmIfChip.el = null; }\r\n    }\r\n</script>");
+            // The global functions called by name from the C# code above (mm*) live in
+            // wwwroot/js/obbevia-shared.js, which the host page loads: Blazor does not run <script>
+            // markup. Renaming any of them breaks those calls.
         }
 
         private void BuildSettingsFields(RenderTreeBuilder b)
@@ -1247,7 +1247,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             b.CloseComponent();
             AddValidation(b, 11, () => MailingSettings.FromName);
             b.CloseElement();
-            if (ImportType != ProgramModule.ListPdfMultipleMails)
+            if (ImportType != ProgramModule.Doctors)
             {
                 b.OpenElement(12, "div");
                 b.AddAttribute(13, "class", "col-12 col-md-4");
@@ -1267,7 +1267,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             // PDF-Optionen bzw. Versandmodus, Testversand
             b.OpenElement(22, "div");
             b.AddAttribute(23, "class", "row");
-            if (ImportType != ProgramModule.ListPdfMultipleMails)
+            if (ImportType != ProgramModule.Doctors)
             {
                 b.OpenElement(24, "div");
                 b.AddAttribute(25, "class", "col-6 col-md-2");
@@ -1389,7 +1389,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             b.CloseElement();
             b.CloseElement();
 
-            if (ImportType == ProgramModule.ListPdfMultipleMails)
+            if (ImportType == ProgramModule.Doctors)
             {
                 // Betreff und Nachrichtentext einzelner Mails je Teilnehmerin
                 b.OpenElement(102, "div");
@@ -1494,7 +1494,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
         private void BuildEditorSettings(RenderTreeBuilder b)
         {
             // In the plain-text module, pasting strips formatting without a prompt.
-            bool plainText = ImportType == ProgramModule.ListPdfMultipleMails;
+            bool plainText = ImportType == ProgramModule.Doctors;
             b.OpenComponent<RichTextEditorPasteCleanupSettings>(0);
             b.AddAttribute(1, "Prompt", !plainText);
             b.AddAttribute(2, "PlainText", plainText);
