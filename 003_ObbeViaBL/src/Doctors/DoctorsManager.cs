@@ -102,7 +102,8 @@ public class DoctorsManager
                 CsvImportID = l.CsvImportID!.Value,
                 l.SendLogID,
                 l.DoctorNormalizedHash,
-                KimAddress = l.Recipient,
+                // Print logs hold the postal address; only mail logs name a KIM address.
+                KimAddress = l.SendState == SendStates.Printed || l.SendState == SendStates.ReturnedPrint ? "" : l.Recipient,
                 l.SendState
             })
             .OrderByDescending(x => x.CsvImportID)

@@ -395,11 +395,11 @@ namespace ObbeVia.BL.Doctors
                 "QuadeNo",
                 StringComparison.OrdinalIgnoreCase);
 
-            // Print previews remove the print-only bookmark and mail previews remove the mail-only
-            // one. This is the reverse of the print run, which always removes "NurFuerMail".
+            // Print previews remove the mail-only bookmark, as the print run does, and mail previews
+            // remove the print-only one, as the KIM mail does.
             string bookmarkToRemove = outputMode == PreviewOutputMode.Postdruck
-                ? "NurFuerDruck"
-                : "NurFuerMail";
+                ? "NurFuerMail"
+                : "NurFuerDruck";
 
             var doctors = PreviewSampleData.GetSampleDoctorsWithExams(isQuadeNo, listPdf);
             WordDocument doc;

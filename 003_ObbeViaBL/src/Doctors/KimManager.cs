@@ -25,6 +25,9 @@ public class KimManager
     private static readonly string[] LdapAttributes =
         ["displayName", "title", "givenName", "sn", "streetAddress", "postalCode", "localityName", "mail", "telematikID", "lanr"];
 
+    /// <summary>The directory answers with an attribute's first schema name (street, l), whichever alias was asked for.</summary>
+    private static readonly Dictionary<string, string> ShortNames = new() { ["streetAddress"] = "street", ["localityName"] = "l" };
+
     private readonly ILogService _logger;
     private readonly IAppState _appState;
 
@@ -117,6 +120,9 @@ public class KimManager
             : candidates.Count == 0 ? "Kein Eintrag im KIM-Verzeichnis gefunden."
             : "Kein ausreichend ähnlicher Eintrag mit gültiger KIM-Adresse im KIM-Verzeichnis gefunden.";
         doctor.LastUpdateDateTime = DateTime.Now;
+        // Ein zum Versand vorgemerkter Arzt geht mit KIM-Adresse per KIM, ohne per Brief.
+        if (doctor.SendState is SendStates.Printing or SendStates.Mailing)
+            doctor.SendState = doctor.PendingSendState;
     }
 
     private static Dictionary<string, int> Score(Doctor doctor, LdapSearchEntry entry)
@@ -260,7 +266,8 @@ public class KimManager
 
     private static LdapSearchEntry ToEntry(SearchResultEntry result)
     {
-        string Get(string name) => result.Attributes.Contains(name) ? string.Join(", ", result.Attributes[name].GetValues(typeof(string)).Cast<string>()) : "";
+        string Name(string name) => result.Attributes.Contains(name) ? name : ShortNames.GetValueOrDefault(name, name);
+        string Get(string name) => result.Attributes.Contains(Name(name)) ? string.Join(", ", result.Attributes[Name(name)].GetValues(typeof(string)).Cast<string>()) : "";
         return new LdapSearchEntry
         {
             Dn = result.DistinguishedName,
@@ -274,7 +281,7 @@ public class KimManager
             TelematikId = Get("telematikID"),
             Lanr = Get("lanr"),
             KimAddresses = result.Attributes.Contains("mail") ? result.Attributes["mail"].GetValues(typeof(string)).Cast<string>().ToList() : [],
-            Attributes = LdapAttributes.Where(result.Attributes.Contains).ToDictionary(a => a, Get)
+            Attributes = LdapAttributes.Where(a => result.Attributes.Contains(Name(a))).ToDictionary(a => a, Get)
         };
     }
 
