@@ -52,6 +52,8 @@ public sealed class TesseractEngine : IDisposable
             UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
             RedirectStandardError = true, StandardOutputEncoding = Encoding.UTF8,
         };
+        // One thread per run: tesseract's OpenMP threads slow a single small image down badly on a busy machine.
+        start.EnvironmentVariables["OMP_THREAD_LIMIT"] = "1";
         using var process = System.Diagnostics.Process.Start(start)!;
         var error = process.StandardError.ReadToEndAsync();
         process.StandardInput.BaseStream.Write(image.Data, 0, image.Data.Length);

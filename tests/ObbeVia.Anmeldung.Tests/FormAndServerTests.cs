@@ -1,11 +1,10 @@
-using System.Text.Json;
 using System.Windows.Forms;
 using ObbeVia.Anmeldung.QuadeNo.Recognition;
 using static ObbeVia.Anmeldung.Tests.TestSupport;
 
 namespace ObbeVia.Anmeldung.Tests;
 
-/// <summary>Config form, input form and server check, against a loopback stand-in of the server.</summary>
+/// <summary>Config form; input form against the real server; server check against a loopback stand-in.</summary>
 public class FormAndServerTests
 {
     [Fact]
@@ -28,39 +27,34 @@ public class FormAndServerTests
     [Fact]
     public void InputForm_SavesContact_AndReplacesAnotherAddressWhenTheUserConfirms()
     {
-        // Answers as ObbeViaController.SaveContact / ContactManager.SaveContactAsync do.
-        var contacts = new Dictionary<string, string>();
-        using var server = new LoopbackServer((method, path, body) =>
-        {
-            using var contact = JsonDocument.Parse(body);
-            string id = contact.RootElement.GetProperty("ScreeningID").GetString()!;
-            string email = contact.RootElement.GetProperty("Email").GetString()!;
-            if (contacts.TryGetValue(id, out string? existing) && existing != email && !contact.RootElement.GetProperty("UpdateSID").GetBoolean())
-                return (409, JsonSerializer.Serialize(new { error = "Ein Kontakt mit dieser ScreeningID existiert bereits mit einer anderen E-Mail-Adresse", existingEmail = existing }));
-            contacts[id] = email;
-            return (200, "{\"success\":true,\"message\":\"Kontakt wurde erfolgreich angelegt\"}");
-        });
+        using var server = new ServerProcess();
         AppConfig.Host = server.Url;
         AppConfig.CopyEmailToClipboard = false;
 
         List<string> captions = AnsweringMessageBoxes(DialogResult.Yes, () =>
         {
-            foreach (var form in new[] { new InputForm("1234567", "anna@example.de", CrossCheckState.NotRun), new InputForm("1234567", "anna.neu@example.de", CrossCheckState.NotRun) })
+            foreach (string email in new[] { "anna@example.de", "anna.neu@example.de" })
             {
+                var form = new InputForm("1234567", email, CrossCheckState.NotRun);
                 form.Show();
                 form.AcceptButton.PerformClick();
                 PumpUntil(() => form.IsDisposed);
             }
         });
 
+        // The second address met the server's 409; the user's "Ja" replaced the stored one.
         Assert.Equal(new[] { "Kontakt bereits vorhanden" }, captions);
-        Assert.Equal("anna.neu@example.de", contacts["1234567"]);
+        Assert.Equal((200, "{\"email\":\"anna.neu@example.de\"}"), server.Get("contact?screeningId=1234567"));
     }
 
+    /// <summary>
+    /// The real server can't give these answers: its healthCheck reports its own assembly version, which
+    /// is the tool's (both 1.0.0.0), and its updates come from the vendor API, whose stand-in refuses all.
+    /// </summary>
     [Fact]
     public void ServerCheck_AtStart_ReportsVersionMismatchAndOffersTheUpdate()
     {
-        using var server = new LoopbackServer((method, path, body) => path switch
+        using var server = new LoopbackServer(path => path switch
         {
             "/api/ObbeVia/healthCheck" => (200, "{\"status\":\"healthy\",\"error\":\"\",\"databaseAccessible\":true,\"version\":\"2.4.11\",\"uptime\":\"00:05:00\"}"),
             "/api/ObbeVia/updates" => (200, "{\"versions\":{\"Anmeldung\":\"2.4.11\"},\"ignoredVersions\":{}}"),

@@ -119,19 +119,103 @@ internal static class TestSupport
 }
 
 /// <summary>
-/// Stands for the ObbeVia.Server on 127.0.0.1: answers each request with the status and JSON body
-/// the given function returns for (method, path, request body).
+/// The real ObbeVia.Server (004, built with the solution) as a child process on a free loopback port,
+/// with a fresh database folder; its vendor API address is a closed loopback port, so it reaches nothing outside.
+/// </summary>
+internal sealed class ServerProcess : IDisposable
+{
+    private readonly string _folder = Path.Combine(Path.GetTempPath(), "obbevia-anmeldung-" + Guid.NewGuid().ToString("N"));
+    private readonly Process _process;
+    private readonly StringBuilder _output = new();
+
+    public ServerProcess()
+    {
+        // bin/<Configuration>/net48 of the tests lies three folders below the repository root.
+        var testOutput = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'));
+        string configuration = testOutput.Parent!.Name;
+        var root = testOutput;
+        while (!File.Exists(Path.Combine(root.FullName, "ObbeVia.sln")))
+            root = root.Parent ?? throw new DirectoryNotFoundException("ObbeVia.sln above " + testOutput.FullName);
+        string dll = Path.Combine(root.FullName, "004_ObbeViaServer", "bin", configuration, "net10.0", "ObbeVia.Server.dll");
+
+        Url = "http://127.0.0.1:" + FreePort();
+        _process = new Process
+        {
+            StartInfo = new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {Url} --DatabaseFolder \"{_folder}\" --VendorApiUrl http://127.0.0.1:{FreePort()}/")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            },
+        };
+        _process.OutputDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
+        _process.ErrorDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
+        _process.Start();
+        _process.BeginOutputReadLine();
+        _process.BeginErrorReadLine();
+
+        var clock = Stopwatch.StartNew();
+        while (Get("healthCheck").Status != 200)
+        {
+            if (_process.HasExited || clock.Elapsed.TotalSeconds > 60)
+            {
+                Dispose();
+                lock (_output) throw new InvalidOperationException("ObbeVia.Server did not start:\n" + _output);
+            }
+            Thread.Sleep(200);
+        }
+    }
+
+    public string Url { get; }
+
+    /// <summary>GET api/ObbeVia/{path}; status 0 while nothing answers.</summary>
+    public (int Status, string Json) Get(string path)
+    {
+        using var http = new System.Net.Http.HttpClient();
+        try
+        {
+            using var response = http.GetAsync(Url + "/api/ObbeVia/" + path).Result;
+            return ((int)response.StatusCode, response.Content.ReadAsStringAsync().Result);
+        }
+        catch (AggregateException)
+        {
+            return (0, string.Empty);
+        }
+    }
+
+    public static int FreePort()
+    {
+        var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
+    public void Dispose()
+    {
+        if (!_process.HasExited)
+        {
+            _process.Kill();
+            _process.WaitForExit();
+        }
+        _process.Dispose();
+        if (Directory.Exists(_folder))
+            Directory.Delete(_folder, true);
+    }
+}
+
+/// <summary>
+/// Stands for the ObbeVia.Server on 127.0.0.1 where the real one can't give the answer a test needs:
+/// answers each GET with the status and JSON body the given function returns for its path.
 /// </summary>
 internal sealed class LoopbackServer : IDisposable
 {
     private readonly HttpListener _listener = new();
 
-    public LoopbackServer(Func<string, string, string, (int Status, string Json)> answer)
+    public LoopbackServer(Func<string, (int Status, string Json)> answer)
     {
-        var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        Url = "http://127.0.0.1:" + ServerProcess.FreePort();
         _listener.Prefixes.Add(Url + "/");
         _listener.Start();
         Task.Run(async () =>
@@ -141,8 +225,7 @@ internal sealed class LoopbackServer : IDisposable
                 HttpListenerContext context;
                 try { context = await _listener.GetContextAsync(); }
                 catch (Exception) { return; }
-                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                var (status, json) = answer(context.Request.HttpMethod, context.Request.Url.AbsolutePath, body);
+                var (status, json) = answer(context.Request.Url.AbsolutePath);
                 byte[] bytes = Encoding.UTF8.GetBytes(json);
                 context.Response.StatusCode = status;
                 context.Response.ContentType = "application/json";
