@@ -17,7 +17,7 @@ namespace ObbeVia.Shared.Pages
 {
     [Route("/welcome")]
     [Route("/settings")]
-    public class Welcome : ComponentBase
+    public class Welcome : ComponentBase, IDisposable
     {
         SfStepper? _stepper;
 
@@ -558,6 +558,8 @@ namespace ObbeVia.Shared.Pages
                 StateHasChanged();
             }
         }
+
+        public void Dispose() => AppState.ConnectionChanged -= HandleServerSettingsLoaded;
 
         /// <summary>
         /// This runs on AppState.ConnectionChanged. It replaces the settings object with the

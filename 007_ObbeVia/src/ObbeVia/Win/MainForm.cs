@@ -9,6 +9,7 @@ using FluentValidation;
 using ObbeVia.BO;
 using ObbeVia.Interfaces;
 using ObbeVia.Proxy;
+using ObbeVia.Shared;
 using ObbeVia.Shared.Pages.Doctors;
 using ObbeVia.Shared.Pages.Healthy;
 using ObbeVia.Shared.Services;
@@ -45,7 +46,7 @@ public class MainForm : Form
             if (string.IsNullOrEmpty(CoreWebView2Environment.GetAvailableBrowserVersionString(null, null)))
             {
                 Clipboard.SetText("https://developer.microsoft.com/microsoft-edge/webview2/");
-                MessageBox.Show("Die WebView2-Runtime ist nicht installiert. Diese wird f�r die Anzeige der Benutzeroberfl�che ben�tigt.\n\nBitte installieren Sie die WebView2-Runtime von Microsoft und starten Sie ObbeVia neu.\n\nDownload: https://developer.microsoft.com/microsoft-edge/webview2/\n\nDie Downloadadresse wurde in die Zwischenablage kopiert.",
+                MessageBox.Show("Die WebView2-Runtime ist nicht installiert. Diese wird für die Anzeige der Benutzeroberfläche benötigt.\n\nBitte installieren Sie die WebView2-Runtime von Microsoft und starten Sie ObbeVia neu.\n\nDownload: https://developer.microsoft.com/microsoft-edge/webview2/\n\nDie Downloadadresse wurde in die Zwischenablage kopiert.",
                     "Fehlende Komponente", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Environment.Exit(0);
                 return;
@@ -54,7 +55,7 @@ public class MainForm : Form
         catch (Exception ex)
         {
             Clipboard.SetText("https://developer.microsoft.com/microsoft-edge/webview2/");
-            MessageBox.Show("Fehler bei der �berpr�fung der WebView2-Runtime: " + ex.Message + "\n\nBitte installieren Sie die WebView2-Runtime von Microsoft und starten Sie ObbeVia neu.\n\nDownload: https://developer.microsoft.com/microsoft-edge/webview2/\n\nDie Downloadadresse wurde in die Zwischenablage kopiert.",
+            MessageBox.Show("Fehler bei der Überprüfung der WebView2-Runtime: " + ex.Message + "\n\nBitte installieren Sie die WebView2-Runtime von Microsoft und starten Sie ObbeVia neu.\n\nDownload: https://developer.microsoft.com/microsoft-edge/webview2/\n\nDie Downloadadresse wurde in die Zwischenablage kopiert.",
                 "Fehler", MessageBoxButtons.OK, MessageBoxIcon.Error);
             Environment.Exit(0);
             return;
@@ -67,7 +68,7 @@ public class MainForm : Form
         });
         services.AddWindowsFormsBlazorWebView();
 
-        services.AddSingleton<MainForm>();
+        services.AddSingleton<MainForm>(this);
         services.AddSingleton<IAppState, Services.AppState>();
         services.AddSingleton<IFormFactor, FormFactor>();
         services.AddSingleton<IFolderDialogService, FolderDialogService>();
@@ -237,8 +238,8 @@ public class MainForm : Form
                     return;
 
                 DialogResult result = MessageBox.Show(
-                    $"Eine neue Version ({latestVersion}) ist verf�gbar!\nIhre Version: {currentVersion}\n\nM�chten Sie die Update-Seite jetzt �ffnen?",
-                    "Update verf�gbar", MessageBoxButtons.OKCancel, MessageBoxIcon.Information);
+                    $"Eine neue Version ({latestVersion}) ist verfügbar!\nIhre Version: {currentVersion}\n\nMöchten Sie die Update-Seite jetzt öffnen?",
+                    "Update verfügbar", MessageBoxButtons.OKCancel, MessageBoxIcon.Information);
 
                 if (result == DialogResult.OK && !string.IsNullOrWhiteSpace(updateUrl))
                 {
@@ -248,7 +249,7 @@ public class MainForm : Form
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show("Die Update-Seite konnte nicht ge�ffnet werden: " + ex.Message);
+                        MessageBox.Show("Die Update-Seite konnte nicht geöffnet werden: " + ex.Message);
                     }
                 }
             }

@@ -16,7 +16,7 @@ static class Program
         // see https://aka.ms/applicationconfiguration.
         ApplicationConfiguration.Initialize();
 
-        // 1. Sagt .NET, dass Ausnahmen NIEMALS einen Absturz-Dialog �ffnen sollen
+        // 1. Sagt .NET, dass Ausnahmen NIEMALS einen Absturz-Dialog öffnen sollen
         Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
 
         // 2. Publiziert UI-Ausnahmen (aus dem Main-Thread)
@@ -36,14 +36,14 @@ static class Program
 
     private static void OnUnhandledThreadException(object? sender, ThreadExceptionEventArgs e)
     {
-        // Verhindert das �ffnen des MessageBox-Dialogs. Die Situation ist nicht-fatal.
+        // Verhindert das Öffnen des MessageBox-Dialogs. Die Situation ist nicht-fatal.
     }
 
     private static void OnUnhandledDomainException(object? sender, UnhandledExceptionEventArgs e)
     {
         if (e.ExceptionObject is Exception ex)
         {
-            // Bei `e.IsTerminating == true` ist der Prozess dem Ende n�her als der 1. Chance.
+            // Bei `e.IsTerminating == true` ist der Prozess dem Ende näher als der 1. Chance.
         }
     }
 }

@@ -91,7 +91,7 @@ public class AppState : IAppState
         }
     }
 
-    public string? HelpURL { get; set; } = "Settings.html";
+    public string? HelpURL { get; set; } = "Help/Settings";
 
     public UpdateData? UpdateData
     {
