@@ -21,7 +21,7 @@ public sealed class TestAppState : IAppState
 	public License[] Licenses { get; set; } = [];
 	public bool HideSidebar { get; set; }
 	public Version ClientVersion { get; } = new(1, 0, 0, 0);
-	public MMAppType AppType => MMAppType.Server;
+	public MMAppType AppType { get; init; } = MMAppType.Server;
 	public bool IsConnected { get; set; } = true;
 	public string HelpURL { get; set; } = "";
 	public UpdateData UpdateData { get; set; } = new();

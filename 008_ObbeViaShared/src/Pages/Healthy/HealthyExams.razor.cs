@@ -725,10 +725,6 @@ namespace ObbeVia.Shared.Pages.Healthy
             currentPeriodText = $"aktuelle ({archiveDays} Tage)";
             activePeriod = currentPeriodText;
 
-            // Imports are loaded before the grid renders so that the first render of the Import
-            // column already shows labels instead of "Import n".
-            await LoadCsvImportsAsync();
-
             ToolbarItems =
             [
                 new ItemModel { Id = "Refresh", Text = "Aktualisieren", TooltipText = "Daten neu laden", PrefixIcon = "fa-sharp-duotone fa-light fa-arrows-rotate" },
@@ -810,6 +806,10 @@ namespace ObbeVia.Shared.Pages.Healthy
             // A RetentionDays value of 0 makes RetentionDate today, so "zu löschen" then lists
             // everything up to today.
             RetentionDate = DateTime.Now.AddDays(-(AppState.Settings.DatabaseSettings.RetentionDays));
+
+            // Imports are loaded last: the grid renders (and may show rows) at this first await, so
+            // its toolbar and context menu must be set before it; the Import labels follow once loaded.
+            await LoadCsvImportsAsync();
         }
 
         private static void AddPeriodItem(RenderTreeBuilder builder, int sequence, string id, string text, string iconCss)
