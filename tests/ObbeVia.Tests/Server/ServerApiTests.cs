@@ -3,6 +3,7 @@ using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;
 using ObbeVia.BO;
+using ObbeVia.BO.Doctors;
 using ObbeVia.BO.Healthy;
 using ObbeVia.Proxy.Extentions;
 using ObbeVia.Tests.BL;
@@ -119,5 +120,65 @@ public class ServerApiTests(ServerFixture server) : IClassFixture<ServerFixture>
 		Assert.True(await server.Proxy.SendMails());
 		for (int i = 0; i < 50 && server.ServerState.BackgroundStates.Mailing.Errors.Count == 0; i++) await Task.Delay(100);
 		Assert.Contains(server.ServerState.BackgroundStates.Mailing.Errors, e => e.Contains("Lizenz", StringComparison.OrdinalIgnoreCase));
+	}
+
+	[Fact]
+	public async Task System_LogExportFileExistsUpdatesAndBackgroundStates()
+	{
+		await SaveValidSettingsAsync();
+		var log = await server.Proxy.GetAnonymizedServerLogAsync(1, "");
+		Assert.Contains("ObbeVia-Server gestartet", log.LogContent);
+		Assert.True(await server.Proxy.FileExists(Path.Combine(server.ServerState.DatabaseFolder, "ObbeVia.config.db"), ""));
+		Assert.False(await server.Proxy.FileExists(Path.Combine(server.ServerState.DatabaseFolder, "fehlt.db"), ""));
+		Assert.Null(await server.Proxy.GetUpdateDataAsync(true));
+		Assert.NotEqual(default, (await server.Proxy.GetBackgroundStatesAsync()).ServerTime);
+	}
+
+	[Fact]
+	public async Task Doctors_UploadThenListExamsAliasesAndSendingMode()
+	{
+		var settings = await SaveValidSettingsAsync();
+		settings.KimSettings = new KimSettings { LdapServer = "127.0.0.1", LdapPort = FreePort.Next(), LdapUseSsl = false, KbvKollegenUse = false };
+		Assert.True((await server.Proxy.SaveSettingsAsync(settings, server.ClientState)).Success);
+		string header = string.Join(';', QuadeNoDoctorCsvMaps.Maps["QuadeNoDoctorsSimple"].Values.Select(h => h.TrimStart('?')));
+		string Row(string fall, string arzt, string standort) =>
+			$"{fall};;Erika;Muster;Weg 1;;12345;Stadt;01.02.1960;ME 1;03.03.2025;{standort};;Dr.;;w;{arzt};Eva;Ring 2;12345;Stadt;";
+		string csv = header + "\r\n" + Row("3000001", "Berg", "Praxis") + "\r\n" + Row("3000002", "Kurz", "") + "\r\n";
+		var info = await server.Proxy.UploadFileAsync("aerzte.csv", new MemoryStream(Encoding.UTF8.GetBytes(csv)), ProgramModule.Doctors, "");
+		Assert.Equal("success", info.CssClass);
+
+		var doctors = await server.Proxy.GetDoctorsAsync();
+		var berg = doctors.Single(d => d.Address.Nachname == "Berg");
+		var kurz = doctors.Single(d => d.Address.Nachname == "Kurz");
+		Assert.Equal("3000001", Assert.IsType<QuadeNoExam>(Assert.Single(await server.Proxy.GetDoctorExamsAsync(berg.NormalizedHash))).Screeningfallnummer);
+
+		Assert.Equal(1, await server.Proxy.MatchDoctorAsAliasAsync(berg.NormalizedHash, kurz.NormalizedHash, ""));
+		Assert.Equal("Kurz", Assert.Single(await server.Proxy.GetDoctorAliasAddressesAsync(berg.NormalizedHash)).Address.Nachname);
+		Assert.Equal(1, await server.Proxy.RemoveDoctorAliasAsync(kurz.NormalizedHash));
+
+		await server.Proxy.SetMailSendingModeAsync(berg.NormalizedHash, MailSendingMode.MultipleMails);
+		Assert.Equal(MailSendingMode.MultipleMails, (await server.Proxy.GetDoctorsAsync()).Single(d => d.NormalizedHash == berg.NormalizedHash).MailSendingMode);
+		await Assert.ThrowsAnyAsync<Exception>(() => server.Proxy.MarkKimAddressInvalidAsync("unbekannt", "a@x.kim.telematik", KimInvalidReason.ManuallyInvalidated, []));
+	}
+
+	[Fact]
+	public async Task Mail_ConnectionTestsAndUnreadMailsThroughTheServer()
+	{
+		using var imapServer = new LoopbackImap();
+		using var smtpServer = new LoopbackSmtp();
+		var settings = await SaveValidSettingsAsync();
+		var imap = settings.ImapSettingsList.Single(i => i.SettingsType == ProgramModule.Healthy);
+		(imap.Host, imap.Port, imap.TlsMode, imap.Username, imap.Password) = ("127.0.0.1", imapServer.Port, MailTlsMode.None, "test", "secret");
+		var smtp = settings.SmtpSettingsList.Single(i => i.SettingsType == ProgramModule.Healthy);
+		(smtp.Host, smtp.Port, smtp.TlsMode, smtp.Username, smtp.Password, smtp.FromAddress) = ("127.0.0.1", smtpServer.Port, MailTlsMode.None, "test", "secret", "versand@example.org");
+		Assert.True((await server.Proxy.SaveSettingsAsync(settings, server.ClientState)).Success);
+
+		Assert.True((await server.Proxy.TestImapConnection(imap, "")).Success);
+		Assert.Contains((await server.Proxy.GetImapFolders(imap, "")).Folders, f => f.Name == "Archive");
+		Assert.True((await server.Proxy.TestSmtpDelivery(smtp, "")).Success);
+		Assert.NotEmpty(smtpServer.Received);
+
+		imapServer.Deliver(new MimeKit.MimeMessage([MimeKit.MailboxAddress.Parse("erika@example.org")], [MimeKit.MailboxAddress.Parse("versand@example.org")], "Frage", new MimeKit.TextPart("plain") { Text = "Hallo" }));
+		Assert.Equal("Frage", Assert.Single(await server.Proxy.GetUnreadMailsAsync()).Subject);
 	}
 }
