@@ -149,13 +149,24 @@ namespace Syncfusion.Blazor.Inputs
         [Parameter] public string? Format { get; set; }
         [Parameter] public bool ShowSpinButton { get; set; } = true;
 
+        // For a value type an unset Min/Max/Step reads as 0, not null: only the given ones apply.
+        private bool _hasMin, _hasMax, _hasStep;
+
+        public override Task SetParametersAsync(ParameterView parameters)
+        {
+            _hasMin = parameters.TryGetValue<object>(nameof(Min), out _);
+            _hasMax = parameters.TryGetValue<object>(nameof(Max), out _);
+            _hasStep = parameters.TryGetValue<object>(nameof(Step), out _);
+            return base.SetParametersAsync(parameters);
+        }
+
         private async Task ChangedAsync(ChangeEventArgs e)
         {
             if (!PropertyPath.TryConvert(e.Value?.ToString(), typeof(TValue), out var converted)) { StateHasChanged(); return; }
             var value = (TValue?)converted;
             var comparer = Comparer<TValue?>.Default;
-            if (Min is not null && value is not null && comparer.Compare(value, Min) < 0) value = Min;
-            if (Max is not null && value is not null && comparer.Compare(value, Max) > 0) value = Max;
+            if (_hasMin && Min is not null && value is not null && comparer.Compare(value, Min) < 0) value = Min;
+            if (_hasMax && Max is not null && value is not null && comparer.Compare(value, Max) > 0) value = Max;
             await SetValueAsync(value);
         }
 
@@ -172,9 +183,9 @@ namespace Syncfusion.Blazor.Inputs
             b.AddAttribute(14, "style", "width:100%;box-sizing:border-box;");
             b.AddAttribute(15, "placeholder", FloatLabelType == FloatLabelType.Never ? Placeholder : null);
             b.AddAttribute(16, "value", Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture));
-            b.AddAttribute(17, "min", Convert.ToString(Min, System.Globalization.CultureInfo.InvariantCulture));
-            b.AddAttribute(18, "max", Convert.ToString(Max, System.Globalization.CultureInfo.InvariantCulture));
-            b.AddAttribute(19, "step", Convert.ToString(Step, System.Globalization.CultureInfo.InvariantCulture));
+            b.AddAttribute(17, "min", _hasMin ? Convert.ToString(Min, System.Globalization.CultureInfo.InvariantCulture) : null);
+            b.AddAttribute(18, "max", _hasMax ? Convert.ToString(Max, System.Globalization.CultureInfo.InvariantCulture) : null);
+            b.AddAttribute(19, "step", _hasStep ? Convert.ToString(Step, System.Globalization.CultureInfo.InvariantCulture) : null);
             b.AddAttribute(20, "disabled", IsDisabled);
             b.AddAttribute(21, "readonly", Readonly);
             b.AddAttribute(22, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, ChangedAsync));
