@@ -1311,10 +1311,8 @@ private sealed class ArztMailMergeGroupData
                 // does not mark them twice.
                 if (log.SendState != SendStates.NotSending && log.SendState != SendStates.ReturnedMail)   // bereits markierte Logs bleiben unverändert
                 {
-                    // A log that bounced becomes ReturnedMail, while any other state such as
-                    // Mailed or FailedMail becomes ReturnedMail.
-                    log.SendState = log.SendState == SendStates.ReturnedMail
-                        ? SendStates.ReturnedMail : SendStates.ReturnedMail;
+                    // Any other state such as Mailed or FailedMail becomes ReturnedMail.
+                    log.SendState = SendStates.ReturnedMail;
                     log.FailureDate = DateTime.Now;
                     log.FailureReason = string.IsNullOrWhiteSpace(note) ? "Aussendung als unzustellbar zurückgekommen" : note;
                     actionPerImport[importId] = log.SendState;
@@ -1328,13 +1326,8 @@ private sealed class ArztMailMergeGroupData
                     dbDoctor.SendCsvImportIds = dbDoctor.SendCsvImportIds.Append(importId).ToArray();
 
             bool anyMarkedAsUndelivered = actionPerImport.Values.Any(s => s == SendStates.ReturnedMail);
-            // The newest import is taken as the highest import id among the doctor's exams.
-            var latestImportId = dbDoctor.Exams.Count > 0 ? dbDoctor.Exams.Max(e => e.CsvImportID) : (int?)null;
-            bool latestMarkedAsInvalid = latestImportId is int lid && actionPerImport.TryGetValue(lid, out var latestAction) && latestAction == SendStates.ReturnedMail;
-            // ReturnedMail on any import wins over ReturnedMail on the latest import. If neither applies, the
-            // doctor's SendState stays unchanged.
+            // ReturnedMail on any import sets the doctor's SendState; otherwise it stays unchanged.
             if (anyMarkedAsUndelivered) dbDoctor.SendState = SendStates.ReturnedMail;
-            else if (latestMarkedAsInvalid) dbDoctor.SendState = SendStates.ReturnedMail;
 
             await ctxData.SaveChangesAsync();
 
