@@ -1,3 +1,5 @@
+using System.Globalization;
+using Microsoft.AspNetCore.Mvc;
 using ObbeVia.BL.Common;
 using ObbeVia.BO;
 using ObbeVia.DA;
@@ -7,10 +9,13 @@ using ObbeVia.Server.Services;
 var builder = WebApplication.CreateBuilder(args);
 
 // ObbeVia.Server.config.json beside the binary; command line and environment may override its keys.
-var config = ServerConfig.Load();
-builder.Configuration.Bind(config);
+var config = ServerConfig.Load(builder.Configuration);
+// Clients address the server as https://host:Port; the certificate comes from Kestrel:Certificates:Default.
 if (string.IsNullOrEmpty(builder.Configuration["urls"]))
-    builder.WebHost.UseUrls($"http://*:{config.Port}");
+    builder.WebHost.UseUrls($"https://*:{config.Port}");
+
+CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("de-DE");
 
 // A relative database folder is taken beside the binary.
 string databaseFolder = Path.GetFullPath(config.DatabaseFolder, AppContext.BaseDirectory);
@@ -29,7 +34,8 @@ builder.Services.AddSingleton<TokenService>();
 builder.Services.AddSingleton<ILogService>(logService);
 builder.Services.AddSingleton<IAppState>(appState);
 builder.Services.AddHostedService<LicenseRefreshService>();
-builder.Services.AddControllers();
+// The BO classes' [Required] attributes are for the screens' edit forms; the actions take whole settings as they are.
+builder.Services.AddControllers().ConfigureApiBehaviorOptions(options => options.SuppressModelStateInvalidFilter = true);
 builder.Services.AddRazorPages(options => options.RootDirectory = "/src/Pages");
 
 var app = builder.Build();

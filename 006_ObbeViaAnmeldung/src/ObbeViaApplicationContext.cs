@@ -164,6 +164,8 @@ public class ObbeViaApplicationContext : ApplicationContext
 
         if (AppConfig.ClipboardMonitoring)
         {
+            // ShowConfig above may have attached it already; removing first keeps it attached once.
+            ClipboardMonitor.OnClipboardContentChanged -= OnClipboardContentChanged;
             ClipboardMonitor.OnClipboardContentChanged += OnClipboardContentChanged;
         }
 

@@ -24,7 +24,7 @@ builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 // (circuit) renders on its own dispatcher, so the state MainForm keeps once for its window (app state, toasts, the
 // proxy reading the state) is kept once per browser window: events of a shared one would reach other windows' pages.
 // MainForm reads the server address and log level from the app config file; here they come from the command line
-// (--ServerHostname http://127.0.0.1:8109/ [--LogDirectory DIR] [--LogLevel Debug]).
+// (--ServerHostname https://localhost:8109/ [--LogDirectory DIR] [--LogLevel Debug]).
 string serverHostname = builder.Configuration["ServerHostname"] ?? "";
 builder.Services.AddScoped<IAppState>(_ => new AppState { ServerHostname = serverHostname });
 builder.Services.AddSingleton<IFormFactor, FormFactor>();

@@ -357,7 +357,7 @@ namespace Syncfusion.Blazor.DocumentEditor
             if (EnableToolbar)
             {
                 b.OpenElement(10, "div");
-                b.AddAttribute(11, "class", "e-de-toolbar e-toolbar");
+                b.AddAttribute(11, "class", "e-de-toolbar e-de-ctnr-toolbar e-toolbar");
                 b.AddAttribute(12, "style", "display:flex;flex-wrap:wrap;gap:4px;padding:4px;border-bottom:1px solid #ddd;align-items:center;");
                 foreach (var entry in ToolbarItems ?? new List<object>())
                 {
@@ -385,8 +385,8 @@ namespace Syncfusion.Blazor.DocumentEditor
                         case CustomToolbarItemModel item:
                             b.OpenElement(20, "button");
                             b.AddAttribute(21, "type", "button");
-                            b.AddAttribute(22, "id", ID + "_" + item.Id);
-                            b.AddAttribute(23, "class", "e-btn e-toolbar-item");
+                            b.AddAttribute(22, "id", item.Id);
+                            b.AddAttribute(23, "class", "e-btn e-tbar-btn e-toolbar-item");
                             b.AddAttribute(24, "title", item.TooltipText);
                             b.AddAttribute(25, "onclick", EventCallback.Factory.Create(this, () => ClickAsync(item)));
                             Html.Icon(b, 26, item.PrefixIcon);
@@ -399,15 +399,19 @@ namespace Syncfusion.Blazor.DocumentEditor
                 b.CloseElement();
             }
             b.OpenElement(30, "div");
-            b.AddAttribute(31, "class", "e-de-content");
-            b.AddAttribute(32, "style", "flex:1 1 auto;overflow:auto;padding:12px;background:#fafafa;min-height:200px;");
+            b.AddAttribute(31, "class", "e-de-content e-de-viewercontainer");
+            b.AddAttribute(32, "style", "flex:1 1 auto;overflow:auto;background:#fafafa;min-height:200px;");
+            b.OpenElement(33, "div");
+            b.AddAttribute(34, "class", "e-de-background");
+            b.AddAttribute(35, "style", "position:relative;padding:12px;min-height:100%;box-sizing:border-box;");
             foreach (var paragraph in DocumentEditor.Paragraphs())
             {
-                b.OpenElement(33, "p");
-                b.AddAttribute(34, "style", "margin:0 0 4px;min-height:1em;");
-                b.AddContent(35, paragraph);
+                b.OpenElement(36, "p");
+                b.AddAttribute(37, "style", "margin:0 0 4px;min-height:1em;");
+                b.AddContent(38, paragraph);
                 b.CloseElement();
             }
+            b.CloseElement();
             b.CloseElement();
             b.CloseElement();
         }

@@ -99,13 +99,14 @@ namespace Syncfusion.Blazor.Popups
             if (!_visible && !AllowPrerender) return;
             var z = ZIndex.ToString(System.Globalization.CultureInfo.InvariantCulture);
             b.OpenElement(0, "div");
-            b.AddAttribute(1, "class", "e-dlg-container");
-            b.AddAttribute(2, "style", _visible ? null : "display:none;");
+            b.AddAttribute(1, "id", IsModal && ID is not null ? "modal-" + ID : null);
+            b.AddAttribute(2, "class", "e-dlg-container");
+            b.AddAttribute(3, "style", _visible ? null : "display:none;");
             if (IsModal)
             {
-                b.OpenElement(3, "div");
-                b.AddAttribute(4, "class", "e-dlg-overlay");
-                b.AddAttribute(5, "style", $"position:fixed;inset:0;background:rgba(0,0,0,.4);z-index:{z};");
+                b.OpenElement(40, "div");
+                b.AddAttribute(41, "class", "e-dlg-overlay");
+                b.AddAttribute(42, "style", $"position:fixed;inset:0;background:rgba(0,0,0,.4);z-index:{z};");
                 b.CloseElement();
             }
             b.OpenElement(6, "div");
@@ -453,7 +454,7 @@ namespace Syncfusion.Blazor.Popups
                 b.OpenElement(10, "div");
                 b.AddAttribute(11, "class", "e-tooltip-wrap e-popup");
                 b.AddAttribute(12, "role", "tooltip");
-                b.AddAttribute(13, "style", $"position:absolute;top:100%;left:0;z-index:1500;background:#fff;border:1px solid #bbb;border-radius:4px;padding:6px 8px;box-shadow:0 2px 6px rgba(0,0,0,.2);width:{Width ?? "auto"};");
+                b.AddAttribute(13, "style", $"position:absolute;top:100%;left:0;z-index:1500;pointer-events:none;background:#fff;border:1px solid #bbb;border-radius:4px;padding:6px 8px;box-shadow:0 2px 6px rgba(0,0,0,.2);width:{Width ?? "auto"};");
                 b.AddContent(14, Content);
                 b.AddContent(15, ContentTemplate);
                 b.CloseElement();

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Windows.Forms;
 using ObbeVia.Anmeldung.QuadeNo.Recognition;
 using static ObbeVia.Anmeldung.Tests.TestSupport;
@@ -45,6 +46,45 @@ public class FormAndServerTests
         // The second address met the server's 409; the user's "Ja" replaced the stored one.
         Assert.Equal(new[] { "Kontakt bereits vorhanden" }, captions);
         Assert.Equal((200, "{\"email\":\"anna.neu@example.de\"}"), server.Get("contact?screeningId=1234567"));
+    }
+
+    [Fact]
+    public void FirstStart_ConfigWithClipboardMonitoring_AnswersOneCopyOnce()
+    {
+        (AppConfig.Host, AppConfig.ScreeningSystem, AppConfig.ClipboardMonitoring, AppConfig.EmailRecognition) = ("https://localhost:8109", "MammaSoft", false, false);
+        string log = Path.Combine(LogService.LogDirectory, "ObbeVia.Anmeldung.log");
+        Func<int> forwarded = () => File.Exists(log) ? File.ReadAllLines(log).Count(l => l.Contains("Formular in Vordergrund geholt")) : 0;
+        int before = forwarded();
+        try
+        {
+            AnsweringMessageBoxes(DialogResult.OK, () =>
+            {
+                // The first start finds no configuration file and opens the config form; the user turns on clipboard monitoring.
+                using var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (_, _) =>
+                {
+                    if (Application.OpenForms.OfType<ConfigForm>().FirstOrDefault(f => f.Visible) is not { } config) return;
+                    timer.Stop();
+                    ((CheckBox)config.Controls.Find("chkClipboard", true)[0]).Checked = true;
+                    config.AcceptButton.PerformClick();
+                };
+                timer.Start();
+                var context = new ObbeViaApplicationContext();
+                Clipboard.SetText("1234567890");
+                PumpUntil(() => Application.OpenForms.OfType<InputForm>().Any());
+                var settle = Stopwatch.StartNew();
+                PumpUntil(() => settle.ElapsedMilliseconds > 1500);
+                Application.OpenForms.OfType<InputForm>().ToList().ForEach(f => f.Close());
+                context.ExitThread();
+            });
+        }
+        finally
+        {
+            ClipboardMonitor.Stop();
+            File.Delete(AppConfig.ConfigFilePath);
+        }
+
+        Assert.Equal(before + 1, forwarded());
     }
 
     /// <summary>

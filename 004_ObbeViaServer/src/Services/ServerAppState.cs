@@ -10,7 +10,7 @@ public class ServerAppState : IAppState
 {
     private Settings _settings = new();
     private bool _isConnected;
-    private UpdateData _updateData = new();
+    private UpdateData? _updateData;
 
     public event EventHandler<string>? DatabaseFolderChanged;
     public event EventHandler<string>? ServerHostnameChanged;
@@ -54,9 +54,9 @@ public class ServerAppState : IAppState
     /// <summary>
     /// Update information is valid for the day it was fetched; afterwards an empty one is returned.
     /// </summary>
-    public UpdateData UpdateData
+    public UpdateData? UpdateData
     {
-        get => _updateData.LastFetched.Date == DateTime.Today ? _updateData : new UpdateData();
-        set => _updateData = value ?? new UpdateData();
+        get => _updateData?.LastFetched.Date == DateTime.Today ? _updateData : null;
+        set => _updateData = value;
     }
 }

@@ -1,4 +1,5 @@
-using System.Text.Json;
+using Microsoft.Extensions.Configuration.Json;
+using Microsoft.Extensions.FileProviders;
 using ObbeVia.Interfaces;
 
 namespace ObbeVia.Server.Services;
@@ -15,11 +16,13 @@ public class ServerConfig
     public MMLogLevel LogLevel { get; set; } = MMLogLevel.Info;
     public string VendorApiUrl { get; set; } = "https://api.licensing.example/";
 
-    public static ServerConfig Load()
+    /// <summary>
+    /// Adds the file as the configuration's first source, so every other source overrides its keys
+    /// (Kestrel's included), and reads the settings from the whole configuration.
+    /// </summary>
+    public static ServerConfig Load(ConfigurationManager configuration)
     {
-        string file = Path.Combine(AppContext.BaseDirectory, FileName);
-        return File.Exists(file)
-            ? JsonSerializer.Deserialize<ServerConfig>(File.ReadAllText(file), new JsonSerializerOptions { Converters = { new System.Text.Json.Serialization.JsonStringEnumConverter() } }) ?? new()
-            : new ServerConfig();
+        configuration.Sources.Insert(0, new JsonConfigurationSource { Path = FileName, Optional = true, FileProvider = new PhysicalFileProvider(AppContext.BaseDirectory) });
+        return configuration.Get<ServerConfig>() ?? new ServerConfig();
     }
 }

@@ -45,6 +45,20 @@ public class ServerApiTests(ServerFixture server) : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public async Task WizardSettings_WithTheDoctorsMailEntriesEmpty_ValidateAndSave()
+	{
+		var settings = new Settings { Revision = (await server.Proxy.LoadSettingsAsync(""))?.Revision ?? 0 };
+		settings.EnsureTypedSettingsLists();
+		settings.DatabaseSettings.PracticeMailAddress = "praxis@example.org";
+		settings.DatabaseSettings.ScreeningSystem = "QuadeNo";
+		settings.DatabaseSettings.SendTelemetry = false;
+		var documents = settings.DocumentSettingsList.First(d => d.SettingsType == ProgramModule.Healthy);
+		Assert.NotNull(await server.Proxy.ValidateDocumentSettingsAsync(documents, settings));
+		var result = await server.Proxy.SaveSettingsAsync(settings, server.ClientState);
+		Assert.True(result.Success, result.Error);
+	}
+
+	[Fact]
 	public async Task Settings_SaveThenLoad_AndAStaleRevisionConflicts()
 	{
 		var saved = await SaveValidSettingsAsync();
@@ -84,9 +98,9 @@ public class ServerApiTests(ServerFixture server) : IClassFixture<ServerFixture>
 	public async Task PreviewPdf_MergesTheSampleParticipantIntoTheTemplate()
 	{
 		await SaveValidSettingsAsync();
-		var template = HealthyDocumentTests.Template((null, "Brief an «TeilnehmerinNachname»"));
+		var template = HealthyDocumentTests.Template((null, "Brief an «TeilnehmerinNachname» vom «AufnahmeDatum»"));
 		var pdf = await server.Proxy.CreatePreviewPdfAsync(template, ProgramModule.Healthy, false, PreviewOutputMode.Postdruck, false, "");
-		Assert.Matches("Brief an \\S+", HealthyDocumentTests.PdfText(pdf));
+		Assert.Matches("Brief an \\S+ vom \\d\\d\\.\\d\\d\\.\\d{4}", HealthyDocumentTests.PdfText(pdf));
 	}
 
 	[Fact]
@@ -130,7 +144,7 @@ public class ServerApiTests(ServerFixture server) : IClassFixture<ServerFixture>
 		Assert.Contains("ObbeVia-Server gestartet", log.LogContent);
 		Assert.True(await server.Proxy.FileExists(Path.Combine(server.ServerState.DatabaseFolder, "ObbeVia.config.db"), ""));
 		Assert.False(await server.Proxy.FileExists(Path.Combine(server.ServerState.DatabaseFolder, "fehlt.db"), ""));
-		Assert.Null(await server.Proxy.GetUpdateDataAsync(true));
+		Assert.Null(await server.Proxy.GetUpdateDataAsync());
 		Assert.NotEqual(default, (await server.Proxy.GetBackgroundStatesAsync()).ServerTime);
 	}
 
