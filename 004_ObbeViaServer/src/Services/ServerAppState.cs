@@ -52,7 +52,7 @@ public class ServerAppState : IAppState
     }
 
     /// <summary>
-    /// Update information is valid for the day it was fetched; afterwards an empty one is returned.
+    /// Update information is valid for the day it was fetched; afterwards (or before any fetch) null, so callers fetch anew.
     /// </summary>
     public UpdateData? UpdateData
     {
