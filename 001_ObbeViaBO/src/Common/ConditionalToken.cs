@@ -213,13 +213,13 @@ namespace ObbeVia.BO.Common
                 if (TryParseCore(candidate, newLineAsHtml: true, out var expr) && TryEvaluate(expr, resolveField, out var matches))
                 {
                     sb.Append(matches ? expr.ThenText : expr.ElseText);
+                    index = end;
                 }
                 else
                 {
-                    sb.Append(candidate);
+                    sb.Append(Open);
+                    index = start + Open.Length;
                 }
-
-                index = end;
             }
 
             return sb.ToString();
@@ -536,9 +536,9 @@ namespace ObbeVia.BO.Common
             op = ConditionalOperator.Gleich;
 
             var start = p;
-            // The operator ends at whitespace or at the start of a quote. The '&' stop lets an
+            // The operator ends at whitespace or at the start of a quote. The &quot; stop lets an
             // &quot; value follow without a space, as in ==&quot;x&quot;.
-            while (p < s.Length && !char.IsWhiteSpace(s[p]) && s[p] != '"' && s[p] != '&')
+            while (p < s.Length && !char.IsWhiteSpace(s[p]) && QuoteLength(s, p) == 0)
             {
                 p++;
             }
@@ -549,7 +549,7 @@ namespace ObbeVia.BO.Common
             }
 
             // Both ASCII spellings and umlaut spellings are accepted.
-            switch (s.Substring(start, p - start).ToUpperInvariant())
+            switch (WebUtility.HtmlDecode(s.Substring(start, p - start)).ToUpperInvariant())
             {
                 case "GLEICH":
                 case "==":
