@@ -141,9 +141,9 @@ public class EPostDocumentManager
             RemoveExistingTextBox(wordDocument, spec.Content);
         }
 
-        // The box is anchored to the first paragraph of the last section; since its position is
+        // The box is anchored to the first paragraph of the first section; since its position is
         // page-relative, the anchor only decides which section's page it appears on.
-        var textBox = FirstParagraph(wordDocument.LastSection.Body)
+        var textBox = FirstParagraph(wordDocument.Sections[0].Body)
             .AppendTextBox(spec.WidthMm * MmToPt, spec.HeightMm * MmToPt);
 
         // Position relativ zur Seite, vor dem Text, weisser Hintergrund ohne Linie.
