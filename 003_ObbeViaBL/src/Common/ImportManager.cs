@@ -274,9 +274,8 @@ namespace ObbeVia.BL.Common
                     foreach (var m in csvMap)
                     {
                         Debugger.Log(1, "CSV",typeof(MammaSoftExam).ToString() + "|" + typeof(MammaSoftExam).GetProperty(m.Key)?.ToString());
-                        // For MammaSoft only the literal sequence '?' is removed from the column
-                        // name, while the QuadeNo branch removes every "?".
-                        classMap.Map(typeof(MammaSoftExam), typeof(MammaSoftExam).GetProperty(m.Key)!, true).Name(new string[] { m.Value.Replace("'?'", "") });
+                        // As in the QuadeNo branch, every "?" is removed from the column name.
+                        classMap.Map(typeof(MammaSoftExam), typeof(MammaSoftExam).GetProperty(m.Key)!, true).Name(new string[] { m.Value.Replace("?", "") });
                     }
                 }
                 else
