@@ -920,6 +920,7 @@ public partial class SettingsManager
             }
 
             // Vorherige Einstellungen entfernen
+            await using var transaction = await ctx.Database.BeginTransactionAsync();
             var oldSettings = ctx.SettingsSet.ToList();
             if (oldSettings.Count > 0)
             {
@@ -951,6 +952,7 @@ public partial class SettingsManager
             try
             {
                 await ctx.SaveChangesAsync();
+                await transaction.CommitAsync();
             }
             catch (Exception ex)
             {
