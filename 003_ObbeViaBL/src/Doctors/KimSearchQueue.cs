@@ -33,11 +33,15 @@ namespace ObbeVia.BL.Doctors
         }
 
         /// <summary>
-        /// The channel is unbounded and has a single reader, so TryWrite on it only fails once the
-        /// writer is completed. The worker is the only consumer apart from CancelAndDrain.
+        /// The channel is unbounded and is read by the worker and CancelAndDrain, so TryWrite on it only
+        /// fails once the writer is completed. The worker is the only consumer apart from CancelAndDrain.
         /// </summary>
         private static readonly Channel<KimSearchRequest> _channel = Channel.CreateUnbounded<KimSearchRequest>(
-            new UnboundedChannelOptions { SingleReader = true, SingleWriter = false });
+            new UnboundedChannelOptions { SingleReader = false, SingleWriter = false });
+
+        // Zähler der Abbrüche und Stand beim Entnehmen der aktuellen Anfragen.
+        private static int _cancelGeneration;
+        private static int _batchGeneration;
 
         // Laufender Worker.
         private static Task? _workerTask;
@@ -93,6 +97,7 @@ namespace ObbeVia.BL.Doctors
                 {
                     // aus der Warteschlange nehmen
                     var pending = new List<KimSearchRequest>();
+                    _batchGeneration = Volatile.Read(ref _cancelGeneration);
                     while (_channel.Reader.TryRead(out var request))
                     {
                         pending.Add(request);
@@ -143,9 +148,13 @@ namespace ObbeVia.BL.Doctors
                 ? null
                 : [.. batch.SelectMany(r => r.NormalizedHashes!).Distinct(StringComparer.Ordinal)];
 
-            // The token is reset per batch, so a cancel only affects the batch running at that
-            // moment.
+            // The token is reset per batch; a cancel since these requests were dequeued also
+            // cancels this batch.
             BackgroundCancellation.ResetKim();
+            if (Volatile.Read(ref _cancelGeneration) != _batchGeneration)
+            {
+                BackgroundCancellation.CancelKim();
+            }
             var ct = BackgroundCancellation.KimToken;
 
             List<KimSearchResult> runResults = [];
@@ -207,6 +216,7 @@ namespace ObbeVia.BL.Doctors
         {
             // The running search is cancelled before draining. Requests still queued are then
             // cancelled, not started.
+            Interlocked.Increment(ref _cancelGeneration);
             BackgroundCancellation.CancelKim();
 
             // Noch wartende Anfragen als abgebrochen abschließen, damit
