@@ -124,9 +124,9 @@ public class DocumentManager
             examCount = exams.Count,
             _durations
         });
-        // Returns true only when both outputs ran, so a CSV-only or PDF-only setting always yields
-        // false even on success.
-        return resultCsv && resultPdf;
+        // Returns true when every configured output was written successfully.
+        return (resultCsv || _appState.Settings.DocumentHealthySettings.OutputType == DocumentOutputType.Pdf)
+            && (resultPdf || _appState.Settings.DocumentHealthySettings.OutputType == DocumentOutputType.Csv);
     }
     private async Task<bool> CreatePDF(List<BaseExam> exams)
     {
@@ -204,7 +204,7 @@ public class DocumentManager
         var csvMap = new Dictionary<string, string>();
         // The first exam's runtime type picks the column map, so the list is assumed to hold one
         // exam type; an unknown type leaves the map empty and writes only a blank header.
-        var examType = exams[0].GetType().Name;
+        var examType = exams.Count > 0 ? exams[0].GetType().Name : string.Empty;
         switch (examType)
         {
             case "MammaSoftExam":
