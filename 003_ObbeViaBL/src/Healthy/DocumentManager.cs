@@ -429,8 +429,8 @@ public class DocumentManager
             extension = $".{extension}";
         }
         // An empty OutputFolder becomes "", so files go to the current directory; CreateDirectory
-        // is skipped only when the folder exists.
-        if (!System.IO.Directory.Exists(exportFolder))
+        // is skipped when the folder is empty or exists.
+        if (!string.IsNullOrEmpty(exportFolder) && !System.IO.Directory.Exists(exportFolder))
         {
             System.IO.Directory.CreateDirectory(exportFolder);
         }
