@@ -67,9 +67,11 @@ namespace ObbeVia.BL
                     throw new InvalidOperationException("Settings konnten nicht geladen werden.");
                 }
 
-                // IsRunning is set here but only reset on the template failure and at the normal
-                // end, so an exception thrown later leaves it true.
+                // IsRunning is set here and reset in the finally block below, also when an
+                // exception is thrown later.
                 _appState.BackgroundStates.Mailing.IsRunning = true;
+                try
+                {
                 _appState.BackgroundStates.Mailing.ProgressValue = 0;
 
                 // PDF-Template nur einmal laden und für alle E-Mails verwenden - falls erforderlich
@@ -146,7 +148,7 @@ namespace ObbeVia.BL
 
                         foreach (BaseExam exam in exams)
                         {
-                            string recipient = exam.Email.Trim();
+                            string recipient = exam.Email?.Trim();
 
                             // ProgressValue doubles as the loop index: 0 to 9 go to the practice
                             // address, 10 and up get "fehler1@…", "fehler2@…" and so on.
@@ -183,6 +185,7 @@ namespace ObbeVia.BL
                             {
                                 // A fresh document per exam is needed because the mail merge
                                 // writes the exam's values into the loaded document.
+                                streamDoc.Position = 0;
                                 doc = new WordDocument(streamDoc, FormatType.Automatic);
 
                                 // Mail-Merge durchführen - muss in einem eigenen Task ausgeführt werden, da sonst der UI-Thread blockiert wird
@@ -255,6 +258,7 @@ namespace ObbeVia.BL
                                 {
                                     await smtp.SendAsync(mail);
                                     exam.SendState = SendStates.Sent;
+                                    retry = 0;
                                 }
                                 catch (Exception ex)
                                 {
@@ -364,6 +368,11 @@ namespace ObbeVia.BL
                         // point skips it.
                         return !cancelMailing;
                     }
+                }
+                }
+                finally
+                {
+                    _appState.BackgroundStates.Mailing.IsRunning = false;
                 }
             }
         }
