@@ -622,9 +622,10 @@ namespace ObbeVia.BL
                 }
 
                 // ------------ Bestehende Einstellungen löschen und neue hinzufügen ----------------
+                using var transaction = await ctxCfg.Database.BeginTransactionAsync();
                 var existingSettings = ctxCfg.SettingsSet.ToList();
                 // The old rows are deleted and saved before the new row is added. If the later
-                // save fails, no settings row remains.
+                // save fails, the transaction is rolled back and the old rows remain.
                 if (existingSettings.Count > 0)
                 {
                     ctxCfg.SettingsSet.RemoveRange(existingSettings);
@@ -663,6 +664,7 @@ namespace ObbeVia.BL
                 {
                     // This single save writes the settings, images and template together.
                     await ctxCfg.SaveChangesAsync();
+                    await transaction.CommitAsync();
                 }
                 catch (Exception ex)
                 {
