@@ -1,4 +1,6 @@
 using Microsoft.AspNetCore.Diagnostics;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Hosting;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using System;
@@ -51,7 +53,10 @@ namespace ObbeVia.Server.Pages
             IExceptionHandlerPathFeature? exceptionFeature =
                 HttpContext.Features.Get<IExceptionHandlerPathFeature>();
 
-            if (exceptionFeature?.Error is not null)
+            IWebHostEnvironment? environment =
+                HttpContext.RequestServices.GetService(typeof(IWebHostEnvironment)) as IWebHostEnvironment;
+
+            if (exceptionFeature?.Error is not null && environment?.IsDevelopment() == true)
             {
                 ErrorMessage = exceptionFeature.Error.Message;
                 ExceptionType = exceptionFeature.Error.GetType().FullName ?? string.Empty;
