@@ -11,6 +11,7 @@ namespace ObbeVia.Anmeldung
         private bool _shortcutHasShift;
         private Keys _shortcutKey = Keys.None;
         private string _lastValidShortcutText = string.Empty;
+        private string? _originalConfigDirectory;
         private const string IniPathPrefix = "Konfiguration: ";
 
         public ConfigForm()
@@ -78,14 +79,14 @@ namespace ObbeVia.Anmeldung
             else
             {
                 // KeyData holds the key code together with the modifier flags, for example
-                // Ctrl+Shift+K. This is the value that gets saved.
-                _currentShortcutKeys = e.KeyData;
+                // Ctrl+Shift+K. Once valid, this is the value that gets saved.
                 UpdateShortcutText();
                 ValidateShortcut();
-                // Only a combination that passes validation becomes the fallback text restored on
-                // KeyUp.
+                // Only a combination that passes validation is kept, and becomes the fallback text
+                // restored on KeyUp.
                 if (string.IsNullOrEmpty(txtShortcut.ErrorText))
                 {
+                    _currentShortcutKeys = e.KeyData;
                     _lastValidShortcutText = txtShortcut.Text;
                 }
             }
@@ -397,6 +398,7 @@ namespace ObbeVia.Anmeldung
 
             // Only redirects the directory. The listed shadowing files are not touched here; the
             // dialog text tells the user they will be deleted on OK.
+            _originalConfigDirectory ??= AppConfig.ConfigDirectory;
             AppConfig.ConfigDirectory = AppConfig.GetConfigLocationDirectory(loc);
             RefreshIniPathLabel();
         }
@@ -432,6 +434,10 @@ namespace ObbeVia.Anmeldung
 
         private void btnCancel_Click(object sender, EventArgs e)
         {
+            if (_originalConfigDirectory != null)
+            {
+                AppConfig.ConfigDirectory = _originalConfigDirectory;
+            }
             DialogResult = DialogResult.Cancel;
             Close();
         }
