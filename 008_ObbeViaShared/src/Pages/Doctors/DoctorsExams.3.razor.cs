@@ -176,7 +176,15 @@ namespace ObbeVia.Shared.Pages.Doctors
                 _loadingAliasesForHash = hash;
                 StateHasChanged();
 
-                doctor.AliasAddresses = await Proxy.GetDoctorAliasAddressesAsync(hash);
+                try
+                {
+                    doctor.AliasAddresses = await Proxy.GetDoctorAliasAddressesAsync(hash);
+                }
+                catch (Exception)
+                {
+                    // Alias-Adressen bleiben leer, die Untersuchungen werden trotzdem geladen
+                    doctor.AliasAddresses = [];
+                }
 
                 _loadingAliasesForHash = null;
                 StateHasChanged();
