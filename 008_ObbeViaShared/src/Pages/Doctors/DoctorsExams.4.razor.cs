@@ -313,7 +313,7 @@ namespace ObbeVia.Shared.Pages.Doctors
 
 		private async Task OnActionComplete(ActionEventArgs<Doctor> args)
 		{
-			if (args.RequestType is Action.Save or Action.Delete) _isEditing = false;
+			if (args.RequestType is Action.Save or Action.Delete or Action.Cancel) _isEditing = false;
 			// Spalten-Aktionen: neuer Zustand (Breiten/Reihenfolge/Sichtbarkeit) wird gemerkt
 			if (args.RequestType == Action.ColumnState)
 				await GridColumnStateStore.SaveAsync(JSRuntime, GridId, _grid);
