@@ -130,6 +130,7 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
                 Title = "Fehler beim Zurücknehmen des Versands",
                 Content = ex.Message
             });
+            await _grid.Refresh(false);
         }
     }
 
@@ -172,6 +173,7 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
                 Title = "Fehler beim Vormerken",
                 Content = ex.Message
             });
+            await _grid.Refresh(false);
         }
     }
 
