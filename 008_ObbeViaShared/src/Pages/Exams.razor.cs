@@ -862,6 +862,21 @@ namespace ObbeVia.Shared.Pages
                     }
                     refresh = true;
                     break;
+                case "Undeliverable":
+                    foreach (var exam in selectedExams)
+                    {
+                        exam.SendState = SendStates.ResponseNotDelivered;
+                        var lastLog = exam.SendLogs?.LastOrDefault();
+                        if (lastLog != null && lastLog.SendState == SendStates.SendDone)
+                        {
+                            lastLog.SendState = SendStates.ResponseNotDelivered;
+                            lastLog.FailureDate = DateTime.Now;
+                            lastLog.FailureReason = "Brief unzustellbar";
+                        }
+                        await Proxy.UpdateExamsAsync(exam, "");
+                    }
+                    refresh = true;
+                    break;
                 default:
                     break;
             }
