@@ -335,12 +335,12 @@ namespace ObbeVia.Shared.Services
         /// </summary>
         private static string ReplaceFieldName(string instruction, string newName)
         {
-            // The count of 1 limits the replacement to the first match. A quoted old name is
-            // replaced by the unquoted new name, so a new name containing spaces would lose its
-            // quoting.
+            // The count of 1 limits the replacement to the first match. The new name is quoted
+            // when it contains whitespace, so Word reads it as one name.
+            var written = newName.Any(char.IsWhiteSpace) ? "\"" + newName + "\"" : newName;
             return MergeFieldRegex.Replace(
                 instruction,
-                m => m.Groups["pre"].Value + newName,
+                m => m.Groups["pre"].Value + written,
                 1);
         }
 
