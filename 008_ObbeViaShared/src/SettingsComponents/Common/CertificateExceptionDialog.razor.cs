@@ -47,7 +47,13 @@ namespace ObbeVia.Shared.SettingsComponents.Common
             __builder.AddComponentParameter(2, "IsModal", true);
             __builder.AddComponentParameter(3, "ShowCloseIcon", false);
             __builder.AddComponentParameter(4, "Visible", Visible);
-            __builder.AddComponentParameter(5, "VisibleChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Visible = __value, Visible)));
+            __builder.AddComponentParameter(5, "VisibleChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, async (bool __value) =>
+            {
+                var wasVisible = Visible;
+                Visible = __value;
+                if (!__value && wasVisible)
+                    await Cancel();
+            }));
             __builder.AddAttribute(6, "ChildContent", (RenderFragment)(__builder2 =>
             {
                 __builder2.OpenComponent<DialogTemplates>(7);
