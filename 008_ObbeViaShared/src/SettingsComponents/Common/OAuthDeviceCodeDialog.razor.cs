@@ -189,6 +189,14 @@ namespace ObbeVia.Shared.SettingsComponents.Common
             await OnCancel.InvokeAsync();
         }
 
+        private async Task OnDialogVisibleChanged(bool value)
+        {
+            Visible = value;
+            // Closing from inside the dialog (e.g. Escape) ends the sign-in like the cancel button.
+            if (!value && _started)
+                await Cancel();
+        }
+
         private async Task Retry()
         {
             StopPolling();
@@ -272,7 +280,7 @@ namespace ObbeVia.Shared.SettingsComponents.Common
             // Visible is also written back through two-way binding when the dialog itself changes
             // it.
             __builder.AddComponentParameter(4, "Visible", Visible);
-            __builder.AddComponentParameter(5, "VisibleChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Visible = __value, Visible)));
+            __builder.AddComponentParameter(5, "VisibleChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, OnDialogVisibleChanged));
             __builder.AddAttribute(6, "ChildContent", (RenderFragment)(__builder2 =>
             {
                 __builder2.OpenComponent<DialogTemplates>(7);
