@@ -79,6 +79,7 @@ namespace ObbeVia.Shared.SettingsComponents
         private bool _focusPending = true;
         private bool _showAllSettings = false;
         private bool _checkingConnection = false;
+        private bool _versionConflict = false;
         private string _serverResult = String.Empty;
         private string _serverResultColor = "black";
         private EventHandler<ValidationRequestedEventArgs> _validationRequestedHandler = null!;
@@ -612,6 +613,7 @@ namespace ObbeVia.Shared.SettingsComponents
             _serverResult = "<i class=\"fa-sharp-duotone fa-light fa-rotate fa-xl fa-spin\"></i> Verbindung wird geprüft...";
             _serverResultColor = "black";
             _checkingConnection = true;
+            _versionConflict = false;
 
             try
             {
@@ -636,6 +638,7 @@ namespace ObbeVia.Shared.SettingsComponents
                             if (serverVersion.Major != AppState.ClientVersion.Major ||
                                 serverVersion.Minor != AppState.ClientVersion.Minor)
                             {
+                                _versionConflict = true;
                                 _messageStore.Add(new FieldIdentifier(this, "ConnectionStatus"), string.Empty);
                                 _serverResult = $"Versionskonflikt: Server-Version ({serverVersion.Major}.{serverVersion.Minor}) ist nicht kompatibel mit Client-Version ({AppState.ClientVersion.Major}.{AppState.ClientVersion.Minor})";
                                 _serverResultColor = "red";
@@ -673,7 +676,8 @@ namespace ObbeVia.Shared.SettingsComponents
                     // Keine Einstellungen angegeben, aber verbunden. Dann ist der Server noch nicht konfiguriert.
                     else
                     {
-                        _serverResult = $"Verbindung erfolgreich hergestellt. Der ObbeVia muss noch konfiguriert werden";
+                        if (!_versionConflict)
+                            _serverResult = $"Verbindung erfolgreich hergestellt. Der ObbeVia muss noch konfiguriert werden";
                         _showAllSettings = true;
                         // A minimal settings object that carries only the address, so the full
                         // form can be filled in for a server that is not yet configured.
@@ -734,6 +738,7 @@ namespace ObbeVia.Shared.SettingsComponents
                     Title = "Fehler beim Verbinden",
                     Content = $"Beim Verbindungsaufbau zum Server ist ein Fehler aufgetreten: {ex.Message}"
                 });
+                await InvokeAsync(StateHasChanged);
             }
         }
 
