@@ -20,7 +20,7 @@ using System.Threading.Tasks;
 using System.Runtime.InteropServices;
 
 namespace ObbeVia.Shared.SettingsComponents;
-public class DocumentSettingsEdit : ComponentBase
+public class DocumentSettingsEdit : ComponentBase, IDisposable
 {
     private ValidationMessageStore? _messageStore;
     private EventHandler<ValidationRequestedEventArgs>? _validationRequestedHandler;
