@@ -42,7 +42,7 @@ public class DatabaseSettingsValidatorFrontend : AbstractValidator<DatabaseSetti
             return false;
 
         var regex = new System.Text.RegularExpressions.Regex(
-            @"^https?://[a-zA-Z0-9-.]+(:\d{1,5})?(/.*)?$"
+            @"^https://[a-zA-Z0-9-.]+:\d{1,5}(/.*)?$"
         );
         
         return regex.IsMatch(address);
