@@ -24,7 +24,7 @@ using ObbeVia.Shared.Services;
 
 namespace ObbeVia.Shared.SettingsComponents.Healthy
 {
-    public class DocumentSettingsEdit : ComponentBase
+    public class DocumentSettingsEdit : ComponentBase, IDisposable
     {
         [Inject]
         ILogService _logger { get; set; }
