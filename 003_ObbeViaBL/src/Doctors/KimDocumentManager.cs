@@ -743,15 +743,15 @@ namespace ObbeVia.BL.Doctors
         public string GetFilename(string extension)
         {
             var documentSettings = _appState.Settings?.DocumentSettingsList.FirstOrDefault(d => d.SettingsType == ProgramModule.Doctors);
-            // With no settings, the path is empty. Directory.CreateDirectory on an empty path
-            // throws.
+            // With no settings, the path is empty and the files go to the current directory;
+            // CreateDirectory is skipped then, as it throws on an empty path.
             string exportPath = documentSettings?.OutputFolder ?? "";
 
             // Both "pdf" and ".pdf" are accepted.
             if (!extension.StartsWith('.'))
                 extension = "." + extension;
 
-            if (!Directory.Exists(exportPath))
+            if (!string.IsNullOrEmpty(exportPath) && !Directory.Exists(exportPath))
                 Directory.CreateDirectory(exportPath);
 
             string filename = OutputFileNameBuilder.Build(documentSettings?.OutputFileName, _printRunOriginalFileName, _printRunTimestamp);
