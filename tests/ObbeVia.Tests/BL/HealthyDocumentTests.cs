@@ -128,4 +128,21 @@ public class HealthyDocumentTests : IDisposable
 		Assert.DoesNotContain(otherName, text);
 		Assert.DoesNotContain(otherBlock, text);
 	}
+
+	[Fact]
+	public void EPostRecipientZone_OfALetterInTwoSections_IsAnchoredOnTheFirstPage()
+	{
+		using var ms = new MemoryStream();
+		ms.Write(Template((null, "Seite 1"), (null, "Seite 2")));
+		using (var doc = WordprocessingDocument.Open(ms, true))
+			doc.MainDocumentPart!.Document.Body!.Elements<Paragraph>().First().PrependChild(new ParagraphProperties(new SectionProperties()));
+
+		var letter = new EPostDocumentManager(_log, _state).InsertField(ms.ToArray(), EPostFieldType.Empfaenger, ProgramModule.Healthy);
+
+		using var result = WordprocessingDocument.Open(new MemoryStream(letter), false);
+		var pages = result.MainDocumentPart!.Document.Body!.Elements<Paragraph>().ToList();
+		Assert.Equal(["Seite 1", "Seite 2"], pages.Select(p => string.Concat(p.Elements<Run>().SelectMany(r => r.Elements<Text>()).Select(t => t.Text))));
+		Assert.Single(pages[0].Descendants(), e => e.LocalName == "txbxContent");
+		Assert.DoesNotContain(pages[1].Descendants(), e => e.LocalName == "txbxContent");
+	}
 }

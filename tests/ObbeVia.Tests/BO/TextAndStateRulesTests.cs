@@ -35,6 +35,9 @@ public class TextAndStateRulesTests
 		var unknown = ConditionalToken.Build("Fehlt", ConditionalOperator.NichtLeer, "", "a", "b");
 		Assert.Equal(unknown, MailTextResolver.Resolve(unknown, new Source()));
 		Assert.False(ConditionalToken.TryParse("{Nachname}", out _));
+		// The editor's HTML encodes a typed operator, and an unclosed "{{" before a token leaves the token resolvable.
+		Assert.Equal("gross", MailTextResolver.Resolve("{{WENN {PLZ} &gt; &quot;9999&quot; DANN &quot;gross&quot; SONST &quot;klein&quot;}}", new Source()));
+		Assert.Equal("{{ x gross", MailTextResolver.Resolve("{{ x " + ConditionalToken.Build("PLZ", ConditionalOperator.Groesser, "9999", "gross", "klein"), new Source()));
 	}
 
 	[Fact]
