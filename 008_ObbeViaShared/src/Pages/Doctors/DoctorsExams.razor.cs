@@ -109,7 +109,7 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
     /// <summary>
     /// Names here must match the text the click handler compares against; the plain "Search" entry
     /// is the grid's built-in search box, not a custom item.
-    /// OnInitializedAsync (DoctorsExams.3) replaces this list with the page's toolbar before the
+    /// OnInitializedAsync (DoctorsExams.LifecycleAndContextMenu) replaces this list with the page's toolbar before the
     /// first render; the entries below are Syncfusion ItemModels standing where Segno toolbar items stood.
     /// </summary>
     public List<Object> ToolbarItems = new List<Object>()

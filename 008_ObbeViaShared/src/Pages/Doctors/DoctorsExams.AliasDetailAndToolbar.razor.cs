@@ -92,7 +92,7 @@ namespace ObbeVia.Shared.Pages.Doctors
         };
 
         /// <summary>
-        /// Detail row of the doctor grid (DoctorsExams.2): the imports and alias tabs of
+        /// Detail row of the doctor grid (DoctorsExams.PageMarkup): the imports and alias tabs of
         /// normalGridTemplate in DoctorsExams.razor.
         /// </summary>
         private void BuildDetailTemplate(RenderTreeBuilder builder, object context)
@@ -101,7 +101,7 @@ namespace ObbeVia.Shared.Pages.Doctors
         }
 
         /// <summary>
-        /// Cell of the "Typ" column (DoctorsExams.2): Hausarzt or Facharzt, as DoctorTypeTemplate renders it.
+        /// Cell of the "Typ" column (DoctorsExams.PageMarkup): Hausarzt or Facharzt, as DoctorTypeTemplate renders it.
         /// </summary>
         private void BuildTypeTemplate(RenderTreeBuilder builder, object context)
         {

@@ -483,7 +483,7 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
         public IObbeViaProxy Proxy { get; set; } = proxy;
         public ToastService ToastService { get; set; } = toastService;
 
-        // Older ReadAsync, left out: the one in DoctorsExams.6.razor.cs (search, sort, filter,
+        // Older ReadAsync, left out: the one in DoctorsExams.DoctorAdaptorRead.razor.cs (search, sort, filter,
         // paging and the load-failure toast) is the one built.
         //public override async Task<object> ReadAsync(DataManagerRequest dm, string? key = null)
         //{
