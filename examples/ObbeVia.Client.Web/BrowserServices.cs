@@ -4,7 +4,7 @@ using ObbeVia.Interfaces;
 namespace ObbeVia.Client.Web;
 
 /// <summary>
-/// The help window (007's HelpWindowService and HelpForm) as one browser window named "ObbeViaHilfe":
+/// The help window (ObbeVia.Win's HelpWindowService and HelpForm) as one browser window named "ObbeViaHilfe":
 /// each request loads the help page into it, and the host page shows it in HelpApp.
 /// </summary>
 public class BrowserHelpWindowService(IJSRuntime js) : IHelpWindowService
@@ -15,7 +15,7 @@ public class BrowserHelpWindowService(IJSRuntime js) : IHelpWindowService
 }
 
 /// <summary>
-/// 007's FolderDialogService in the browser: no browser dialog gives a path on this machine, so the dialogs
+/// ObbeVia.Win's FolderDialogService in the browser: no browser dialog gives a path on this machine, so the dialogs
 /// answer as cancelled (paths are typed into the fields); there are no drive letters to map and no local app
 /// config (the server address comes from the command line).
 /// </summary>

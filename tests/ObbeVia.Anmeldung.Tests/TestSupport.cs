@@ -119,7 +119,7 @@ internal static class TestSupport
 }
 
 /// <summary>
-/// The real ObbeVia.Server (004, built with the solution) as a child process on a free loopback port,
+/// The real ObbeVia.Server (built with the solution) as a child process on a free loopback port,
 /// with a fresh database folder; its vendor API address is a closed loopback port, so it reaches nothing outside.
 /// </summary>
 internal sealed class ServerProcess : IDisposable
@@ -136,7 +136,7 @@ internal sealed class ServerProcess : IDisposable
         var root = testOutput;
         while (!File.Exists(Path.Combine(root.FullName, "ObbeVia.sln")))
             root = root.Parent ?? throw new DirectoryNotFoundException("ObbeVia.sln above " + testOutput.FullName);
-        string dll = Path.Combine(root.FullName, "004_ObbeViaServer", "bin", configuration, "net10.0", "ObbeVia.Server.dll");
+        string dll = Path.Combine(root.FullName, "ObbeVia.Server", "bin", configuration, "net10.0", "ObbeVia.Server.dll");
 
         Url = "http://127.0.0.1:" + FreePort();
         _process = new Process

@@ -22,7 +22,7 @@ using Syncfusion.Blazor.Popups;
 namespace ObbeVia.Tests.Screens;
 
 /// <summary>
-/// The Blazor screens of 008, each rendered with MainForm's service registrations and the real
+/// The Blazor screens of ObbeVia.Shared, each rendered with MainForm's service registrations and the real
 /// ObbeViaApiProxy against the server started for the class; the user's clicks go through the markup.
 /// </summary>
 public class ScreenTests(ServerFixture server) : IClassFixture<ServerFixture>
