@@ -106,10 +106,8 @@ public class DataDbContext : DbContext {
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
-      var dorrotraExam = modelBuilder.Entity<BaseExam>();
-
       // separate subclasses of exams into separate SQL columns. A discriminator column is used to determine the object type
-      dorrotraExam.UseTphMappingStrategy()
+      modelBuilder.Entity<BaseExam>().UseTphMappingStrategy()
         .HasDiscriminator<string>("SoftwareSystem")
         .HasValue<MammaSoftExam>("MammaSoft") //Name has to be consistent with tableColumns
         .HasValue<QuadeNoExam>("QuadeNo");

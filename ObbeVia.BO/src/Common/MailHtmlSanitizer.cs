@@ -58,16 +58,16 @@ namespace ObbeVia.BO.Common
             // cannot destroy them. The index into chips is in the placeholder.
             var text = ChipRegex.Replace(html, match =>
             {
-                var chipHtml = match.Value.IndexOf(ConditionalToken.ChipCssClass, StringComparison.OrdinalIgnoreCase) >= 0;
-                chips.Add(BuildChip(WebUtility.HtmlDecode(match.Groups["text"].Value), chipHtml));
+                var isConditionChip = match.Value.IndexOf(ConditionalToken.ChipCssClass, StringComparison.OrdinalIgnoreCase) >= 0;
+                chips.Add(BuildChip(WebUtility.HtmlDecode(match.Groups["text"].Value), isConditionChip));
                 return SentinelOpen + (chips.Count - 1).ToString() + SentinelClose;
             });
 
             // Chips whose text is not wrapped in an inner span.
             text = PlainChipRegex.Replace(text, match =>
             {
-                var chipHtml = match.Value.IndexOf(ConditionalToken.ChipCssClass, StringComparison.OrdinalIgnoreCase) >= 0;
-                chips.Add(BuildChip(WebUtility.HtmlDecode(match.Groups["text"].Value), chipHtml));
+                var isConditionChip = match.Value.IndexOf(ConditionalToken.ChipCssClass, StringComparison.OrdinalIgnoreCase) >= 0;
+                chips.Add(BuildChip(WebUtility.HtmlDecode(match.Groups["text"].Value), isConditionChip));
                 return SentinelOpen + (chips.Count - 1).ToString() + SentinelClose;
             });
 
