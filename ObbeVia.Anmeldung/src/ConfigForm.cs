@@ -157,8 +157,7 @@ namespace ObbeVia.Anmeldung
 
             if (!IsModifierKey(_shortcutKey))
             {
-                string keyText = GetKeyDisplayName(_shortcutKey);
-                parts.Add(keyText);
+                parts.Add(GetKeyDisplayName(_shortcutKey));
             }
             
             txtShortcut.Text = string.Join(" + ", parts);

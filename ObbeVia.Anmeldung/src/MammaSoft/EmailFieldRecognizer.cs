@@ -78,16 +78,16 @@ public static class EmailFieldRecognizer
 
         var native = new WindowsOcrProvider();
         var tesseract = new TesseractOcrProvider();
-        var locateStopwatch = new Stopwatch();
+        var stopwatch = new Stopwatch();
         double locateMs = 0, readMs = 0;
         Rectangle? field = null;
         int candidateCount = 0;
 
         foreach (float locateScale in LocatePasses)
         {
-            locateStopwatch.Restart();
+            stopwatch.Restart();
             IReadOnlyList<OcrWord> locateWords = await native.RecognizeWordsAsync(image, locateScale);
-            locateMs += locateStopwatch.Elapsed.TotalMilliseconds;
+            locateMs += stopwatch.Elapsed.TotalMilliseconds;
 
             // Ein in diesem Durchgang gefundenes Feld ersetzt das bisherige.
             Rectangle? found = FindContactField(locateWords, image.Size);
@@ -109,9 +109,9 @@ public static class EmailFieldRecognizer
                 if (region.Width < 4 || region.Height < 4) continue;
 
                 using Bitmap crop = image.Clone(region, image.PixelFormat);
-                locateStopwatch.Restart();
+                stopwatch.Restart();
                 IReadOnlyList<OcrWord> words = await tesseract.RecognizeWordsAsync(crop);
-                readMs += locateStopwatch.Elapsed.TotalMilliseconds;
+                readMs += stopwatch.Elapsed.TotalMilliseconds;
 
                 string text = Join(words);
                 // The Tesseract reading wins. The address from the native pass is used only when
@@ -163,9 +163,9 @@ public static class EmailFieldRecognizer
             if (zone.Width >= 4 && zone.Height >= 4)
             {
                 using Bitmap crop = image.Clone(zone, image.PixelFormat);
-                locateStopwatch.Restart();
+                stopwatch.Restart();
                 IReadOnlyList<OcrWord> thoroughWords = await tesseract.RecognizeWordsAsync(crop);
-                readMs += locateStopwatch.Elapsed.TotalMilliseconds;
+                readMs += stopwatch.Elapsed.TotalMilliseconds;
 
                 foreach (OcrTextLine line in OcrTextGrouping.GroupIntoLines(thoroughWords))
                 {

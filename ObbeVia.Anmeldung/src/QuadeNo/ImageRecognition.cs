@@ -140,16 +140,16 @@ namespace ObbeVia.Anmeldung.QuadeNo
             System.Resources.ResourceManager resources = GetResourceManager();
             // The gray template is tried first. The colored template is loaded only if the gray
             // one finds no match. A missing resource throws instead of returning null.
-            var grayPrigobj = (Bitmap?)resources.GetObject($"{probename}_grau") ?? throw new InvalidOperationException($"Konnte das Bild '{probename}' nicht aus den Ressourcen laden.");
-            var found = FindTemplateWithOpenCV(screenshot, grayPrigobj);
+            var templateBitmap = (Bitmap?)resources.GetObject($"{probename}_grau") ?? throw new InvalidOperationException($"Konnte das Bild '{probename}' nicht aus den Ressourcen laden.");
+            var found = FindTemplateWithOpenCV(screenshot, templateBitmap);
             if (!found.HasValue)
             {
                 // The gray bitmap is disposed before the variable is reused for the colored
                 // template, so it is not leaked.
-                grayPrigobj.Dispose(); // Gray image freigeben
+                templateBitmap.Dispose(); // Gray image freigeben
                 // Farbige Probe nur falls graue fehlschlägt: präzise
-                grayPrigobj = (Bitmap?)resources.GetObject($"{probename}") ?? throw new InvalidOperationException($"Konnte das Bild '{probename}' nicht aus den Ressourcen laden.");
-                found = FindTemplateWithOpenCV(screenshot, grayPrigobj);
+                templateBitmap = (Bitmap?)resources.GetObject($"{probename}") ?? throw new InvalidOperationException($"Konnte das Bild '{probename}' nicht aus den Ressourcen laden.");
+                found = FindTemplateWithOpenCV(screenshot, templateBitmap);
             }
             return found;
         }

@@ -189,8 +189,8 @@ public class ScreenRecognitionManager
             {
                 // The image is fetched and cleared here, so the debug view shows only this run's
                 // image and never one from an earlier scan.
-                var emailOcrImage = ImageRecognition.GetAndClearLastOcrImage();
-                ShowDebugWindow(screenshot, imagePosition, emailOcrImage,
+                var ocrImage = ImageRecognition.GetAndClearLastOcrImage();
+                ShowDebugWindow(screenshot, imagePosition, ocrImage,
                     recognizedId, scaleFactor, screenshotTime, templateMatchTime, textRecognitionTime, email);
             }
             else
