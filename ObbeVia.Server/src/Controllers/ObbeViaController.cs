@@ -159,7 +159,7 @@ public class ObbeViaController : ControllerBase
 	}
 
 	[HttpGet("diagnostics/log")]
-	public async Task<IActionResult> GetAnonymizedLog([FromQuery] int days = 14)
+	public async Task<IActionResult> GetAnonymizedLog([FromQuery] int days = LogExportManager.DefaultDays)
 	{
 		try
 		{
