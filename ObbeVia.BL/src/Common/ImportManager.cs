@@ -210,12 +210,12 @@ namespace ObbeVia.BL.Common
 
             // MammaSoft exports are read as Latin-1 and everything else as UTF-8; the StreamReader
             // below still honours a byte order mark if one is present.
-            var cza = _appState.Settings.DatabaseSettings.ScreeningSystem == "MammaSoft" ? Encoding.Latin1 : Encoding.UTF8;
+            var csvEncoding = _appState.Settings.DatabaseSettings.ScreeningSystem == "MammaSoft" ? Encoding.Latin1 : Encoding.UTF8;
             parseErrors = new List<string>();
             CsvConfiguration config = new CsvConfiguration(CultureInfo.GetCultureInfo("de"))
             {
                 Delimiter = ";",
-                Encoding = cza,
+                Encoding = csvEncoding,
                 // Kann vorkommen (DorrotraSoft)
                 MissingFieldFound = null,
                 HeaderValidated = null,
@@ -229,7 +229,7 @@ namespace ObbeVia.BL.Common
                 TrimOptions = TrimOptions.Trim
             };
 
-            using (var reader = new StreamReader(csvStream, cza, true, -1, leaveOpen: true))
+            using (var reader = new StreamReader(csvStream, csvEncoding, true, -1, leaveOpen: true))
             using (var csv = new CsvReader(reader, config))
             {
                 var csvMap = new Dictionary<string, string>();
@@ -255,16 +255,16 @@ namespace ObbeVia.BL.Common
 
                 // Map values starting with "?" mark optional columns; only the others must be
                 // present in the header, compared case-insensitively.
-                var missingHeader = csvMap.Values
+                var requiredHeaders = csvMap.Values
                     .Where(h => !h.StartsWith("?", StringComparison.Ordinal))
                     .ToList();
 
-                var header_missing = missingHeader.Where(h => header == null || !header.Contains(h, StringComparer.OrdinalIgnoreCase)).ToList();
-                if (header_missing.Count > 0 )
+                var missingHeaders = requiredHeaders.Where(h => header == null || !header.Contains(h, StringComparer.OrdinalIgnoreCase)).ToList();
+                if (missingHeaders.Count > 0 )
                 {
                     _importInfo.Status = $"Die CSV-Datei hat nicht das erwartete Layout.";
                     _importInfo.CssClass = "error";
-                    _importInfo.Errors.Add($"Folgende erwartete Spalten fehlen oder sind anders benannt: {string.Join(", ", header_missing)}");                    
+                    _importInfo.Errors.Add($"Folgende erwartete Spalten fehlen oder sind anders benannt: {string.Join(", ", missingHeaders)}");                    
                     return _importInfo;
                 }
 
@@ -744,14 +744,14 @@ namespace ObbeVia.BL.Common
         {
             // "1" in the Ergebnismitteilung column means a notification to this doctor is
             // requested; any other value or null skips the doctor.
-            var hasError = doctorType switch
+            var notificationRequested = doctorType switch
             {
                 DoctorType.Hausarzt => string.Equals(exam.HAErgebnismitteilung?.Trim(), "1", StringComparison.Ordinal),
                 DoctorType.Facharzt => string.Equals(exam.FAErgebnismitteilung?.Trim(), "1", StringComparison.Ordinal),
                 _ => false
             };
 
-            if (!hasError) return;
+            if (!notificationRequested) return;
 
             var doctorAddress = BuildDoctorAddress(exam, doctorType);
             // The location name is cleared when it only repeats other address parts, before
@@ -911,7 +911,7 @@ namespace ObbeVia.BL.Common
                 entries.Add((doctorType, link.DoctorNormalizedHash, link));
             }
 
-            var examIdsWithExistingLinks = new HashSet<BaseExam>();
+            var examsWithExistingLinks = new HashSet<BaseExam>();
             var duplicatedLinks = new HashSet<DoctorExamLink>();
             foreach (var (doctor, screeningExam) in doctorExams)
             {
@@ -929,7 +929,7 @@ namespace ObbeVia.BL.Common
                 {
                     // Exakt derselbe Exam + Arzt: Importwunsch nicht doppelt verarbeiten.
                     doctor.Exams.Remove(screeningExam);
-                    examIdsWithExistingLinks.Add(screeningExam);
+                    examsWithExistingLinks.Add(screeningExam);
                     csvImport.DoctorsStats.duplicates++;
                 }
                 else
@@ -948,7 +948,7 @@ namespace ObbeVia.BL.Common
             }
 
             // Exams, die keinem Arzt mehr zugeordnet sind, nicht importieren.
-            foreach (var exam in examIdsWithExistingLinks)
+            foreach (var exam in examsWithExistingLinks)
             {
                 if (doctorsByHash.Values.Any(d => d.Exams.Contains(exam)))
                     continue;
@@ -1076,15 +1076,15 @@ namespace ObbeVia.BL.Common
             // Doctors that became aliases in this import are left out of the directory search;
             // only the remaining hashes are searched.
             var matchedAliasHashes = matchedAliases.Select(d => d.NormalizedHash).ToHashSet(StringComparer.Ordinal);
-            var existingHashes = incomingHashes
+            var hashesToSearch = incomingHashes
                 .Where(h => !aliasedHashes.Contains(h) && !matchedAliasHashes.Contains(h))
                 .Distinct(StringComparer.Ordinal).ToList();
             var kimSearchStarted = false;
             // The search is started without being awaited and never while a debugger is attached;
             // a failure is only logged, and kimSearchStarted means started, not finished.
-            if (existingHashes.Count > 0 && !Debugger.IsAttached)
+            if (hashesToSearch.Count > 0 && !Debugger.IsAttached)
             {
-                KimSearchQueue.EnqueueAsync(_logger, _appState, existingHashes).ContinueWith(t =>
+                KimSearchQueue.EnqueueAsync(_logger, _appState, hashesToSearch).ContinueWith(t =>
                 {
                     if (t.Exception != null)
                     {
@@ -1162,7 +1162,7 @@ namespace ObbeVia.BL.Common
             csvImport.doctorsGrouped = grouped;
             // The stripped copy is a new stream; the finally block disposes it, while the buffer
             // is disposed by its using.
-            var processedStream = grouped ? StripGroupedTerminator(buffered) : (Stream)buffered;
+            var processedStream = grouped ? StripGroupedTerminator(buffered) : buffered;
 
             try
             {
@@ -1199,13 +1199,13 @@ namespace ObbeVia.BL.Common
                     var header = csv.Context.Reader.HeaderRecord ?? Array.Empty<string>();
 
                     // As in the exam import, "?"-prefixed map values are optional columns.
-                    var missingHeader = csvMap.Values.Where(h => !h.StartsWith("?", StringComparison.Ordinal)).ToList();
-                    var header_missing = missingHeader.Where(h => !header.Contains(h, StringComparer.OrdinalIgnoreCase)).ToList();
-                    if (header_missing.Count > 0)
+                    var requiredHeaders = csvMap.Values.Where(h => !h.StartsWith("?", StringComparison.Ordinal)).ToList();
+                    var missingHeaders = requiredHeaders.Where(h => !header.Contains(h, StringComparer.OrdinalIgnoreCase)).ToList();
+                    if (missingHeaders.Count > 0)
                     {
                         importInfo.Status = $"Die CSV-Datei hat nicht das erwartete Layout.";
                         importInfo.CssClass = "error";
-                        importInfo.Errors.Add($"Folgende erwartete Spalten fehlen oder sind anders benannt: {string.Join(", ", header_missing)}");
+                        importInfo.Errors.Add($"Folgende erwartete Spalten fehlen oder sind anders benannt: {string.Join(", ", missingHeaders)}");
                         return importInfo;
                     }
 

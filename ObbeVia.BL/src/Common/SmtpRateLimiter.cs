@@ -227,8 +227,8 @@ namespace ObbeVia.BL.Common
                     // With no counted sends the penalty lasts a full window from now; otherwise it
                     // ends 60 minutes after the oldest counted send, e.g. oldest at 9:40 gives
                     // 10:40.
-                    var last = account.SendTimes.Count > 0 ? account.SendTimes.Peek() : now;
-                    account.PenaltyUntil = last + Window;
+                    var oldest = account.SendTimes.Count > 0 ? account.SendTimes.Peek() : now;
+                    account.PenaltyUntil = oldest + Window;
                 }
                 else
                 {

@@ -100,13 +100,13 @@ namespace ObbeVia.BL.Doctors
                         .Select(e => e.CsvImport!.FileName)
                         .FirstOrDefault() ?? string.Empty);
 
-                bool result1 = true, result2 = true;
+                bool csvSuccess = true, pdfSuccess = true;
                 // A null documentSettings matches no output type, so no file is written. The
                 // doctors are still marked Printed below.
                 if (documentSettings?.OutputType == DocumentOutputType.CSV || documentSettings?.OutputType == DocumentOutputType.Both)
-                    result1 = await CreateCSV(doctors);
+                    csvSuccess = await CreateCSV(doctors);
                 if (documentSettings?.OutputType == DocumentOutputType.PDF || documentSettings?.OutputType == DocumentOutputType.Both)
-                    result2 = await CreatePDF(doctors);
+                    pdfSuccess = await CreatePDF(doctors);
 
                 foreach (var doctor in doctors)
                 {
@@ -134,7 +134,7 @@ namespace ObbeVia.BL.Doctors
                     }
 
                     // Doctors are marked Printed even when CSV or PDF creation returned false. The
-                    // return value only reaches the caller through result1 && result2.
+                    // return value only reaches the caller through csvSuccess && pdfSuccess.
                     doctor.SendState = SendStates.Printed;
                     foreach (var id in sentIds)
                     {
@@ -186,8 +186,8 @@ namespace ObbeVia.BL.Doctors
                 };
 
                 await new ApiManager(_logger, _appState).SubmitTelemetryDataAsync(telemetry);
-                _logger.Log(MMLogLevel.Debug, "KimDocumentManager.CreatePrintDocuments", new { result1, result2, doctorsCount = doctors.Count, durations = _durations });
-                return result1 && result2;
+                _logger.Log(MMLogLevel.Debug, "KimDocumentManager.CreatePrintDocuments", new { result1 = csvSuccess, result2 = pdfSuccess, doctorsCount = doctors.Count, durations = _durations });
+                return csvSuccess && pdfSuccess;
             }
             finally
             {
@@ -284,13 +284,13 @@ namespace ObbeVia.BL.Doctors
                 // Speichern
                 string filename = GetFilename(".pdf");
 
-                await using (var stream2 = new FileStream(filename, FileMode.Create, FileAccess.Write))
+                await using (var outputStream = new FileStream(filename, FileMode.Create, FileAccess.Write))
                 {
                     // A single part is copied byte for byte to skip a needless re-merge. The
                     // streams start at position 0 because RenderToPdfStreamAsync rewinds them.
                     if (pdfParts.Count == 1)
                     {
-                        await pdfParts[0].CopyToAsync(stream2);
+                        await pdfParts[0].CopyToAsync(outputStream);
                     }
                     else
                     {
@@ -302,7 +302,7 @@ namespace ObbeVia.BL.Doctors
                                 // until Save finishes. They are disposed only in the finally
                                 // block.
                                 PdfDocumentBase.Merge(merged, pdfParts.Cast<Stream>().ToArray());
-                                merged.Save(stream2);
+                                merged.Save(outputStream);
                             });
                         }
                     }

@@ -342,12 +342,12 @@ namespace ObbeVia.BL.Healthy
                     {
                         // Maßgeblich ist der SendState des letzten SendLog-Eintrags: liegt er nicht
                         // im E-Mail-Pfad, wird die Untersuchung als E-Mail-Entwurf markiert.
-                        var nextSendLog = exam.SendLogs
+                        var latestSendLog = exam.SendLogs
                             .OrderByDescending(l => l.SendDateTime ?? DateTime.MinValue)
                             .ThenByDescending(l => l.SendLogID)
                             .FirstOrDefault();
                         // With no logs, the exam's own state decides.
-                        SendStates sendLogState = nextSendLog?.SendState ?? exam.SendState;
+                        SendStates sendLogState = latestSendLog?.SendState ?? exam.SendState;
                         bool isEmailMail = sendLogState == SendStates.Mailed
                                                || sendLogState == SendStates.Mailing;
                         // Any state outside Mailed and Mailing becomes Mailing, so the

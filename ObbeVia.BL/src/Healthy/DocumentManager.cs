@@ -168,12 +168,12 @@ public class DocumentManager
                         e.CsvImport.ExamsStats.printed += 1;
                     }
                     // The cast holds only while every exam in the run is a QuadeNoExam.
-                    var ms = (QuadeNoExam)e;
+                    var qn = (QuadeNoExam)e;
                     e.SendState = SendStates.Printed;
                     e.SendLogs.Add(new SendLog
                     {
                         SendState = SendStates.Printed,
-                        Recipient = $"{ms.TeilnehmerinTitel} {ms.TeilnehmerinVornamen} {ms.TeilnehmerinNachname}, {ms.TeilnehmerinStrasseHausnummer}, {ms.TeilnehmerinPLZ} {ms.TeilnehmerinOrt}".Trim(),
+                        Recipient = $"{qn.TeilnehmerinTitel} {qn.TeilnehmerinVornamen} {qn.TeilnehmerinNachname}, {qn.TeilnehmerinStrasseHausnummer}, {qn.TeilnehmerinPLZ} {qn.TeilnehmerinOrt}".Trim(),
                         SendDateTime = DateTime.Now
                     });
                 }
@@ -251,8 +251,8 @@ public class DocumentManager
         // print-only bookmark and vice versa.
         var bookmarkToRemove = outputMode == PreviewOutputMode.Mailversand ? "NurFuerDruck" : "NurFuerMail";
         // Selects the sample diagnosis type that matches the chosen output mode.
-        var diagnoseTyp = outputMode == PreviewOutputMode.Mailversand ? 1 : 2;
-        var exams = PreviewSampleData.GetSampleParticipants(isQuadeNo).Where(e => e.ExamID == diagnoseTyp).ToList();
+        var sampleExamId = outputMode == PreviewOutputMode.Mailversand ? 1 : 2;
+        var exams = PreviewSampleData.GetSampleParticipants(isQuadeNo).Where(e => e.ExamID == sampleExamId).ToList();
 
         using var doc = LoadPrintTemplate(templateBytes, bookmarkToRemove);
         // The section count of the unmerged template is the number of sections per letter; it must

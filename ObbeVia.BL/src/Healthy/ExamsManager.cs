@@ -106,18 +106,18 @@ public class ExamsManager
         DateOnly retentionCheckCutoffDate = today.AddDays(-(retentionDays + 6));
         // Build query for exams to be purged and check if there is data from the latest 6 days older than retention days 
         IQueryable<BaseExam> retentionQuery;
-        IQueryable<BaseExam> csv;
+        IQueryable<BaseExam> checkQuery;
         if (system == "MammaSoft")
         {
             // Exams with no examination date are never purged, because they cannot be compared
             // with the cutoff.
             retentionQuery = ctxData.ExamSet.Where(e => ((MammaSoftExam)e).Untersuchungsdatum != null && ((MammaSoftExam)e).Untersuchungsdatum < retentionCutoffDate);
-            csv = ctxData.ExamSet.Where(e => ((MammaSoftExam)e).Untersuchungsdatum != null && ((MammaSoftExam)e).Untersuchungsdatum < retentionCheckCutoffDate);
+            checkQuery = ctxData.ExamSet.Where(e => ((MammaSoftExam)e).Untersuchungsdatum != null && ((MammaSoftExam)e).Untersuchungsdatum < retentionCheckCutoffDate);
         }
         else if (system == "QuadeNo")
         {
             retentionQuery = ctxData.ExamSet.Where(e => ((QuadeNoExam)e).AufnahmeDatum != null && ((QuadeNoExam)e).AufnahmeDatum < retentionCutoffDate);
-            csv = ctxData.ExamSet.Where(e => ((QuadeNoExam)e).AufnahmeDatum != null && ((QuadeNoExam)e).AufnahmeDatum < retentionCheckCutoffDate);
+            checkQuery = ctxData.ExamSet.Where(e => ((QuadeNoExam)e).AufnahmeDatum != null && ((QuadeNoExam)e).AufnahmeDatum < retentionCheckCutoffDate);
         }
         else {
             // An unknown screening system purges nothing. GetExamsAsync skips date filtering in
@@ -128,7 +128,7 @@ public class ExamsManager
         {
             // If no exam is older than the check cutoff, the check reports 0 even when exams older
             // than the deletion cutoff exist.
-            if (await csv.AnyAsync() == false)  // Make sure we have data from the last 6 days older than retention days
+            if (await checkQuery.AnyAsync() == false)  // Make sure we have data from the last 6 days older than retention days
             {
                 return 0;
             }

@@ -417,7 +417,7 @@ public class ImapManager
                 _appState.BackgroundStates.Imap.LastCheckCompletedUtc = completedUtc;
                 await ProgramStateStore.SetLastBounceCheckUtcAsync(completedUtc);
 
-                Telemetry oRemote = new Telemetry
+                Telemetry telemetry = new Telemetry
                 {
                     UserId = _appState.Settings.DatabaseSettings.UserId,
                     System = _appState.Settings.DatabaseSettings.ScreeningSystem,
@@ -428,10 +428,10 @@ public class ImapManager
                 // filled in when TestMode is on.
                 if (testMode)
                 {
-                    oRemote.Data = @"{""testMode"":true}";
+                    telemetry.Data = @"{""testMode"":true}";
                 }
-                ApiManager oApi = new ApiManager(_logger, _appState);
-                await oApi.SubmitTelemetryDataAsync(oRemote);
+                ApiManager apiManager = new ApiManager(_logger, _appState);
+                await apiManager.SubmitTelemetryDataAsync(telemetry);
             }
         }
         catch (InvalidOperationException)
