@@ -191,8 +191,7 @@ public class EPostDocumentManager
                 if (fieldIndex > 0)
                     ApplyCharacterFormat(paragraph.AppendText(" ").CharacterFormat, spec);
 
-                // The returned field is cast to a text range to reach its character format.
-                ApplyCharacterFormat(((IWTextRange)paragraph.AppendField(lineFields[fieldIndex], SfDocIO.FieldType.FieldMergeField))
+                ApplyCharacterFormat(paragraph.AppendField(lineFields[fieldIndex], SfDocIO.FieldType.FieldMergeField)
                     .CharacterFormat, spec);
             }
         }

@@ -163,9 +163,8 @@ public class ObbeViaNoProxy : IObbeViaProxy
     public async Task<LogExportResult> GetAnonymizedServerLogAsync(int days, string mm_AuthToken)
     {
         var manager = new LogExportManager(_logger, _appState);
-        // Caps the anonymised log export at 5 * 1024 * 1024 = 5,242,880 bytes, whatever the number
-        // of days requested.
-        return await manager.GetAnonymizedLogAsync(days, 5 * 1024 * 1024L);
+        // Caps the anonymised log export at 5 MB, whatever the number of days requested.
+        return await manager.GetAnonymizedLogAsync(days, LogExportManager.DefaultMaxBytes);
     }
 
     public Task<bool> FileExists(string path, string mm_AuthToken)

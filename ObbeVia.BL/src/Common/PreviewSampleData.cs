@@ -28,7 +28,7 @@ namespace ObbeVia.BL.Common
         {
             // Doctor A gets both fixed participants. This call relies on two being returned, or
             // the index 1 below would throw.
-            List<BaseExam> idsAandB = GetSampleParticipants(isQuadeNo, 2);
+            List<BaseExam> participantsAandB = GetSampleParticipants(isQuadeNo, 2);
 
             // Doctor A's letter holds two participants and uses the male salutation line "Herrn".
             Doctor drA = new Doctor
@@ -54,7 +54,7 @@ namespace ObbeVia.BL.Common
                     Anschriftenzeile1 = "Herrn",
                     Anschriftenzeile2 = $"{DrA_Titel} {DrA_Vorname} {DrA_Nachname}".Trim()
                 },
-                Exams = new List<BaseExam> { idsAandB[0], idsAandB[1] },
+                Exams = new List<BaseExam> { participantsAandB[0], participantsAandB[1] },
                 ExamsCount = 2
             };
 
@@ -111,7 +111,7 @@ namespace ObbeVia.BL.Common
                                                     .Select(i => CreateGeneratedParticipant(isQuadeNo, i))
                                                     .ToList();
 
-            Doctor drC = new Doctor
+            return new Doctor
             {
                 NormalizedHash = "preview-doctor-c",
                 KimAddress = DrC_KimAddress,
@@ -137,8 +137,6 @@ namespace ObbeVia.BL.Common
                 Exams = participants,
                 ExamsCount = participants.Count
             };
-
-            return drC;
         }
 
         /// <summary>

@@ -795,7 +795,7 @@ public partial class SettingsManager
         var ctxCfg = new ConfigDbContext();
         try
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 return regex.Replace(body, match =>
                 {
@@ -822,7 +822,6 @@ public partial class SettingsManager
                     return Regex.Replace(tag, "src=[\"'][^\"']+[\"']", newSrc);
                 });
             });
-            return result;
         }
         finally
         {

@@ -76,17 +76,17 @@ namespace ObbeVia.BL.Doctors
         _appState.BackgroundStates.Mailing.ErrorMessage = string.Empty;
 
         // 2. Settings laden
-        var loadSettings = _appState.Settings;
-        if (loadSettings == null)
+        var settings = _appState.Settings;
+        if (settings == null)
             throw new InvalidOperationException("Settings konnten nicht geladen werden.");
 
         // Testversand-Modus (Globale Einstellung)
         var doctorsMailingSettings = _appState.Settings?.MailingSettingsList?.FirstOrDefault(m => m.SettingsType == ProgramModule.Doctors);
         bool isTestModeEnabled = doctorsMailingSettings?.TestMode ?? false;
 
-        var mailingSettings = loadSettings.MailingSettingsList.FirstOrDefault(m => m.SettingsType == ProgramModule.Doctors) ?? new MailingSettings(ProgramModule.Doctors);
-        var smtpSettings = loadSettings.SmtpSettingsList.FirstOrDefault(s => s.SettingsType == ProgramModule.Doctors) ?? new SmtpSettings(ProgramModule.Doctors);
-        var documentSettings = loadSettings.DocumentSettingsList.FirstOrDefault(d => d.SettingsType == ProgramModule.Doctors);
+        var mailingSettings = settings.MailingSettingsList.FirstOrDefault(m => m.SettingsType == ProgramModule.Doctors) ?? new MailingSettings(ProgramModule.Doctors);
+        var smtpSettings = settings.SmtpSettingsList.FirstOrDefault(s => s.SettingsType == ProgramModule.Doctors) ?? new SmtpSettings(ProgramModule.Doctors);
+        var documentSettings = settings.DocumentSettingsList.FirstOrDefault(d => d.SettingsType == ProgramModule.Doctors);
 
         // Debug-Einstellungen prüfen
         bool debugSaveToFolder = File.Exists(Path.Combine(AppContext.BaseDirectory, "debugMailsToFolder.txt"));
@@ -247,8 +247,8 @@ namespace ObbeVia.BL.Doctors
 
         var telemetry = new Telemetry()
         {
-            UserId = debugSaveToFolder ? "debugging" : loadSettings.DatabaseSettings.UserId,
-            System = loadSettings.DatabaseSettings.ScreeningSystem
+            UserId = debugSaveToFolder ? "debugging" : settings.DatabaseSettings.UserId,
+            System = settings.DatabaseSettings.ScreeningSystem
         };
         // Vom PDF-Passwort wird nur das maskierte Muster übertragen, nie das Passwort selbst.
         telemetry.Data = JsonSerializer.Serialize(new
@@ -334,7 +334,7 @@ namespace ObbeVia.BL.Doctors
                 return new KimSendRunResult(cancelMailing, stats);
             }
 
-            var valueExams = examsToSend.Cast<BaseExam>().ToList();
+            var valueExams = examsToSend.ToList();
 
             // Ohne Untersuchung trotzdem genau eine E-Mail ohne Teilnehmerinnenbezug planen.
             if (valueExams.Count == 0)
@@ -452,11 +452,11 @@ namespace ObbeVia.BL.Doctors
                             // The participant name only affects the debug file name. It is read
                             // from the field of the exam type at hand and stays empty for other
                             // types.
-                            var participantFirstName = exam is MammaSoftExam mams ? mams.Vorname
-                                : exam is QuadeNoExam quadeno ? quadeno.TeilnehmerinVornamen
+                            var participantFirstName = exam is MammaSoftExam mammaSoftExam ? mammaSoftExam.Vorname
+                                : exam is QuadeNoExam quadeNoExam ? quadeNoExam.TeilnehmerinVornamen
                                 : string.Empty;
-                            var participantLastName = exam is MammaSoftExam mamns ? mamns.Nachname
-                                : exam is QuadeNoExam mascns ? mascns.TeilnehmerinNachname
+                            var participantLastName = exam is MammaSoftExam mammaSoft ? mammaSoft.Nachname
+                                : exam is QuadeNoExam quadeNo ? quadeNo.TeilnehmerinNachname
                                 : string.Empty;
                             mailParticipantName = (participantFirstName + " " + participantLastName).Trim();
                         }
@@ -556,7 +556,7 @@ namespace ObbeVia.BL.Doctors
                                 if (error == SmtpErrorKind.MailRejected)
                                 {
                                     _logger.Log(MMLogLevel.Error, "SMTP-Ablehnung (kein Ratelimit) beim Senden an " + recipient + ": " + failure.Message + (string.IsNullOrEmpty(details) ? "" : " – Details: " + details));
-                                    failureReason = SetMailRejected(failure, doctor); retry = 0;
+                                    failureReason = MarkMailFailed(failure, doctor); retry = 0;
                                     _appState.BackgroundStates.Mailing.AddError("E-Mail an " + recipient + " konnte nicht gesendet werden: " + failure.Message);
                                     // A real rejection is never resent, because retry is 0 here.
                                     // The connection is only rebuilt when it is gone, so that the
@@ -574,8 +574,8 @@ namespace ObbeVia.BL.Doctors
                                     // attempts 1 and 2 wait for a slot and resend, attempt 3
                                     // records the failure.
                                     sendAttempts++;
-                                    bool giveUp = sendAttempts >= 3;
-                                    _logger.Log(MMLogLevel.Warning, $"SMTP-Ratelimit erkannt beim Senden an {recipient} (Versuch {sendAttempts} von 3) – Versand wird pausiert: {failure.Message}" + (string.IsNullOrEmpty(details) ? "" : " – Details: " + details));
+                                    bool giveUp = sendAttempts >= SmtpRateLimiter.MaxSendAttemptsPerMail;
+                                    _logger.Log(MMLogLevel.Warning, $"SMTP-Ratelimit erkannt beim Senden an {recipient} (Versuch {sendAttempts} von {SmtpRateLimiter.MaxSendAttemptsPerMail}) – Versand wird pausiert: {failure.Message}" + (string.IsNullOrEmpty(details) ? "" : " – Details: " + details));
                                     // The penalty is applied before waiting, so the wait below
                                     // already uses the slower pace. A retried mail therefore waits
                                     // longer than the normal pacing.
@@ -583,7 +583,7 @@ namespace ObbeVia.BL.Doctors
                                     if (giveUp)
                                     {
                                         _logger.Log(MMLogLevel.Error, $"E-Mail an {recipient} wird nach {sendAttempts} Versuchen wegen des Ratelimits als fehlgeschlagen protokolliert.");
-                                        failureReason = SetMailRejected(failure, doctor);
+                                        failureReason = MarkMailFailed(failure, doctor);
                                         _appState.BackgroundStates.Mailing.AddError("E-Mail an " + recipient + " konnte wegen eines Ratelimits nicht gesendet werden: " + failure.Message);
                                     }
                                     // The loop repeats only if the limit was not exhausted and no
@@ -591,7 +591,7 @@ namespace ObbeVia.BL.Doctors
                                     // wait still takes place, so the next mail also respects the
                                     // penalty.
                                     try { await SmtpRateLimiter.WaitForSlotAsync(smtpSettings, _appState.BackgroundStates.Mailing, ct, disconnectForPause, reconnectAfterPause); retry = giveUp || ct.IsCancellationRequested ? 0 : 1; continue; }
-                                    catch (Exception ex) { _logger.Log(MMLogLevel.Error, "Fehler beim Wiederverbinden nach Ratelimit-Pause: " + ex.Message); failureReason = SetMailRejected(ex, doctor); _appState.BackgroundStates.Mailing.AddError("Verbindung zum SMTP-Server konnte nicht wiederhergestellt werden: " + ex.Message); cancelMailing = true; retry = 0; continue; }
+                                    catch (Exception ex) { _logger.Log(MMLogLevel.Error, "Fehler beim Wiederverbinden nach Ratelimit-Pause: " + ex.Message); failureReason = MarkMailFailed(ex, doctor); _appState.BackgroundStates.Mailing.AddError("Verbindung zum SMTP-Server konnte nicht wiederhergestellt werden: " + ex.Message); cancelMailing = true; retry = 0; continue; }
                                 }
 
                                 // A failure with the connection gone raises retry by one, and a
@@ -622,11 +622,11 @@ namespace ObbeVia.BL.Doctors
                                     }
                                     else
                                     {
-                                        failureReason = SetMailRejected(failure, doctor);
+                                        failureReason = MarkMailFailed(failure, doctor);
                                         _appState.BackgroundStates.Mailing.AddError("E-Mail an " + recipient + " konnte nicht gesendet werden: " + failure.Message);
                                     }
                                 }
-                                catch (Exception reconnectEx) { _logger.Log(MMLogLevel.Error, "Fehler beim Wiederverbinden: " + reconnectEx.Message); failureReason = SetMailRejected(reconnectEx, doctor); _appState.BackgroundStates.Mailing.AddError("Verbindung zum SMTP-Server konnte nicht wiederhergestellt werden: " + reconnectEx.Message); cancelMailing = true; }
+                                catch (Exception reconnectEx) { _logger.Log(MMLogLevel.Error, "Fehler beim Wiederverbinden: " + reconnectEx.Message); failureReason = MarkMailFailed(reconnectEx, doctor); _appState.BackgroundStates.Mailing.AddError("Verbindung zum SMTP-Server konnte nicht wiederhergestellt werden: " + reconnectEx.Message); cancelMailing = true; }
                             }
                         } while (retry == 1);
                         // If cancelled while this mail is still unsent, nothing is counted for it.
@@ -1426,7 +1426,7 @@ private sealed class ArztMailMergeGroupData
         internal static List<BaseExam> BuildPreviewAttachmentPlan(
             MailSendingMode sendingMode, IReadOnlyList<BaseExam> exams) => sendingMode switch
             {
-                MailSendingMode.SingleMailMultiplePdfs => exams.Take(MaxAttachmentsPerMail).Select(e => e).ToList(),
+                MailSendingMode.SingleMailMultiplePdfs => exams.Take(MaxAttachmentsPerMail).ToList(),
                 MailSendingMode.MultipleMails => new List<BaseExam> { exams[0] },
                 // Listen-PDF: ein gemeinsamer Anhang für alle Teilnehmerinnen.
                 _ => new List<BaseExam?> { null }.Cast<BaseExam>().ToList()
@@ -1445,7 +1445,7 @@ private sealed class ArztMailMergeGroupData
         /// <summary>
         /// Setzt den Arzt auf "fehlgeschlagen" und liefert den Fehlergrund samt Details des SMTP-Servers.
         /// </summary>
-        private static string SetMailRejected(Exception failure, Doctor doctor)
+        private static string MarkMailFailed(Exception failure, Doctor doctor)
         {
             string details = SmtpRateLimiter.GetSmtpRejectionDetails(failure);
             // Every recorded failure also sets the doctor to FailedMail. The result from the send logs

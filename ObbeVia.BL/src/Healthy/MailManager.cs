@@ -51,15 +51,14 @@ namespace ObbeVia.BL.Healthy
             }
 
             // A missing settings entry or a null TestMode both mean normal sending.
-            var hd = _appState.Settings.MailingSettingsList.FirstOrDefault(m => m.SettingsType == ProgramModule.Healthy)?.TestMode;
-            bool testMode = hd != null && (bool)hd;
+            bool testMode = _appState.Settings.MailingSettingsList.FirstOrDefault(m => m.SettingsType == ProgramModule.Healthy)?.TestMode == true;
 
             string? imapSentFolder = _appState.Settings.ImapSettingsList.FirstOrDefault(s => s.SettingsType == ProgramModule.Healthy)?.SentFolder;
             // A null sent folder (no IMAP settings) does not equal the marker text, so moving
             // stays enabled in that case.
             bool moveSentMails = imapSentFolder != "-- nicht verschieben --";
 
-            bool ErrorInDataBase = false;
+            bool connectionFailed = false;
             BackgroundCancellation.ResetMailing();
             var ct = BackgroundCancellation.MailingToken;
             using var dbContext = new HealthyDataDbContext();
@@ -240,8 +239,7 @@ namespace ObbeVia.BL.Healthy
                 }
                 else if (testMode)
                 {
-                    recipient = "@testversand.example";
-                    recipient = $"fehler{_appState.BackgroundStates.Mailing.ProgressValue - 9}{recipient}";
+                    recipient = $"fehler{_appState.BackgroundStates.Mailing.ProgressValue - 9}@testversand.example";
                 }
                 string htmlBody = ResolveMailText(mailingSettings.Body, exam);
 
@@ -293,11 +291,11 @@ namespace ObbeVia.BL.Healthy
                 catch (Exception ex)
                 {
                     _logger.Log(MMLogLevel.Error, $"Fehler beim Neuaufbau der SMTP-Verbindung nach Ratelimit-Pause: {ex.Message}");
-                    ErrorInDataBase = true;
+                    connectionFailed = true;
                 }
-                // ErrorInDataBase is also set when reconnecting after a pause fails; the run stops
+                // connectionFailed is also set when reconnecting after a pause fails; the run stops
                 // before this participant is sent, and its exam state and send log are not saved.
-                if (ct.IsCancellationRequested || ErrorInDataBase)
+                if (ct.IsCancellationRequested || connectionFailed)
                 {
                     _logger.Log(MMLogLevel.Info, "Mailversand wurde während einer Pause vom Benutzer abgebrochen.");
                     break;
@@ -371,7 +369,7 @@ namespace ObbeVia.BL.Healthy
                                 catch (Exception reconnectEx)
                                 {
                                     _logger.Log(MMLogLevel.Error, $"Fehler beim Wiederverbinden: {reconnectEx.Message}");
-                                    ErrorInDataBase = true;
+                                    connectionFailed = true;
                                 }
                             }
                         }
@@ -406,7 +404,7 @@ namespace ObbeVia.BL.Healthy
                             {
                                 _logger.Log(MMLogLevel.Error, $"Fehler beim Wiederverbinden nach Ratelimit-Pause: {ex2.Message}");
                                 markFailed(ex2);
-                                ErrorInDataBase = true;
+                                connectionFailed = true;
                                 sendRetries = 0;
                             }
                         }
@@ -446,7 +444,7 @@ namespace ObbeVia.BL.Healthy
                             {
                                 _logger.Log(MMLogLevel.Error, $"Fehler beim Wiederverbinden: {reconnectEx.Message}");
                                 markFailed(reconnectEx);
-                                ErrorInDataBase = true;
+                                connectionFailed = true;
                             }
                         }
                     }
@@ -514,7 +512,7 @@ namespace ObbeVia.BL.Healthy
                 _appState.BackgroundStates.Mailing.ProgressValue = _appState.BackgroundStates.Mailing.ProgressValue + 1;
                 // Break only after the save, so the failure of the current participant is still
                 // recorded.
-                if (ErrorInDataBase)
+                if (connectionFailed)
                 {
                     break;
                 }
@@ -539,7 +537,7 @@ namespace ObbeVia.BL.Healthy
                     catch (Exception ex)
                     {
                         _logger.Log(MMLogLevel.Error, $"Fehler beim Neuaufbau der SMTP-Verbindung nach {sentSinceConnect} Mails: {ex.Message}");
-                        ErrorInDataBase = true;
+                        connectionFailed = true;
                         break;
                     }
                 }
@@ -586,7 +584,7 @@ namespace ObbeVia.BL.Healthy
             BounceCheckScheduler.ScheduleAfterMailRun(_logger, _appState, sentOk);
             // True only if the run ended without a connection or persistence error; failed single
             // mails do not make it false.
-            return !ErrorInDataBase;
+            return !connectionFailed;
         }
 
         /// <summary>
