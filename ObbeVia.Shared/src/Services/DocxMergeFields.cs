@@ -406,15 +406,15 @@ namespace ObbeVia.Shared.Services
 
                     // Each entry stream must be disposed before the next CreateEntry, because
                     // Create mode allows only one open entry at a time.
-                    using var output2 = destination.Open();
+                    using var entryStream = destination.Open();
                     if (changedParts.TryGetValue(entry.FullName, out var data))
                     {
-                        output2.Write(data, 0, data.Length);
+                        entryStream.Write(data, 0, data.Length);
                     }
                     else
                     {
                         using var input = entry.Open();
-                        input.CopyTo(output2);
+                        input.CopyTo(entryStream);
                     }
                 }
             }

@@ -175,7 +175,7 @@ namespace ObbeVia.Shared.Services
             string typographicEnglish = null; // ID 16, English record
             string familyFirst = null;        // ID 1, first record of any language
             string subfamilyEnglish = null;   // ID 2, English record
-            string variationsEnglish = null;  // ID 17, English record
+            string typographicSubfamilyEnglish = null;  // ID 17, English record
             string subfamilyFirst = null;     // ID 2, first record of any language
 
             // Mac records are only read when the font has no Unicode or Windows
@@ -257,9 +257,9 @@ namespace ObbeVia.Shared.Services
                         break;
                     case 17:
                         // Typographic Subfamily.
-                        if (isEnglish && variationsEnglish is null)
+                        if (isEnglish && typographicSubfamilyEnglish is null)
                         {
-                            variationsEnglish = value;
+                            typographicSubfamilyEnglish = value;
                         }
                         break;
                 }
@@ -276,7 +276,7 @@ namespace ObbeVia.Shared.Services
 
             // ID 17 takes priority over ID 2; for fonts without it, ID 2 remains
             // the source.
-            var subfamily = variationsEnglish ?? subfamilyEnglish ?? subfamilyFirst;
+            var subfamily = typographicSubfamilyEnglish ?? subfamilyEnglish ?? subfamilyFirst;
             // A missing subfamily counts as regular, so such faces can claim names over
             // non-regular files.
             names.IsRegular = string.IsNullOrEmpty(subfamily)

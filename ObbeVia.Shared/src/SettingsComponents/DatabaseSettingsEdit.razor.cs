@@ -457,11 +457,10 @@ namespace ObbeVia.Shared.SettingsComponents
             }
             else if (AppState.IsConnected)
             {
-                var settings = AppState.Settings; // Zugriff auf die Settings
                 // A server restricted to localhost shows only the address field to remote clients.
                 // All settings are shown when the restriction is off or when this client itself
                 // runs on localhost.
-                if (settings?.DatabaseSettings?.LocalhostOnly == false || Regex.Replace(AppState.ServerHostname.ToLower(), @":\d+$", "") == "https://localhost")
+                if (AppState.Settings?.DatabaseSettings?.LocalhostOnly == false || Regex.Replace(AppState.ServerHostname.ToLower(), @":\d+$", "") == "https://localhost")
                 {
                     _showAllSettings = true;
                 }

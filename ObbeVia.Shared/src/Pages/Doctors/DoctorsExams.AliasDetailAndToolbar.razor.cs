@@ -46,9 +46,7 @@ namespace ObbeVia.Shared.Pages.Doctors
                 builder.AddComponentParameter(6, "AllowSorting", true);
                 builder.AddComponentParameter(7, "AllowPaging", true);
                 builder.AddComponentParameter(8, "ClipMode", ClipMode.EllipsisWithTooltip);
-                // Cast to object so the parameter is passed as a plain value rather than being
-                // picked by a typed overload.
-                builder.AddComponentParameter(9, "ContextMenuItems", (object)_aliasContextMenu);
+                builder.AddComponentParameter(9, "ContextMenuItems", _aliasContextMenu);
                 builder.AddComponentParameter(10, "ChildContent", AliasGridContent(doctor));
                 builder.CloseComponent();
                 return;

@@ -308,7 +308,7 @@ public partial class DoctorsExams : ComponentBase, IAsyncDisposable
             doctor.Lanr = result.Lanr;
 
         // The dialog closes before the save, so it is already gone if the save fails. The doctor
-        // object was captured at 265 so that it survives this reset.
+        // object was captured above so that it survives this reset.
         CloseKimSearchDialogState();
         StateHasChanged();
 

@@ -336,7 +336,7 @@ namespace ObbeVia.Shared.Pages.Doctors
 
             // With no selection, the right-clicked row is used. With a selection, the selection
             // wins even if the click was on another row.
-            var selectedItems = _grid!.SelectedRecords?.Cast<Doctor>().ToList() ?? [];
+            var selectedItems = _grid!.SelectedRecords?.ToList() ?? [];
             if (selectedItems.Count == 0)
             {
                 if (args.RowInfo?.RowData != null)

@@ -295,10 +295,10 @@ namespace ObbeVia.Shared.Pages.Doctors
 
 			if (args.RequestType == Action.Save)
 			{
-				var add = args.Data;
+				var doctor = args.Data;
 				// Cancelling the save keeps the row in edit mode, so _isEditing stays true until a
 				// valid save or delete.
-				if (add is not null && !IsValidKimAddress(add.KimAddress))
+				if (doctor is not null && !IsValidKimAddress(doctor.KimAddress))
 				{
 					args.Cancel = true;
 					ToastService.ShowToast(new ToastOption

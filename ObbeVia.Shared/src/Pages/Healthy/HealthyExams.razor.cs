@@ -1479,7 +1479,7 @@ namespace ObbeVia.Shared.Pages.Healthy
 
             // Selected rows win. Only when nothing is selected does the right-clicked row become
             // the target, and with neither the actions do nothing.
-            var selected = _msGrid.SelectedRecords?.Cast<MammaSoftExam>().ToList() ?? new List<MammaSoftExam>();
+            var selected = _msGrid.SelectedRecords?.ToList() ?? new List<MammaSoftExam>();
             if (selected.Count == 0)
             {
                 if (args.RowInfo?.RowData != null)
@@ -1610,7 +1610,7 @@ namespace ObbeVia.Shared.Pages.Healthy
 
             // Selected rows win. Only when nothing is selected does the right-clicked row become
             // the target.
-            var selected = _maGrid.SelectedRecords?.Cast<QuadeNoExam>().ToList() ?? new List<QuadeNoExam>();
+            var selected = _maGrid.SelectedRecords?.ToList() ?? new List<QuadeNoExam>();
             if (selected.Count == 0)
             {
                 if (args.RowInfo?.RowData != null)
@@ -1819,7 +1819,7 @@ namespace ObbeVia.Shared.Pages.Healthy
 
             public override async Task<object> ReadAsync(DataManagerRequest dm, string key = null)
             {
-                List<BaseExam> questionFlags;
+                List<BaseExam> allExams;
                 IEnumerable<MammaSoftExam> exams;
 
                 // Every grid request, including paging, sorting, searching and filtering, loads
@@ -1828,7 +1828,7 @@ namespace ObbeVia.Shared.Pages.Healthy
                 try
                 {
                     // Results
-                    questionFlags = await Proxy.GetExamsAsync(string.Empty, _loadedStartDate, _loadedEndDate);
+                    allExams = await Proxy.GetExamsAsync(string.Empty, _loadedStartDate, _loadedEndDate);
                     // The flag is reset on every successful load, so DataBoundHandler shows the
                     // load-failure text only until the next read succeeds.
                     _loadFailed = false;
@@ -1854,7 +1854,7 @@ namespace ObbeVia.Shared.Pages.Healthy
 
                 // OfType keeps only exams of this screening system and drops any other BaseExam
                 // subtype the proxy returns.
-                exams = questionFlags.OfType<MammaSoftExam>();
+                exams = allExams.OfType<MammaSoftExam>();
 
                 // Searching
                 if (dm.Search != null && dm.Search.Count > 0)
@@ -1877,7 +1877,7 @@ namespace ObbeVia.Shared.Pages.Healthy
                 }
 
                 // Count
-                int count = exams.Cast<MammaSoftExam>().Count();
+                int count = exams.Count();
                 // Stored statically so that OnSelectAllShortcut can compare it with the rows on
                 // the current page.
                 _totalRecordCount = count;
@@ -1925,13 +1925,13 @@ namespace ObbeVia.Shared.Pages.Healthy
 
             public override async Task<object> ReadAsync(DataManagerRequest dm, string key = null)
             {
-                List<BaseExam> questionFlags;
+                List<BaseExam> allExams;
                 IEnumerable<QuadeNoExam> exams;
 
                 try
                 {
                     // Results
-                    questionFlags = await Proxy.GetExamsAsync(string.Empty, _loadedStartDate, _loadedEndDate);
+                    allExams = await Proxy.GetExamsAsync(string.Empty, _loadedStartDate, _loadedEndDate);
                     // The flag is reset on every successful load, so the load-failure text stays
                     // only until the next read succeeds.
                     _loadFailed = false;
@@ -1954,7 +1954,7 @@ namespace ObbeVia.Shared.Pages.Healthy
 
                 // OfType keeps only exams of this screening system and drops any other BaseExam
                 // subtype the proxy returns.
-                exams = questionFlags.OfType<QuadeNoExam>();
+                exams = allExams.OfType<QuadeNoExam>();
 
                 // Searching
                 if (dm.Search != null && dm.Search.Count > 0)
@@ -1977,7 +1977,7 @@ namespace ObbeVia.Shared.Pages.Healthy
                 }
 
                 // Count
-                int count = exams.Cast<QuadeNoExam>().Count();
+                int count = exams.Count();
                 _totalRecordCount = count;
 
                 // Paging

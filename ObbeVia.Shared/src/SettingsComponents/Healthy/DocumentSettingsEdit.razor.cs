@@ -359,14 +359,14 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             _fontFamilies = FontCatalog.GetFontFamilies(DocxFontReader.GetFontNames(DocumentSettings?.Template)
                 .Concat(DocxFontReader.GetFontNames(DocumentSettings?.ListTemplate)));
             settings.FontFamilies = _fontFamilies;
-            var addressZoneItem = ImportType switch
+            var moduleLabel = ImportType switch
             {
                 ProgramModule.Abnormal => "auffällig",
                 ProgramModule.Doctors => "Ärzte",
                 _ => "unauffällig"
             };
             // The inserted text is the module name itself, without braces.
-            _fileNamePlaceholderItems.Add(new DropDownMenuItem() { Text = $"Modulbezeichnung (\"{addressZoneItem}\")", Id = addressZoneItem });
+            _fileNamePlaceholderItems.Add(new DropDownMenuItem() { Text = $"Modulbezeichnung (\"{moduleLabel}\")", Id = moduleLabel });
 
             if (AppState.AppType == MMAppType.Server)
             {
@@ -1105,7 +1105,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
                     // All bookmarks of the document, plus those touching the selection. The second
                     // list is used for the overlap check below.
                     var bookmarks = await DocEditorRef.DocumentEditor.GetBookmarksAsync();
-                    var bookmark = await DocEditorRef.DocumentEditor.Selection.GetBookmarksAsync(true);
+                    var selectionBookmarks = await DocEditorRef.DocumentEditor.Selection.GetBookmarksAsync(true);
                     // A print bookmark already exists, so it is selected instead of creating a
                     // second one under the same name.
                     if (bookmarks.Contains("NurFuerDruck"))
@@ -1115,7 +1115,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
                     }
                     // The print and mail ranges must not overlap. A selection inside an existing
                     // mail range is rejected.
-                    if (bookmark != null && bookmark.Contains("NurFuerMail"))
+                    if (selectionBookmarks != null && selectionBookmarks.Contains("NurFuerMail"))
                     {
                         await DialogService.AlertAsync(null, "Text nur für Druckausgabe festlegen",
                             new DialogOptions
@@ -1159,13 +1159,13 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
                 case "mailBookmark":
                     // The same flow as for print text, with the bookmark names swapped.
                     bookmarks = await DocEditorRef.DocumentEditor.GetBookmarksAsync();
-                    bookmark = await DocEditorRef.DocumentEditor.Selection.GetBookmarksAsync(true);
+                    selectionBookmarks = await DocEditorRef.DocumentEditor.Selection.GetBookmarksAsync(true);
                     if (bookmarks.Contains("NurFuerMail"))
                     {
                         await DocEditorRef.DocumentEditor.Selection.SelectBookmarkAsync("NurFuerMail");
                         return;
                     }
-                    if (bookmark != null && bookmark.Contains("NurFuerDruck"))
+                    if (selectionBookmarks != null && selectionBookmarks.Contains("NurFuerDruck"))
                     {
                         await DialogService.AlertAsync(null, "Text nur für Mailausgabe festlegen",
                             new DialogOptions
@@ -1812,10 +1812,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             // exception are dropped.
             if (!string.IsNullOrWhiteSpace(path))
             {
-                // The path is captured in a local copy, so the background task resolves the value
-                // at the time of the call.
-                var snapshot = path;
-                _ = Task.Run(() => FolderDialog.GetNetworkPathIfMapped(snapshot));
+                _ = Task.Run(() => FolderDialog.GetNetworkPathIfMapped(path));
             }
         }
 

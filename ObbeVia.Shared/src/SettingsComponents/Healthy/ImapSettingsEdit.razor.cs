@@ -137,16 +137,16 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             // Each field is validated separately through NotifyFieldChanged, so that only Host and
             // Username are checked here and not the folder fields, which are still empty before
             // the first fetch.
-            bool hostone = EditContext.GetValidationMessages(fieldIdentifier).Any();
+            bool hostInvalid = EditContext.GetValidationMessages(fieldIdentifier).Any();
 
             fieldIdentifier = new FieldIdentifier(ImapSettings, nameof(ImapSettings.Username));
             EditContext.NotifyFieldChanged(fieldIdentifier);
-            bool usernameone = EditContext.GetValidationMessages(fieldIdentifier).Any();
+            bool usernameInvalid = EditContext.GetValidationMessages(fieldIdentifier).Any();
 
             //validate all fields individually - unfortunately no better way because
             //individual validation will always return false after the first run
 
-            if (hostone || usernameone)
+            if (hostInvalid || usernameInvalid)
             {
                 return;
             }
@@ -158,8 +158,8 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
             {
                 fieldIdentifier = new FieldIdentifier(ImapSettings, nameof(ImapSettings.Password));
                 EditContext.NotifyFieldChanged(fieldIdentifier);
-                bool passwordone = EditContext.GetValidationMessages(fieldIdentifier).Any();
-                if (passwordone)
+                bool passwordInvalid = EditContext.GetValidationMessages(fieldIdentifier).Any();
+                if (passwordInvalid)
                 {
                     return;
                 }

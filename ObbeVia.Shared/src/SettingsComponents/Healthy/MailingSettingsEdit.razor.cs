@@ -442,7 +442,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
                     }
                     else
                     { 
-                        // Modules other than Healthy and ListPdfMultipleMails get no default text,
+                        // Modules other than Healthy and Doctors get no default text,
                         // so the body stays empty.
                         if (ImportType == ProgramModule.Doctors)
                         {
@@ -778,7 +778,7 @@ namespace ObbeVia.Shared.SettingsComponents.Healthy
         private void ValidateMultipleMailsSubject(string? value)
         {
             // Subject validation applies only to the single-mail subject of the
-            // ListPdfMultipleMails module.
+            // Doctors module.
             if (_messageStore == null || EditContext == null || ImportType != ProgramModule.Doctors) return;
             var fieldIdentifier = FieldIdentifier.Create(() => MailingSettings.MultipleMailsSubject);
             _messageStore.Clear(fieldIdentifier);
