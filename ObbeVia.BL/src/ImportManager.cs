@@ -130,7 +130,7 @@ public class ImportManager
             foreach (var mapping in csvMap)
             {
                 Debugger.Log(1, "CSV", typeof(ObbeVia.BO.MammaSoftExam).ToString() + "|" + typeof(ObbeVia.BO.MammaSoftExam).GetProperty(mapping.Key)?.ToString());
-                map.Map(typeof(ObbeVia.BO.MammaSoftExam), typeof(ObbeVia.BO.MammaSoftExam).GetProperty(mapping.Key), true).Name(mapping.Value.Replace("\'?\'", ""));
+                map.Map(typeof(ObbeVia.BO.MammaSoftExam), typeof(ObbeVia.BO.MammaSoftExam).GetProperty(mapping.Key), true).Name(mapping.Value.Replace("?", ""));
             }
         }
         else

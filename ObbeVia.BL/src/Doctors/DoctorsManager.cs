@@ -486,7 +486,8 @@ public class DoctorsManager
     /// <summary>
     /// Moves the alias's exams and send logs to the primary and marks the alias with
     /// CanonicalDoctorNormalizedHash. Only the context is changed; the caller has to save. The
-    /// return value counts only exams the primary did not already have.
+    /// return value counts only exams the primary did not already have; the alias keeps its link
+    /// to those, so RemoveAliasAsync finds it again.
     /// </summary>
     private static int AssignAsAliasCore(DoctorsDataDbContext ctxData, Doctor primaryDoctor, Doctor aliasDoctor)
     {
@@ -500,7 +501,7 @@ public class DoctorsManager
         // Collected before the new links are added. The new links carry the primary's hash, so the
         // removal below hits only the alias's own links.
         List<DoctorExamLink> markedLinks = linkSet
-            .Where(l => l.DoctorNormalizedHash == aliasDoctor.NormalizedHash)
+            .Where(l => l.DoctorNormalizedHash == aliasDoctor.NormalizedHash && !primaryExamIds.Contains(l.ExamID))
             .ToList();
 
         List<BaseExam> movedExams = aliasDoctor.Exams.Where(e => !primaryExamIds.Contains(e.ExamID)).ToList();
@@ -520,7 +521,7 @@ public class DoctorsManager
 
         linkSet.RemoveRange(markedLinks);
 
-        aliasDoctor.Exams.Clear();
+        aliasDoctor.Exams.RemoveAll(movedExams.Contains);
         aliasDoctor.CanonicalDoctorNormalizedHash = primaryDoctor.NormalizedHash;
 
         foreach (SendLog log in ctxData.Set<SendLog>().Where(s => s.DoctorNormalizedHash == aliasDoctor.NormalizedHash).ToList())

@@ -18,7 +18,8 @@ namespace ObbeVia.BL.Validators
                 .When(db => _appState.AppType == MMAppType.BackendService) //Prüfung nur im Backend-Service
                 .WithMessage("Der angegebene Pfad ist kein gültiges Verzeichnis oder im Netzwerk nicht verfügbar.")
                 //2. Prüfung, ob der angegebene Pfad auf dem Backend-Windows-Server schreibbar ist
-                .MustAsync(async (path, cancel) => await SettingsManager.CheckWritablePath(path)) // Muss: für Settingsmanager
+                // An exception is left to the custom rule below, which turns it into a message.
+                .MustAsync(async (path, cancel) => { try { return await SettingsManager.CheckWritablePath(path); } catch { return true; } }) // Muss: für Settingsmanager
                 .CustomAsync(async (path, context, cancel) =>
                 {
                     try

@@ -505,21 +505,30 @@ namespace ObbeVia.Shared.SettingsComponents
             if (AppState.AppType == MMAppType.Standalone)
             {
             // Demo mode validates the folder through the proxy on every submit. Errors are
-            // attached to the DatabaseFolder field.
-            _validationRequestedHandler = async (s, args) =>
+            // attached to the DatabaseFolder field. The event does not wait for a handler, so the
+            // proxy call is awaited on the thread pool and its result is in the store before
+            // Validate() returns.
+            _validationRequestedHandler = (s, args) =>
             {
                 if (EditContext is null) return;
 
                 var fieldIdentifier = new FieldIdentifier(DatabaseSettings, nameof(DatabaseSettings.DatabaseFolder));
                 // The old folder errors are cleared first, so a corrected path validates cleanly.
                 _messageStore.Clear(fieldIdentifier);
-                var validateDatabaseSettingsResult = await Proxy.ValidateDatabaseSettingsAsync(DatabaseSettings);
-                if (validateDatabaseSettingsResult.Any())
+                try
                 {
-                    foreach (var error in validateDatabaseSettingsResult)
+                    var validateDatabaseSettingsResult = Task.Run(() => Proxy.ValidateDatabaseSettingsAsync(DatabaseSettings)).GetAwaiter().GetResult();
+                    if (validateDatabaseSettingsResult.Any())
                     {
-                        _messageStore.Add(fieldIdentifier, error);
+                        foreach (var error in validateDatabaseSettingsResult)
+                        {
+                            _messageStore.Add(fieldIdentifier, error);
+                        }
                     }
+                }
+                catch (Exception ex)
+                {
+                    _messageStore.Add(fieldIdentifier, $"Verbindungsfehler: {ex.Message}");
                 }
 
                 EditContext.NotifyValidationStateChanged();

@@ -22,7 +22,7 @@ public class SmtpSettingsValidatorFrontend : AbstractValidator<SmtpSettings>
         RuleFor(s => s.FromAddress)
             .NotEmpty()
             .WithMessage("Bitte geben Sie eine Absenderadresse an.")
-            .Must(address => EmailRegex.IsMatch(address))
+            .Must(address => EmailRegex.IsMatch(address ?? ""))
             .WithMessage("Bitte geben Sie eine gültige E-Mail-Adresse an.");
 
         // The healthy module (MM) must not send from a KIM address. This rule runs only after the address is
@@ -30,7 +30,7 @@ public class SmtpSettingsValidatorFrontend : AbstractValidator<SmtpSettings>
         RuleFor(s => s.FromAddress)
             .Must(address => !IsKimAddress(address))
             .When(s => s.SettingsType == ProgramModule.Healthy &&
-                       EmailRegex.IsMatch(s.FromAddress))
+                       EmailRegex.IsMatch(s.FromAddress ?? ""))
             .WithMessage("Bitte geben Sie eine reguläre E-Mail-Adresse an (keine KIM-Adresse).");
 
         // The doctors module (KIM) requires a KIM address. It is guarded by the same format check, so only
@@ -38,7 +38,7 @@ public class SmtpSettingsValidatorFrontend : AbstractValidator<SmtpSettings>
         RuleFor(s => s.FromAddress)
             .Must(IsKimAddress)
             .When(s => s.SettingsType == ProgramModule.Doctors &&
-                       EmailRegex.IsMatch(s.FromAddress))
+                       EmailRegex.IsMatch(s.FromAddress ?? ""))
             .WithMessage("Bitte geben Sie eine gültige KIM-Adresse an (Endung kim.telematik).");
 
         RuleFor(s => s.Password)

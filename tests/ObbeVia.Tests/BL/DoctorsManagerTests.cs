@@ -80,6 +80,22 @@ public sealed class DoctorsManagerTests : DoctorsTest
 	}
 
 	[Fact]
+	public async Task RemoveAlias_GivesBackAnExamThatBothDoctorsShare()
+	{
+		App.Settings.DatabaseSettings.ScreeningSystem = "MammaSoft";
+		var bergB = Berg with { Strasse = "Hauptstraße 1" };
+		await Import(MammaSoft((new("5001", "Erika", "Muster"), Berg, bergB), (new("5002", "Maria", "Beispiel"), bergB, null)));
+		var doctors = await Doctors.GetDoctorsAsync();
+		Assert.Equal([1, 2], doctors.Select(d => d.ExamsCount).Order());
+		var (primary, alias) = (doctors.Single(d => d.Address.StrasseHnr == Berg.Strasse).NormalizedHash, doctors.Single(d => d.Address.StrasseHnr == bergB.Strasse).NormalizedHash);
+
+		Assert.Equal(1, await Doctors.MatchDoctorAsAliasAsync(primary, alias));
+		Assert.Equal(1, await Doctors.RemoveAliasAsync(alias));
+
+		Assert.Equal([1, 2], (await Doctors.GetDoctorsAsync()).Select(d => d.ExamsCount).Order());
+	}
+
+	[Fact]
 	public async Task SimilarDoctors_GroupsSimilarNames_UntilThePairIsIgnored()
 	{
 		await Import(QuadeNoSimple((Berg, new("1001", "Erika", "Muster")), (Berg with { Nachname = "Bergmann", Plz = "12346" }, new("1002", "Maria", "Beispiel")), (Kurz, new("1003", "Eva", "Probe"))));

@@ -70,6 +70,23 @@ public class ScreenTests(ServerFixture server) : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public async Task Welcome_DatabaseStep_InDemoMode_StaysOnAFolderTheProxyRejects()
+	{
+		await using var screen = await ScreenAsync(MMAppType.Standalone);
+		screen.Services.GetRequiredService<NavigationManager>().NavigateTo("/welcome");
+		var page = screen.Render<Welcome>();
+
+		page.FindAll("button").Single(b => b.TextContent.Trim() == "Los geht's").Click();
+		page.Find("input#databasefolder").Change(@"Z:\Fehlt");
+		page.Find("input#mail").Change("praxis@example.org");
+		page.Find("select#screeningsystem").Change("2");
+		page.FindAll("button").Single(b => b.TextContent.Trim() == "Weiter").Click();
+
+		page.WaitForAssertion(() => Assert.Contains("kein gültiges Verzeichnis", page.Find(".validation-message").TextContent), Timeout);
+		Assert.DoesNotContain("IMAP-Konto", page.Markup);
+	}
+
+	[Fact]
 	public async Task License_Reload_ShowsWhatTheServerReturns_NoValidLicence()
 	{
 		await using var screen = await ScreenAsync();
@@ -113,11 +130,11 @@ public class ScreenTests(ServerFixture server) : IClassFixture<ServerFixture>
 	// ---- shared setup ----
 
 	/// <summary>A bUnit context with MainForm's registrations; the client's app state holds the server's settings.</summary>
-	private async Task<BunitContext> ScreenAsync()
+	private async Task<BunitContext> ScreenAsync(MMAppType appType = MMAppType.Client)
 	{
 		var screen = new BunitContext();
 		screen.JSInterop.Mode = JSRuntimeMode.Loose;
-		var app = new TestAppState(Path.GetTempPath()) { AppType = MMAppType.Client, ServerHostname = server.BaseUrl };
+		var app = new TestAppState(Path.GetTempPath()) { AppType = appType, ServerHostname = server.BaseUrl };
 		app.Settings = await server.Proxy.LoadSettingsAsync("") ?? app.Settings;
 		app.Settings.EnsureTypedSettingsLists();
 

@@ -36,6 +36,9 @@ public class MainForm : Form
 
     private ServiceProvider ServiceProvider { get; set; }
 
+    /// <summary>The app's log, for exceptions that reach Program's handlers.</summary>
+    internal ILogService? Logger => ServiceProvider.GetService<ILogService>();
+
     private IAppState AppState { get; set; }
 
     public MainForm()

@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using ObbeVia.Interfaces;
 
 namespace ObbeVia.Win;
 
@@ -36,7 +37,9 @@ static class Program
 
     private static void OnUnhandledThreadException(object? sender, ThreadExceptionEventArgs e)
     {
-        // Verhindert das Öffnen des MessageBox-Dialogs. Die Situation ist nicht-fatal.
+        // Verhindert das Öffnen des MessageBox-Dialogs. Die Situation ist nicht-fatal, die Ausnahme
+        // wird aber protokolliert.
+        Log(MMLogLevel.Error, "Unbehandelte Ausnahme in der Oberfläche", e.Exception);
     }
 
     private static void OnUnhandledDomainException(object? sender, UnhandledExceptionEventArgs e)
@@ -44,6 +47,11 @@ static class Program
         if (e.ExceptionObject is Exception ex)
         {
             // Bei `e.IsTerminating == true` ist der Prozess dem Ende näher als der 1. Chance.
+            Log(MMLogLevel.Critical, "Unbehandelte Ausnahme", ex);
         }
     }
+
+    /// <summary>Writes to the log of the open main window, which holds the app's services.</summary>
+    private static void Log(MMLogLevel level, string message, Exception ex) =>
+        Application.OpenForms.OfType<MainForm>().FirstOrDefault()?.Logger?.Log(level, message, ex);
 }
